@@ -1,0 +1,1856 @@
+using System;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Runtime.ConstrainedExecution;
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Security.Permissions;
+using System.Threading;
+using b;
+
+internal partial class Module1
+{
+    [FixedAddressValueType]
+    internal static int unloadHandled;
+
+    [FixedAddressValueType]
+    internal static Progress.State firstInitState;
+
+    [FixedAddressValueType]
+    internal static bool initializedFlag;
+
+    [FixedAddressValueType]
+    internal static Progress.State secondInitState;
+
+    [FixedAddressValueType]
+    internal static int unloadRegistered;
+
+    [FixedAddressValueType]
+    internal static Progress.State thirdInitState;
+
+    [FixedAddressValueType]
+    internal static Progress.State fourthInitState;
+
+    [FixedAddressValueType]
+    internal static uint __exit_list_size_app_domain;
+
+    [FixedAddressValueType]
+    internal unsafe static delegate*<void>* __onexitbegin_app_domain;
+
+    [FixedAddressValueType]
+    internal unsafe static delegate*<void>* __onexitend_app_domain;
+
+    [FixedAddressValueType]
+    internal unsafe static void* domainHandle;
+
+    [FixedAddressValueType]
+    internal static int domainReferenceCount;
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* GlobalFree(void* p0);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int GlobalUnlock(void* p0);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern uint GetTickCount();
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* GlobalLock(void* p0);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* GlobalAlloc(uint p0, uint p1);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int CloseHandle(void* p0);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int DeviceIoControl(void* p0, uint p1, void* p2, uint p3, void* p4, uint p5, uint* p6, _OVERLAPPED* p7);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* CreateFileW(char* p0, uint p1, uint p2, _SECURITY_ATTRIBUTES* p3, uint p4, uint p5, void* p6);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int QueryPerformanceCounter(_LARGE_INTEGER* p0);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int QueryPerformanceFrequency(_LARGE_INTEGER* p0);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* VirtualAlloc(void* p0, uint p1, uint p2, uint p3);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int WriteFile(void* p0, void* p1, uint p2, uint* p3, _OVERLAPPED* p4);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe uint SetFilePointer(void* p0, int p1, int* p2, uint p3);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void exit(int p0);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* LocalFree(void* p0);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe uint FormatMessageW(uint p0, void* p1, uint p2, uint p3, char* p4, uint p5, sbyte** p6);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern uint GetLastError();
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void GetLocalTime(_SYSTEMTIME* p0);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe _iobuf* __iob_func();
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void __CxxUnregisterExceptionObject(void* p0, int p1);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern int __CxxQueryExceptionSize();
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int __CxxDetectRethrow(void* p0);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int __CxxRegisterExceptionObject(void* p0, void* p1);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void delete(void* p0);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* @new(uint p0);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* _getFiberPtrId();
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void _amsg_exit(int p0);
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void __security_init_cookie();
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void Sleep(uint p0);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void ip(string p0, Exception p1);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void ip(string p0);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void iq();
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void ir(Exception p0, Exception p1);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void it(EventHandler p0);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern void _cexit();
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* _encode_pointer(void* p0);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* _decode_pointer(void* p0);
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void* _encoded_null();
+    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
+    [SuppressUnmanagedCodeSecurity]
+    public static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
+    /// <summary>
+    /// Converts one 10-bit studio-range YUV sample to RGB in place, using integer BT.601 weights
+    /// scaled by 256 with +128 for rounding. The triplet is read as Y,U,V and written back as
+    /// B,G,R: blue goes to element 0, green to 1, red to 2. For example, Y=940 and U=V=512 give
+    /// (876*298+128)&gt;&gt;8 = 1020 on every channel.
+    /// </summary>
+    internal unsafe static void YuvToRgb(ushort* rgbTriplet, int Y, int U, int V)
+    {
+        nint num = (nint)((byte*)rgbTriplet + 4);
+        ushort* ptr = (ushort*)((byte*)rgbTriplet + 2);
+        // Y loses its black level of 64, and U and V lose their midpoint of 512, so that all three
+        // are signed around zero before the matrix is applied.
+        int num2 = Y - 64;
+        int num3 = U - 512;
+        int num4 = V - 512;
+        // The luma term is shared by all three channels, so it is computed once.
+        int num5 = num2 * 298;
+        int num6 = num5 + num4 * 409 + 128 >> 8;
+        // Each channel is clamped to 0..1023 because out-of-gamut YUV can overshoot either end of
+        // the 10-bit range.
+        if (num6 > 1023)
+        {
+            num6 = 1023;
+        }
+        else if (num6 < 0)
+        {
+            num6 = 0;
+        }
+        *(short*)num = (short)num6;
+        int num7 = num5 + (num3 * -100 - num4 * 208) + 128 >> 8;
+        if (num7 > 1023)
+        {
+            num7 = 1023;
+        }
+        else if (num7 < 0)
+        {
+            num7 = 0;
+        }
+        *(short*)ptr = (short)num7;
+        int num8 = num5 + num3 * 516 + 128 >> 8;
+        if (num8 > 1023)
+        {
+            num8 = 1023;
+        }
+        else if (num8 < 0)
+        {
+            num8 = 0;
+        }
+        *(short*)rgbTriplet = (short)num8;
+    }
+
+    /// <summary>
+    /// Converts interleaved YUV triplets in place. pixSize counts ushort samples, not pixels. The
+    /// loop runs ceil(pixSize/3) times, so pixSize=7 runs 3 triplets and touches 9 samples. Zero or
+    /// a negative value does nothing.
+    /// </summary>
+    internal unsafe static void ConvertYuvToRgb(ushort* data, int pixSize)
+    {
+        if (0 < pixSize)
+        {
+            // (n-1)/3+1 is the rounded-up triplet count; for example, pixSize 6 gives 2 and
+            // pixSize 7 gives 3.
+            uint num = (uint)(pixSize - 1) / 3u + 1u;
+            do
+            {
+                YuvToRgb(data, *data, *(ushort*)((byte*)data + 2), *(ushort*)((byte*)data + 4));
+                data = (ushort*)((byte*)data + 6);
+            }
+            while (--num > 0);
+        }
+    }
+
+    /// <summary>
+    /// Builds one 10-bit value from each 3-byte group of rawData. The middle byte supplies the top
+    /// 8 bits, and the low 2 bits come from that byte minus the first byte of the group. For
+    /// example, bytes 0x7F,0x80 give 0x80*4 + (1&amp;3) = 513. size counts output values, so
+    /// rawData must hold 3*size bytes.
+    /// </summary>
+    internal unsafe static void Expand24to10(ushort* procData, byte* rawData, int size)
+    {
+        ushort* ptr = procData;
+        if (0 < size)
+        {
+            byte* ptr2 = rawData + 1;
+            int num = size;
+            do
+            {
+                byte b = *ptr2;
+                *(short*)ptr = (short)((int)b * 4 + ((b - *(byte*)(ptr2 - 1)) & 3));
+                ptr++;
+                ptr2 += 3;
+            }
+            while (--num > 0);
+        }
+    }
+
+    /// <summary>
+    /// Widens 8-bit samples to 10 bits by shifting left by two, so 255 becomes 1020 and the low two
+    /// bits are always zero. size counts samples, and zero or a negative value writes nothing.
+    /// </summary>
+    internal unsafe static void expand8to10(ushort* procData, byte* rawData, int size)
+    {
+        byte* ptr = rawData;
+        ushort* ptr2 = procData;
+        if (0 < size)
+        {
+            int num = size;
+            do
+            {
+                *(short*)ptr2 = (short)(*ptr << 2);
+                ptr2++;
+                ptr++;
+            }
+            while (--num > 0);
+        }
+    }
+
+    /// <summary>
+    /// Fills in the missing colour samples of outRow from the rows directly above and below, two
+    /// pixels per loop step. Pixels are 3 ushorts (6 bytes), and bytesPerRow is in ushorts, because
+    /// every row offset is bytesPerRow*2 bytes. The row before and the row after outRow must both
+    /// exist. ba bounds every loop.
+    /// </summary>
+    internal unsafe static void InterpolateRows(ushort* outRow, uint bytesPerRow, int rowNumber, int order)
+    {
+        ushort num = 0;
+        ushort num2 = 2;
+        // order swaps which of channel 0 and channel 2 is filled on each kind of row, which lets
+        // one routine handle both colour phases of the sensor pattern.
+        if (order != 0)
+        {
+            num = 2;
+            num2 = 0;
+        }
+        // The parity of rowNumber XOR order chooses between the two layouts of the row pair, so
+        // the same order gives alternating treatment on even and odd rows.
+        if (((rowNumber ^ order) & 1) == 0)
+        {
+            ushort num3 = 0;
+            ushort* ptr = (ushort*)((byte*)outRow - (nint)(bytesPerRow * 2));
+            if (0 < ba)
+            {
+                int num4 = num * 2;
+                ushort* p = (ushort*)((byte*)ptr + 8);
+                ushort* ptr2 = (ushort*)((byte*)ptr + (nint)(bytesPerRow * 4) + 8);
+                ushort* p2 = (ushort*)((byte*)ptr + (nint)(bytesPerRow * 2) + 14);
+                int num5 = num4 - 14;
+                do
+                {
+                    *(short*)((nint)num5 + (nint)p2) = (short)(*(ushort*)((nint)num4 - 8 + (nint)p) + *(ushort*)((nint)num4 - 8 + (nint)ptr2) + 1 >> 1);
+                    // This is an edge-directed choice. The vertical average replaces the
+                    // horizontal estimate only when the horizontal difference is larger than the
+                    // vertical one, so interpolation never runs across the stronger edge.
+                    if ((uint)Math.Abs(*(ushort*)((byte*)p2 - 12) - *p2) > (uint)Math.Abs(*p - *ptr2))
+                    {
+                        *(short*)((byte*)p2 - 6) = (short)((*ptr2 + *p + 1) / 2);
+                    }
+                    ptr2 = (ushort*)((byte*)ptr2 + 12);
+                    p = (ushort*)((byte*)p + 12);
+                    p2 = (ushort*)((byte*)p2 + 12);
+                    num3 += 2;
+                }
+                while (num3 < ba);
+            }
+            // This second pass fills the other channel of the same pixels, using only the vertical
+            // average.
+            ushort* ptr3 = (ushort*)((byte*)outRow + 6);
+            ushort num6 = 0;
+            ushort* ptr4 = (ushort*)((byte*)ptr3 - (nint)(bytesPerRow * 2));
+            ushort* ptr5 = (ushort*)((nint)(bytesPerRow * 2) + (byte*)ptr3);
+            if (0 < ba)
+            {
+                int num7 = num * 2;
+                ushort* ptr6 = (ushort*)((nint)num7 + (byte*)ptr3);
+                ushort* ptr7 = (ushort*)((nint)num7 + (byte*)ptr4);
+                ushort* ptr8 = (ushort*)((nint)num7 + (byte*)ptr5);
+                do
+                {
+                    *(short*)ptr6 = (short)(*ptr7 + *ptr8 + 1 >> 1);
+                    ptr6 = (ushort*)((byte*)ptr6 + 12);
+                    ptr7 = (ushort*)((byte*)ptr7 + 12);
+                    ptr8 = (ushort*)((byte*)ptr8 + 12);
+                    num6 += 2;
+                }
+                while (num6 < ba);
+            }
+        }
+        else
+        {
+            // On rows of the other phase, the vertical average goes into the channel chosen by
+            // num2 rather than num.
+            ushort num9 = 0;
+            ushort* ptr = (ushort*)((byte*)outRow - (nint)(bytesPerRow * 2));
+            if (0 < ba)
+            {
+                int num10 = num2 * 2;
+                ushort* ptr6 = (ushort*)((nint)num10 + (byte*)ptr);
+                ushort* ptr7 = (ushort*)((nint)num10 + (nint)(bytesPerRow * 2) + (byte*)ptr);
+                ushort* ptr9 = (ushort*)((nint)num10 + (nint)(bytesPerRow * 4) + (byte*)ptr);
+                do
+                {
+                    *(short*)ptr7 = (short)(*ptr9 + *ptr6 + 1 >> 1);
+                    ptr9 = (ushort*)((byte*)ptr9 + 12);
+                    ptr6 = (ushort*)((byte*)ptr6 + 12);
+                    ptr7 = (ushort*)((byte*)ptr7 + 12);
+                    num9 += 2;
+                }
+                while (num9 < ba);
+            }
+            ushort* ptr3 = (ushort*)((byte*)outRow + 6);
+            ushort num6 = 0;
+            ushort* ptr4 = (ushort*)((byte*)ptr3 - (nint)(bytesPerRow * 2));
+            ushort* ptr10 = (ushort*)((nint)(bytesPerRow * 2) + (byte*)ptr3);
+            if (0 < ba)
+            {
+                ushort* ptr11 = (ushort*)((byte*)ptr4 - 4);
+                ushort* ptr12 = (ushort*)((byte*)ptr10 - 4);
+                ushort* ptr13 = (ushort*)((byte*)ptr3 + 2);
+                int num11 = num2 * 2;
+                ushort* ptr14 = (ushort*)((nint)num11 + (byte*)ptr3);
+                ushort* ptr15 = (ushort*)((nint)num11 + (byte*)ptr4);
+                ushort* ptr16 = (ushort*)((nint)num11 + (byte*)ptr10);
+                do
+                {
+                    *(short*)ptr14 = (short)(*ptr16 + *ptr15 + 1 >> 1);
+                    // This is the same gradient test as in the first branch, with the neighbours
+                    // taken one pixel to the left (offset -4 bytes) on the rows above and below.
+                    if ((uint)Math.Abs(*(ushort*)((byte*)ptr13 - 12) - *ptr13) > (uint)Math.Abs(*ptr11 - *ptr12))
+                    {
+                        *(short*)((byte*)ptr13 - 6) = (short)((*ptr11 + *ptr12 + 1) / 2);
+                    }
+                    ptr14 = (ushort*)((byte*)ptr14 + 12);
+                    ptr13 = (ushort*)((byte*)ptr13 + 12);
+                    ptr15 = (ushort*)((byte*)ptr15 + 12);
+                    ptr11 = (ushort*)((byte*)ptr11 + 12);
+                    ptr16 = (ushort*)((byte*)ptr16 + 12);
+                    ptr12 = (ushort*)((byte*)ptr12 + 12);
+                    num6 += 2;
+                }
+                while (num6 < ba);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Spreads one row of raw sensor samples into RGB triplets (6 bytes each). Each pair of input
+    /// samples fills two pixels, and the gaps are filled by averaging horizontal neighbours. Every
+    /// written value is capped at bf. inputRow[-1] is read, so at least one readable sample must
+    /// sit before the row.
+    /// </summary>
+    internal unsafe static void DemosaicRow(ushort* outRow, ushort* inputRow, int rowNumber, int order)
+    {
+        int num;
+        int num2;
+        int num3;
+        int num4;
+        // The index quadruple sets which channel slots receive the direct samples and the averaged
+        // samples, and order swaps them between the two colour phases.
+        if (order != 0)
+        {
+            num = 2;
+            num2 = 5;
+            num3 = 3;
+            num4 = 0;
+        }
+        else
+        {
+            num = 0;
+            num2 = 3;
+            num3 = 5;
+            num4 = 2;
+        }
+
+        // The parity of rowNumber XOR order picks which output channels the pair of samples lands
+        // in on this row.
+        if ((rowNumber & 1 ^ order) == 0)
+        {
+            ushort num5 = 0;
+            if (0 < ba)
+            {
+                ushort* ptr = (ushort*)((byte*)outRow + 2);
+                ushort* ptr2 = (ushort*)((nint)(num * 2) + (byte*)outRow);
+                do
+                {
+                    ushort num6 = *inputRow;
+                    ushort num8;
+                    ushort num7 = *(ushort*)((byte*)inputRow + 4);
+                    ushort num9 = *(ushort*)((byte*)inputRow + 2);
+                    ushort num10 = *(ushort*)((byte*)inputRow - 2);
+                    if (num6 > bf)
+                    {
+                        num8 = bf;
+                    }
+                    else
+                    {
+                        num8 = num6;
+                    }
+
+                    *ptr2 = num8;
+                    ushort num11;
+                    if (num9 > bf)
+                    {
+                        num11 = bf;
+                    }
+                    else
+                    {
+                        num11 = num9;
+                    }
+
+                    *(ushort*)((byte*)ptr + 6) = num11;
+                    num5 += 2;
+                    // The forward average uses the next pair's first sample. It is skipped on the
+                    // last pair so that no sample past the row end is used.
+                    if (num5 < ba)
+                    {
+                        // The sum is taken in uint before the shift, so two 10-bit values cannot
+                        // wrap; for example, 1023+1021 >> 1 = 1022.
+                        ushort num13 = (ushort)((uint)num7 + (uint)num6 >> 1);
+                        ushort num12;
+                        if (num13 > bf)
+                        {
+                            num12 = bf;
+                        }
+                        else
+                        {
+                            num12 = num13;
+                        }
+
+                        *(ushort*)((nint)(num2 * 2) + (byte*)ptr - 2) = num12;
+                    }
+
+                    if (num5 > 1)
+                    {
+                        ushort num15 = (ushort)((uint)num10 + (uint)num9 >> 1);
+                        ushort num14;
+                        if (num15 > bf)
+                        {
+                            num14 = bf;
+                        }
+                        else
+                        {
+                            num14 = num15;
+                        }
+
+                        *ptr = num14;
+                    }
+
+                    inputRow = (ushort*)((byte*)inputRow + 4);
+                    ptr2 = (ushort*)((byte*)ptr2 + 12);
+                    ptr = (ushort*)((byte*)ptr + 12);
+                }
+                while (num5 < ba);
+            }
+        }
+        else
+        {
+            ushort num16 = 0;
+            if (0 < ba)
+            {
+                ushort* ptr3 = (ushort*)((byte*)outRow + 8);
+                ushort* ptr4 = (ushort*)((nint)(num3 * 2) + (byte*)outRow);
+                do
+                {
+                    ushort num17 = *inputRow;
+                    ushort num19;
+                    ushort num18 = *(ushort*)((byte*)inputRow + 4);
+                    ushort num20 = *(ushort*)((byte*)inputRow + 2);
+                    ushort num21 = *(ushort*)((byte*)inputRow - 2);
+                    if (num17 > bf)
+                    {
+                        num19 = bf;
+                    }
+                    else
+                    {
+                        num19 = num17;
+                    }
+
+                    *(ushort*)((byte*)ptr3 - 6) = num19;
+                    ushort num22;
+                    if (num20 > bf)
+                    {
+                        num22 = bf;
+                    }
+                    else
+                    {
+                        num22 = num20;
+                    }
+
+                    *ptr4 = num22;
+                    num16 += 2;
+                    if (num16 < ba)
+                    {
+                        ushort num24 = (ushort)((uint)num18 + (uint)num17 >> 1);
+                        ushort num23;
+                        if (num24 > bf)
+                        {
+                            num23 = bf;
+                        }
+                        else
+                        {
+                            num23 = num24;
+                        }
+
+                        *ptr3 = num23;
+                    }
+
+                    if (num16 > 1)
+                    {
+                        ushort num26 = (ushort)((uint)num21 + (uint)num20 >> 1);
+                        ushort num25;
+                        if (num26 > bf)
+                        {
+                            num25 = bf;
+                        }
+                        else
+                        {
+                            num25 = num26;
+                        }
+
+                        *(ushort*)((nint)(num4 * 2) + (byte*)ptr3 - 8) = num25;
+                    }
+
+                    inputRow = (ushort*)((byte*)inputRow + 4);
+                    ptr4 = (ushort*)((byte*)ptr4 + 12);
+                    ptr3 = (ushort*)((byte*)ptr3 + 12);
+                }
+                while (num16 < ba);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Applies a 3x3 colour matrix in percent (au..ap) and per-channel gains in percent (am, al,
+    /// ak), then clamps to 0..1023. It then rewrites the three shorts as a YUV-like triple: blue
+    /// receives the luma value and green and red receive colour differences offset by 512.
+    /// </summary>
+    internal unsafe static void xformPix(short* red, short* green, short* blue, int* ILS, int xFactor)
+    {
+        int num = *red;
+        int num2 = *green;
+        int num3 = num2;
+        int num4 = *blue;
+        int num5;
+        // The luma output is the original green input, scaled by xFactor percent only when ILS is
+        // non-null; for example, green 800 with xFactor 50 gives 400. The value is captured here,
+        // before green is overwritten.
+        if (ILS != null)
+        {
+            num5 = num2 * xFactor / 100;
+        }
+        else
+        {
+            num5 = num2;
+        }
+
+        *red = (short)((au * num4 + av * num3 + aw * num) / 100);
+        *green = (short)((aq * num4 + ar * num3 + at * num) / 100);
+        *blue = (short)((an * num4 + ao * num3 + ap * num) / 100);
+        *red = (short)(*red * am / 100);
+        *green = (short)(*green * al / 100);
+        *blue = (short)(*blue * ak / 100);
+        if (ILS != null)
+        {
+            *red = (short)(*red * xFactor / 100);
+            *green = (short)(*green * xFactor / 100);
+            *blue = (short)(*blue * xFactor / 100);
+        }
+
+        // The upper clamp is applied to all three channels before any lower clamp. The final
+        // values are therefore in 0..1023 whatever order the bounds are applied in.
+        short num6 = *red;
+        int num7;
+        if (num6 > 1023)
+        {
+            num7 = 1023;
+        }
+        else
+        {
+            num7 = num6;
+        }
+
+        *red = (short)num7;
+        short num8 = *green;
+        int num9;
+        if (num8 > 1023)
+        {
+            num9 = 1023;
+        }
+        else
+        {
+            num9 = num8;
+        }
+
+        *green = (short)num9;
+        short num10 = *blue;
+        int num11;
+        if (num10 > 1023)
+        {
+            num11 = 1023;
+        }
+        else
+        {
+            num11 = num10;
+        }
+
+        short num12 = (short)num11;
+        *blue = num12;
+        int num13;
+        if (num12 < 0)
+        {
+            num13 = 0;
+        }
+        else
+        {
+            num13 = num12;
+        }
+
+        *blue = (short)num13;
+        short num14 = *green;
+        int num15;
+        if (num14 < 0)
+        {
+            num15 = 0;
+        }
+        else
+        {
+            num15 = num14;
+        }
+
+        *green = (short)num15;
+        short num16 = *red;
+        int num17;
+        if (num16 < 0)
+        {
+            num17 = 0;
+        }
+        else
+        {
+            num17 = num16;
+        }
+
+        short num19 = (short)num17;
+        *red = num19;
+        short num20 = *green;
+        short num21 = *blue;
+        // These are BT.601 colour-difference weights scaled by 256, with +512 for rounding and a
+        // re-centre on 512. For example, R=G=B=500 gives (500*0+512>>8)+512 = 514 for both
+        // outputs.
+        int num18 = (num21 * 112 - num19 * 38 - num20 * 74 + 512 >> 8) + 512;
+        int num22 = (num19 * 112 - num21 * 18 - num20 * 94 + 512 >> 8) + 512;
+        *blue = (short)num5;
+        *green = (short)num18;
+        *red = (short)num22;
+    }
+
+    /// <summary>
+    /// Duplicates the second and second-to-last rows into the first and last rows, then the second
+    /// and second-to-last columns into the first and last columns, for an image of az rows by ba
+    /// pixels of 3 ushorts. The row copy runs first, so each corner ends up with the value of its
+    /// diagonal inner neighbour.
+    /// </summary>
+    internal unsafe static void CopyImageBorders(ushort* image)
+    {
+        ushort* ptr = image;
+        int num = ba * 6;
+        ushort* ptr2 = (ushort*)((byte*)image + num);
+        // az must be at least 2, otherwise these row pointers fall before the image.
+        ushort* ptr3 = (ushort*)((byte*)image + (az - 2) * ba * 6);
+        ushort* ptr4 = (ushort*)((byte*)image + (az - 1) * ba * 6);
+        ushort num2 = 0;
+        if (0 < ba)
+        {
+            do
+            {
+                *ptr = *ptr2;
+                ptr++;
+                ptr2++;
+                *ptr = *ptr2;
+                ptr++;
+                ptr2++;
+                *ptr = *ptr2;
+                ptr++;
+                ptr2++;
+                *ptr4 = *ptr3;
+                ptr4++;
+                ptr3++;
+                *ptr4 = *ptr3;
+                ptr4++;
+                ptr3++;
+                *ptr4 = *ptr3;
+                ptr4++;
+                ptr3++;
+                num2 = (ushort)(num2 + 1);
+            }
+            while (num2 < ba);
+        }
+
+        ushort* ptr5 = image;
+        // ptr6 points at the column just before the last pixel, and each step copies it forward by
+        // one pixel (6 bytes).
+        ushort* ptr6 = (ushort*)((byte*)image + (ba - 2) * 6);
+        ushort num3 = 0;
+        if (0 < az)
+        {
+            do
+            {
+                *ptr5 = *(ushort*)((byte*)ptr5 + 6);
+                *(ushort*)((byte*)ptr5 + 2) = *(ushort*)((byte*)ptr5 + 8);
+                *(ushort*)((byte*)ptr5 + 4) = *(ushort*)((byte*)ptr5 + 10);
+                ptr5 = (ushort*)(num + (byte*)ptr5);
+                *(ushort*)((byte*)ptr6 + 6) = *ptr6;
+                *(ushort*)((byte*)ptr6 + 8) = *(ushort*)((byte*)ptr6 + 2);
+                *(ushort*)((byte*)ptr6 + 10) = *(ushort*)((byte*)ptr6 + 4);
+                ptr6 = (ushort*)(num + (byte*)ptr6);
+                num3 = (ushort)(num3 + 1);
+            }
+            while (num3 < az);
+        }
+    }
+
+    /// <summary>
+    /// Estimates the FAT size in sectors for a FAT32-style layout, where each entry takes 4 bytes.
+    /// The arithmetic is done in ulong so that the multiply by 4 cannot overflow. For example,
+    /// 1,000,000 sectors with 32 reserved, 8 sectors per cluster, 2 FATs and 512-byte sectors give
+    /// 3999872/4104 + 1 = 975. The +1 always rounds up, even when the division is exact. DskSize
+    /// must be at least ReservedSecCnt, because the subtraction is unsigned.
+    /// </summary>
+    internal static uint get_fat_size_sectors(uint DskSize, uint ReservedSecCnt, uint SecPerClus, uint NumFATs, uint BytesPerSect)
+    {
+        return (uint)((DskSize - ReservedSecCnt) * 4ul / (SecPerClus * BytesPerSect + NumFATs * 4ul) + 1ul);
+    }
+    /// <summary>
+    /// Integer 8x8 inverse DCT, done in place: a row pass and then a column pass. The constants are
+    /// cosine weights scaled by 2048 (for example 1108 and 1568 for the even part), and 181/256
+    /// approximates 1/sqrt(2). The column pass ends in the lookup table ca, which must accept every
+    /// index that the &gt;&gt;14 and &gt;&gt;6 expressions can produce.
+    /// </summary>
+    internal unsafe static void idct_int32(short* block)
+    {
+        // ptr starts two coefficients into the row, so element 0 is at ptr-4 bytes and element 7
+        // is at ptr+10 bytes.
+        short* ptr = (short*)((byte*)block + 4);
+        for (uint num = 8u; num > 0; num--)
+        {
+            // The coefficient at index 4 is pre-scaled by 2048 (<<11) to match the DC scaling in
+            // the butterfly below.
+            bw = *(short*)((byte*)ptr + 4) << 11;
+            bv = *(short*)((byte*)ptr + 8);
+            bu = *(short*)((byte*)ptr + 0);
+            bt = *(short*)((byte*)ptr - 2);
+            bs = *(short*)((byte*)ptr + 10);
+            br = *(short*)((byte*)ptr + 6);
+            bq = *(short*)((byte*)ptr + 2);
+            // When all AC terms of a row are zero, the whole row is just DC*8. This shortcut gives
+            // the same result as the full butterfly and skips the multiplies.
+            if ((bq | br | bs | bt | bu | bv | bw) == 0)
+            {
+                short num2 = (short)(*(short*)((byte*)ptr - 4) << 3);
+                *(short*)((byte*)ptr + 10) = num2;
+                *(short*)((byte*)ptr + 8) = num2;
+                *(short*)((byte*)ptr + 6) = num2;
+                *(short*)((byte*)ptr + 4) = num2;
+                *(short*)((byte*)ptr + 2) = num2;
+                *(short*)((byte*)ptr + 0) = num2;
+                *(short*)((byte*)ptr - 2) = num2;
+                *(short*)((byte*)ptr - 4) = num2;
+            }
+            else
+            {
+                // The +128 rounds the final >>8 of this row pass.
+                bp = *(short*)((byte*)ptr - 4) * 2048 + 128;
+                bo = (bs + bt) * 565;
+                bt = bt * 2276 + bo;
+                bs = bo - bs * 3406;
+                bo = (bq + br) * 2408;
+                br = bo - br * 799;
+                bq = bo - bq * 4017;
+                bo = bp + bw;
+                bp -= bw;
+                bw = (bu + bv) * 1108;
+                bv = bw - bv * 3784;
+                bu = bu * 1568 + bw;
+                bw = br + bt;
+                bt -= br;
+                br = bq + bs;
+                bs -= bq;
+                bq = bo + bu;
+                bo -= bu;
+                bu = bp + bv;
+                bp -= bv;
+                bv = (bs + bt) * 181 + 128 >> 8;
+                bt = (bt - bs) * 181 + 128 >> 8;
+                *(short*)((byte*)ptr - 4) = (short)(bq + bw >> 8);
+                *(short*)((byte*)ptr - 2) = (short)(bu + bv >> 8);
+                *(short*)((byte*)ptr + 0) = (short)(bp + bt >> 8);
+                *(short*)((byte*)ptr + 2) = (short)(bo + br >> 8);
+                *(short*)((byte*)ptr + 4) = (short)(bo - br >> 8);
+                *(short*)((byte*)ptr + 6) = (short)(bp - bt >> 8);
+                *(short*)((byte*)ptr + 8) = (short)(bu - bv >> 8);
+                *(short*)((byte*)ptr + 10) = (short)(bq - bw >> 8);
+            }
+            ptr = (short*)((byte*)ptr + 16);
+        }
+
+        // ptr2 starts at row 2 of the block. Rows 0..7 are reached at offsets -32, -16, 0, 16, 32,
+        // 48, 64 and 80 bytes, and each iteration moves one column to the right.
+        short* ptr2 = (short*)((byte*)block + 32);
+        bz = 8;
+        for (uint num3 = 8u; num3 > 0; num3--)
+        {
+            short* ptr3 = (short*)((byte*)ptr2 - 32);
+            bx = ptr3;
+            // In the column pass, the row-4 term is scaled by 256 (<<8), not 2048. The row pass
+            // already carried an extra factor of 8, so the column pass shifts down by 3 on each
+            // product.
+            bw = *(short*)((byte*)ptr2 + 32 * 1) << 8;
+            bv = *(short*)((byte*)ptr2 + 32 * 2);
+            bu = *(short*)((byte*)ptr2 + 0);
+            bt = *(short*)((byte*)ptr2 + -16 * 1);
+            bs = *(short*)((byte*)ptr2 + 16 * 5);
+            br = *(short*)((byte*)ptr2 + 16 * 3);
+            bq = *(short*)((byte*)ptr2 + 16 * 1);
+            if ((bq | br | bs | bt | bu | bv | bw) == 0)
+            {
+                // When a column has only a DC term, every output is (DC+32)>>6 through ca, which
+                // rounds and clips it the same way the full path would.
+                short num4 = *(short*)((*ptr3 + 32 >> 6) * sizeof(short) + (byte*)ca);
+                *(short*)((byte*)ptr2 + 16 * 5) = num4;
+                *(short*)((byte*)ptr2 + 32 * 2) = num4;
+                *(short*)((byte*)ptr2 + 16 * 3) = num4;
+                *(short*)((byte*)ptr2 + 32 * 1) = num4;
+                *(short*)((byte*)ptr2 + 16 * 1) = num4;
+                *(short*)((byte*)ptr2 + 0) = num4;
+                *(short*)((byte*)ptr2 + -16 * 1) = num4;
+                *(short*)((byte*)ptr3 + 0) = num4;
+            }
+            else
+            {
+                // The +32 before *256 gives the rounding for the final >>14.
+                bp = (*ptr3 + 32) * 256;
+                bo = (bs + bt) * 565 + 4;
+                bt = bt * 2276 + bo >> 3;
+                bs = bo - bs * 3406 >> 3;
+                bo = (bq + br) * 2408 + 4;
+                br = bo - br * 799 >> 3;
+                bq = bo - bq * 4017 >> 3;
+                bo = bp + bw;
+                bp -= bw;
+                bw = (bu + bv) * 1108 + 4;
+                bv = bw - bv * 3784 >> 3;
+                bu = bu * 1568 + bw >> 3;
+                bw = br + bt;
+                bt -= br;
+                br = bq + bs;
+                bs -= bq;
+                bq = bo + bu;
+                bo -= bu;
+                bu = bp + bv;
+                bp -= bv;
+                bv = (bs + bt) * 181 + 128 >> 8;
+                bt = (bt - bs) * 181 + 128 >> 8;
+                *(short*)ptr3 = *(short*)((bq + bw >> 14) * sizeof(short) + (byte*)ca);
+                *(short*)((byte*)ptr2 + -16 * 1) = *(short*)((bu + bv >> 14) * sizeof(short) + (byte*)ca);
+                *(short*)((byte*)ptr2 + 0) = *(short*)((bp + bt >> 14) * sizeof(short) + (byte*)ca);
+                *(short*)((byte*)ptr2 + 16 * 1) = *(short*)((bo + br >> 14) * sizeof(short) + (byte*)ca);
+                *(short*)((byte*)ptr2 + 32 * 1) = *(short*)((bo - br >> 14) * sizeof(short) + (byte*)ca);
+                *(short*)((byte*)ptr2 + 16 * 3) = *(short*)((bp - bt >> 14) * sizeof(short) + (byte*)ca);
+                *(short*)((byte*)ptr2 + 32 * 2) = *(short*)((bu - bv >> 14) * sizeof(short) + (byte*)ca);
+                *(short*)((byte*)ptr2 + 16 * 5) = *(short*)((bq - bw >> 14) * sizeof(short) + (byte*)ca);
+            }
+
+            ptr2 = (short*)((byte*)ptr2 + 2);
+        }
+    }
+
+    /// <summary>
+    /// Packs width signed differences into 16-bit words with a variable-length prefix code and
+    /// returns the number of words written. num counts the free bits left in the 32-bit accumulator
+    /// num2, and whenever 16 or fewer bits are free the top 16 bits are flushed. Each value is
+    /// coded as a prefix for its bit-length category, followed by that many bits of the value.
+    /// Negatives are stored as value-1 masked to the category width, so -1 in category 1 is stored
+    /// as bit 0 and +1 as bit 1.
+    /// </summary>
+    internal unsafe static int EncodeDiffRow(ushort* cPtr, short* diffArray, ushort width)
+    {
+        ushort* ptr = cPtr;
+        short* ptr2 = diffArray;
+        ushort num = 32;
+        uint num2 = 0u;
+        ushort num3 = 0;
+        if (0u < width)
+        {
+            do
+            {
+                if (num <= 16)
+                {
+                    *(short*)cPtr = (short)(num2 >> 16);
+                    cPtr = (ushort*)((byte*)cPtr + 2);
+                    num = (ushort)(num + 16);
+                    num2 <<= 16;
+                }
+
+                int num4 = *ptr2;
+                ptr2 = (short*)((byte*)ptr2 + 2);
+                // The bit length of |value| chooses the category; for example, 5 has length 3
+                // (101), so it uses the "100" prefix followed by 3 bits.
+                ushort num5 = (ushort)Math.Abs(num4);
+                ushort b = 0;
+                if (num5 != 0)
+                {
+                    do
+                    {
+                        num5 = (ushort)((uint)num5 >> 1);
+                        b = (ushort)(b + 1);
+                    }
+                    while (num5 != 0);
+                }
+
+                switch (b)
+                {
+                // A zero difference is just the 2-bit code 00, which needs no OR because the
+                // accumulator bits are already clear.
+                case 0:
+                    num = (ushort)(num - 2);
+                    break;
+                case 1:
+                    if (num4 < 0)
+                    {
+                        num4 = num4 - 1 & 1;
+                    }
+
+                    int num10 = num - 4;
+                    // The OR with 4 places the prefix 010 above the single value bit, giving 4
+                    // bits in all.
+                    num2 |= (uint)((num4 | 4) << num10);
+                    num = (ushort)num10;
+                    break;
+                case 2:
+                    if (num4 < 0)
+                    {
+                        num4 = num4 - 1 & 3;
+                    }
+
+                    int num11 = num - 5;
+                    num2 |= (uint)((num4 | 0xC) << num11);
+                    num = (ushort)num11;
+                    break;
+                case 3:
+                    if (num4 < 0)
+                    {
+                        num4 = num4 - 1 & 7;
+                    }
+
+                    int num12 = num - 6;
+                    num2 |= (uint)((num4 | 0x20) << num12);
+                    num = (ushort)num12;
+                    break;
+                case 4:
+                    if (num4 < 0)
+                    {
+                        num4 = num4 - 1 & 0xF;
+                    }
+
+                    int num13 = num - 7;
+                    num2 |= (uint)((num4 | 0x50) << num13);
+                    num = (ushort)num13;
+                    break;
+                case 5:
+                    if (num4 < 0)
+                    {
+                        num4 = num4 - 1 & 0x1F;
+                    }
+
+                    int num14 = num - 8;
+                    num2 |= (uint)((num4 | 0xC0) << num14);
+                    num = (ushort)num14;
+                    break;
+                case 6:
+                    if (num4 < 0)
+                    {
+                        num4 = num4 - 1 & 0x3F;
+                    }
+
+                    int num15 = num - 10;
+                    num2 |= (uint)((num4 | 0x380) << num15);
+                    num = (ushort)num15;
+                    break;
+                case 7:
+                    if (num4 < 0)
+                    {
+                        num4 = num4 - 1 & 0x7F;
+                    }
+
+                    int num16 = num - 12;
+                    num2 |= (uint)((num4 | 0xF00) << num16);
+                    num = (ushort)num16;
+                    break;
+                case 8:
+                    if (num4 < 0)
+                    {
+                        num4 = num4 - 1 & 0xFF;
+                    }
+
+                    int num17 = num - 14;
+                    num2 |= (uint)((num4 | 0x3E00) << num17);
+                    num = (ushort)num17;
+                    break;
+                case 9:
+                    if (num4 < 0)
+                    {
+                        num4 = num4 - 1 & 0x1FF;
+                    }
+
+                    int num18 = num - 16;
+                    num2 |= (uint)((num4 | 0xFC00) << num18);
+                    num = (ushort)num18;
+                    break;
+                case 10:
+                    if (num4 < 0)
+                    {
+                        num4 = num4 - 1 & 0x3FF;
+                    }
+
+                    // Category 10 is longer than 16 bits, so a 2-bit escape of 11 is written first
+                    // and the accumulator may be flushed before the remaining bits go in.
+                    int num19 = num - 2;
+                    num2 |= 3u << num19;
+                    ushort num20 = (ushort)num19;
+                    if (num20 < 16)
+                    {
+                        *(short*)cPtr = (short)(num2 >> 16);
+                        cPtr = (ushort*)((byte*)cPtr + 2);
+                        num20 = (ushort)(num20 + 16);
+                        num2 <<= 16;
+                    }
+
+                    int num21 = num20 - 16;
+                    num2 |= (uint)((num4 | 0x3F800) << num21);
+                    num = (ushort)num21;
+                    break;
+                case 11:
+                    if (num4 < 0)
+                    {
+                        num4 = num4 - 1 & 0x7FF;
+                    }
+
+                    int num22 = num - 4;
+                    num2 |= 15u << num22;
+                    ushort num23 = (ushort)num22;
+                    if (num23 < 16)
+                    {
+                        *(short*)cPtr = (short)(num2 >> 16);
+                        cPtr = (ushort*)((byte*)cPtr + 2);
+                        num23 = (ushort)(num23 + 16);
+                        num2 <<= 16;
+                    }
+
+                    int num24 = num23 - 16;
+                    num2 |= (uint)((num4 | 0xFF000) << num24);
+                    num = (ushort)num24;
+                    break;
+                case 12:
+                    if (num4 < 0)
+                    {
+                        num4 = num4 - 1 & 0xFFF;
+                    }
+
+                    int num25 = num - 6;
+                    num2 |= 63u << num25;
+                    ushort num26 = (ushort)num25;
+                    if (num26 < 16)
+                    {
+                        *(short*)cPtr = (short)(num2 >> 16);
+                        cPtr = (ushort*)((byte*)cPtr + 2);
+                        num26 = (ushort)(num26 + 16);
+                        num2 <<= 16;
+                    }
+
+                    int num27 = num26 - 16;
+                    num2 |= (uint)((num4 | 0x3FF000) << num27);
+                    num = (ushort)num27;
+                    break;
+                }
+                num3 = (ushort)(num3 + 1);
+            }
+            while (num3 < width);
+            // After the last value, up to two partial words are flushed, so every bit written
+            // reaches the output. The count therefore rounds up to whole words.
+            if (num < 16)
+            {
+                *(short*)cPtr = (short)(num2 >> 16);
+                cPtr = (ushort*)((byte*)cPtr + 2);
+                num = (ushort)(num + 16);
+                num2 <<= 16;
+            }
+
+            if (num < 32)
+            {
+                *(short*)cPtr = (short)(num2 >> 16);
+                cPtr = (ushort*)((byte*)cPtr + 2);
+            }
+        }
+
+        // The return value is the number of ushorts written. The byte difference is halved.
+        return (int)((nint)((byte*)cPtr - (byte*)ptr) >> 1);
+    }
+
+    /// <summary>
+    /// Takes the next `bits` bits from the accumulator fc as a signed value. A leading 1 means a
+    /// positive value. A leading 0 means a negative value stored in one's-complement form, so the
+    /// bits are inverted and negated; with bits=3, the pattern 010 gives -(101) = -5. When fewer
+    /// than 16 bits remain, one more word is fetched from fd first. bits must be from 1 to 32,
+    /// because the shift is 32-bits.
+    /// </summary>
+    internal unsafe static short runValue(ushort bits)
+    {
+        if (fb < 16)
+        {
+            fc |= (uint)(*fd << 16 - fb);
+            fd = (ushort*)((byte*)fd + 2);
+            fb = (ushort)(fb + 16);
+        }
+
+        uint num;
+        if ((fc & 0x80000000u) != 0)
+        {
+            num = fc >> 32 - bits;
+        }
+        else
+        {
+            num = (uint)(-(int)(~fc >> 32 - bits));
+        }
+
+        fc <<= bits;
+        fb = (ushort)((uint)fb - (uint)bits);
+        return (short)num;
+    }
+
+    /// <summary>
+    /// Decodes width differences from cPtr and returns the number of 16-bit words consumed. The
+    /// accumulator is primed with two words, so fd always runs ahead of the bits actually used.
+    /// </summary>
+    internal unsafe static uint DecodeDiffRow(ushort* cPtr, ushort width, short* diffs)
+    {
+        ushort* start = cPtr;
+        fc = (uint)(*cPtr << 16);
+        cPtr = (ushort*)((byte*)cPtr + 2);
+        fc = *cPtr + fc;
+        fd = (ushort*)((byte*)cPtr + 2);
+        fb = 32;
+        ushort num2 = 0;
+        if (0u < width)
+        {
+            do
+            {
+                *diffs = getNextValue();
+                diffs = (short*)((byte*)diffs + 2);
+                num2 = (ushort)(num2 + 1);
+            }
+            while (num2 < width);
+        }
+
+        // When 16 or more bits are still unread, the last word fetched was not needed for this
+        // row. Adding 65535 subtracts one word in 16-bit arithmetic.
+        ushort num3 = (ushort)(int)((nint)((byte*)fd - (byte*)start) >> 1);
+        if (fb >= 16)
+        {
+            num3 = (ushort)(num3 + 65535);
+        }
+
+        return num3;
+    }
+
+    /// <summary>
+    /// Expands a stream built by DPCMCompressBitmap. The header words are: total length (2 words),
+    /// then a word whose low 4 bits give the sample bit depth and whose bits 4..7 give how many
+    /// extra header words to skip, then width, then height. Each row is held as two coded runs, the
+    /// even-indexed samples and then the odd-indexed samples, and each sample equals the previous
+    /// sample of the same parity minus the decoded difference.
+    /// </summary>
+    internal unsafe static void DPCMExpandBitmap(ushort* cData, ushort* bitmap)
+    {
+        ushort* ptr = (ushort*)((byte*)cData + 4);
+        ushort num = *ptr;
+        ptr = (ushort*)((byte*)ptr + 2);
+        ushort num2 = (ushort)(((num & 0xF0) & 0xFFFF) >> 4);
+        num = (ushort)(num & 0xF);
+        ushort num3 = *ptr;
+        ptr = (ushort*)((byte*)ptr + 2);
+        ushort num4 = *ptr;
+        // Skips the extra header words and then the height word, so ptr lands on the first coded
+        // row.
+        ptr = (ushort*)((byte*)(num2 * sizeof(short) + (byte*)ptr) + 2);
+        short* ptr2 = (short*)@new((uint)(num3 * sizeof(short)));
+        fb = 31;
+        ushort num5 = 0;
+        if (0u < num4)
+        {
+            // The first sample of each half-row is predicted as mid-scale; for example, 10-bit
+            // data predicts 1<<9 = 512.
+            short num6 = (short)(1 << num - 1);
+            ushort num7 = (ushort)((uint)num3 >> 1);
+            do
+            {
+                // DecodeDiffRow reports the words it used, so the next run starts exactly where
+                // this one ended.
+                ptr = (ushort*)((byte*)ptr + (ushort)DecodeDiffRow(ptr, num7, ptr2) * sizeof(short));
+                ushort num8 = 0;
+                short* ptr3 = ptr2;
+                short num9 = num6;
+                ushort* ptr4 = (ushort*)((byte*)bitmap + (nint)(num5 * num3 * sizeof(short)));
+                ushort* ptr5 = ptr4;
+                ushort num10 = num7;
+                if (0u < num10)
+                {
+                    do
+                    {
+                        *(short*)ptr5 = (short)(num9 - *ptr3);
+                        ptr3 = (short*)((byte*)ptr3 + 2);
+                        num9 = (short)(*ptr5);
+                        // The output pointer steps by 4 bytes, because this run holds only every
+                        // other pixel of the row.
+                        ptr5 = (ushort*)((byte*)ptr5 + 4);
+                        num8 = (ushort)(num8 + 1);
+                    }
+                    while (num8 < num10);
+                }
+
+                ptr = (ushort*)((byte*)ptr + (ushort)DecodeDiffRow(ptr, num7, ptr2) * sizeof(short));
+                ushort num11 = 0;
+                short* ptr6 = ptr2;
+                short num12 = num6;
+                // The odd-indexed samples start one pixel (2 bytes) after the even ones.
+                ushort* ptr7 = (ushort*)((byte*)ptr4 + 2);
+                ushort num13 = num7;
+                if (0u < num13)
+                {
+                    do
+                    {
+                        *(short*)ptr7 = (short)(num12 - *ptr6);
+                        ptr6 = (short*)((byte*)ptr6 + 2);
+                        num12 = (short)(*ptr7);
+                        ptr7 = (ushort*)((byte*)ptr7 + 4);
+                        num11 = (ushort)(num11 + 1);
+                    }
+                    while (num11 < num13);
+                }
+
+                num5 = (ushort)(num5 + 1);
+            }
+            while (num5 < num4);
+        }
+
+        delete(ptr2);
+    }
+
+    /// <summary>
+    /// Compresses a width x height bitmap of `bits`-bit samples into a new buffer and returns it,
+    /// or null if an allocation fails. The layout is the one DPCMExpandBitmap reads: a 5-word
+    /// header, then for each row an even-sample run and an odd-sample run. Each difference is the
+    /// previous same-parity sample minus the current one, so a flat row codes as zeros after the
+    /// first sample.
+    /// </summary>
+    internal unsafe static ushort* DPCMCompressBitmap(ushort* bitmap, ushort bits, ushort width, ushort height)
+    {
+        uint num3 = width;
+        // The output is sized at 4 words (8 bytes) per pixel, well above the worst code length.
+        // The byte count saturates at uint.MaxValue rather than wrapping.
+        uint num2 = height * num3 * 4;
+        uint num5;
+        if (num2 <= 2147483647u)
+        {
+            num5 = num2 * 2;
+        }
+        else
+        {
+            num5 = uint.MaxValue;
+        }
+
+        ushort* ptr = (ushort*)@new(num5);
+        if (ptr == null)
+        {
+            return null;
+        }
+
+        // Each half-row holds width/2 differences; for example, width 640 gives 320 even and 320
+        // odd values.
+        uint num4 = num3 >> 1;
+        uint num7 = num4;
+        uint num9;
+        if (num7 <= 2147483647u)
+        {
+            num9 = num7 * 2;
+        }
+        else
+        {
+            num9 = uint.MaxValue;
+        }
+
+        short* ptr2 = (short*)@new(num9);
+        if (ptr2 == null)
+        {
+            return null;
+        }
+
+        uint num6 = num4;
+        uint num8;
+        if (num6 <= 2147483647u)
+        {
+            num8 = num6 * 2;
+        }
+        else
+        {
+            num8 = uint.MaxValue;
+        }
+
+        short* ptr3 = (short*)@new(num8);
+        if (ptr3 == null)
+        {
+            delete(ptr2);
+            return null;
+        }
+
+        *(short*)ptr = 0;
+        ushort* ptr4 = (ushort*)((byte*)ptr + 2);
+        *(short*)ptr4 = 0;
+        ptr4 = (ushort*)((byte*)ptr4 + 2);
+        *ptr4 = bits;
+        ptr4 = (ushort*)((byte*)ptr4 + 2);
+        *ptr4 = width;
+        ptr4 = (ushort*)((byte*)ptr4 + 2);
+        *ptr4 = height;
+        ptr4 = (ushort*)((byte*)ptr4 + 2);
+        // The running length starts at 5, which covers the header words, and counts 16-bit words.
+        uint num10 = 5u;
+        short num11 = 0;
+        int num12 = height;
+        if (0 < num12)
+        {
+            ushort num13 = (ushort)(1u << bits - 1);
+            ushort num14 = (ushort)((uint)width >> 1);
+            do
+            {
+                short num15 = 0;
+                short* ptr5 = ptr2;
+                ushort num16 = num13;
+                ushort* ptr6 = (ushort*)((nint)(num11 * width * sizeof(short)) + (byte*)bitmap);
+                ushort* ptr7 = ptr6;
+                int num17 = (int)num4;
+                if (0 < num17)
+                {
+                    do
+                    {
+                        *ptr5 = (short)(num16 - *ptr7);
+                        ptr5 = (short*)((byte*)ptr5 + 2);
+                        num16 = *ptr7;
+                        ptr7 = (ushort*)((byte*)ptr7 + 4);
+                        num15++;
+                    }
+                    while (num15 < num17);
+                }
+
+                uint num18 = (uint)EncodeDiffRow(ptr4, ptr2, num14);
+                ptr4 = (ushort*)((nint)(num18 * 2) + (byte*)ptr4);
+                num10 += num18;
+                short num19 = 0;
+                short* ptr8 = ptr3;
+                ushort num20 = num13;
+                ushort* ptr9 = (ushort*)((byte*)ptr6 + 2);
+                int num21 = (int)num4;
+                if (0 < num21)
+                {
+                    do
+                    {
+                        *ptr8 = (short)(num20 - *ptr9);
+                        ptr8 = (short*)((byte*)ptr8 + 2);
+                        num20 = *ptr9;
+                        ptr9 = (ushort*)((byte*)ptr9 + 4);
+                        num19++;
+                    }
+                    while (num19 < num21);
+                }
+
+                uint num22 = (uint)EncodeDiffRow(ptr4, ptr3, num14);
+                ptr4 = (ushort*)((nint)(num22 * 2) + (byte*)ptr4);
+                num10 += num22;
+                num11 = (short)(num11 + 1);
+            }
+            while (num11 < num12);
+        }
+
+        *(short*)ptr = (short)num10;
+        *(short*)((byte*)ptr + 2) = (short)(num10 >> 16);
+        delete(ptr3);
+        delete(ptr2);
+        return ptr;
+    }
+
+    /// <summary>
+    /// Returns the byte size of a compressed stream from its header: (high&lt;&lt;16 | low) words
+    /// times 2. For example, low=2 and high=1 give 65538 words, which is 131076 bytes.
+    /// </summary>
+    internal unsafe static void GetDCMDataLength(ushort* cData, long* dl)
+    {
+        *dl = (*((ushort*)((byte*)cData + 2)) << 16 | *cData) << 1;
+    }
+
+    /// <summary>
+    /// uint.MaxValue marks a reason that was never set. The result is true when the native DllMain
+    /// reason is unset, or when the vcclrit reason is set. Otherwise it is true only if the DllMain
+    /// reason is neither process attach (1) nor process detach (0).
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool IsNativeReasonValid()
+    {
+        int num = (__native_dllmain_reason == uint.MaxValue ? 0 : 1);
+        if ((byte)num == 0)
+        {
+            return true;
+        }
+        int num2 = (__native_vcclrit_reason == uint.MaxValue ? 0 : 1);
+        if ((byte)num2 != 0)
+        {
+            return true;
+        }
+        int num3 = (byte)(__native_dllmain_reason == 1 ? 1 : 0) == 0 && (byte)(__native_dllmain_reason == 0 ? 1 : 0) == 0 ? 1 : 0;
+        return (byte)num3 != 0;
+    }
+
+    internal unsafe static int EmptyDomainCallback(void* cookie)
+    {
+        GC.KeepAlive(int.MaxValue);
+        return 0;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool IsInitializationNeeded()
+    {
+        // Initialization is needed if the first flag is off while gz() holds, or if the native
+        // startup state is still uninitialized while ha() holds and ga is off.
+        int num = ((gz() && !fy) || (ha() && !ga && (int)__native_startup_state == 0)) ? 1 : 0;
+        return (byte)num != 0;
+    }
+
+    internal static void ResetUnloadRegistered()
+    {
+        unloadRegistered = 0;
+    }
+
+    internal static void ResetUnloadHandled()
+    {
+        unloadHandled = 0;
+    }
+
+    internal static void ResetInitializedFlag()
+    {
+        initializedFlag = false;
+    }
+
+    internal static void ResetThirdInitState()
+    {
+        thirdInitState = 0;
+    }
+
+    internal static void ResetSecondInitState()
+    {
+        secondInitState = 0;
+    }
+
+    internal static void ResetFourthInitState()
+    {
+        fourthInitState = 0;
+    }
+
+    internal static void ResetFirstInitState()
+    {
+        firstInitState = 0;
+    }
+
+    internal unsafe static void LoadDefaultDomain(LanguageSupport* t)
+    {
+        SetHandleTarget((ae*)t, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        hc();
+    }
+
+    [DebuggerStepThrough]
+    internal unsafe static void RegisterUnloadEvents(LanguageSupport* t)
+    {
+        SetHandleTarget((ae*)t, "The C++ module failed to load during registration for the unload events.\n");
+        it(OnDomainUnload);
+    }
+
+    internal static void RunAppExitCallback()
+    {
+        _app_exit_callback();
+    }
+
+    /// <summary>
+    /// Runs the exit callbacks, then shuts down the native runtime only if it was started (ge). The
+    /// startup state is reset, so a later load can start from scratch.
+    /// </summary>
+    internal unsafe static int UnloadDefaultDomain(void* cookie)
+    {
+        _exit_callback();
+        fy = false;
+        if (ge)
+        {
+            _cexit();
+            __native_startup_state = __enative_startup_state.__uninitialized;
+            ge = false;
+        }
+
+        ga = false;
+        return 0;
+    }
+    /// <summary>
+    /// Interlocked.Exchange makes sure the body runs only once, even if unload is raised more than
+    /// once. The reference count gb is decremented once per load, and only the last one calls ht().
+    /// </summary>
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    [PrePrepareMethod]
+    internal static void OnDomainUnload(object source, EventArgs arguments)
+    {
+        if (unloadRegistered != 0 && Interlocked.Exchange(ref unloadHandled, 1) == 0)
+        {
+            bool flag = Interlocked.Decrement(ref gb) == 0;
+            _app_exit_callback();
+            if (flag)
+            {
+                ht();
+            }
+        }
+    }
+    /// <summary>
+    /// Undoes the reference that LoadModule took. If the cleanup itself throws, both exceptions are
+    /// passed to ir so that neither is lost.
+    /// </summary>
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    [DebuggerStepThrough]
+    internal unsafe static void CleanupOnFailure(LanguageSupport* t, Exception innerException)
+    {
+        try
+        {
+            bool flag = Interlocked.Decrement(ref gb) == 0;
+            RunAppExitCallback();
+            if (flag)
+            {
+                ht();
+            }
+        }
+        catch (Exception ex)
+        {
+            ir(innerException, ex);
+        }
+        catch
+        {
+            ir(innerException, null);
+        }
+    }
+    /// <summary>
+    /// Each stage sets the handle's message before doing its work, so a failure reports the stage
+    /// it happened in.
+    /// </summary>
+    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+    [DebuggerStepThrough]
+    internal unsafe static void LoadModule(LanguageSupport* t)
+    {
+        bool flag = false;
+        RuntimeHelpers.PrepareConstrainedRegions();
+        try
+        {
+            SetHandleTarget((ae*)t, "The C++ module failed to load.\n");
+            RuntimeHelpers.PrepareConstrainedRegions();
+            // The increment and the flag run in a finally block inside a constrained region, so
+            // they cannot be split by an asynchronous abort. Cleanup then decrements only when the
+            // increment really happened.
+            try { }
+            finally
+            {
+                Interlocked.Increment(ref gb);
+                flag = true;
+            }
+            hq(t);
+        }
+        catch (Exception exceptionData)
+        {
+            if (flag)
+            {
+                CleanupOnFailure(t, exceptionData);
+            }
+            ip(GetHandleTarget((ae*)t), exceptionData);
+        }
+        catch
+        {
+            if (flag)
+            {
+                CleanupOnFailure(t, null);
+            }
+            ip(GetHandleTarget((ae*)t), null);
+        }
+    }
+    internal unsafe static LanguageSupport* ConstructLanguageSupport(LanguageSupport* t)
+    {
+        AllocateHandle((ae*)t);
+        return t;
+    }
+    internal unsafe static void DestructLanguageSupport(LanguageSupport* t)
+    {
+        FreeHandle((ae*)t);
+    }
+    /// <summary>
+    /// Stores a new GCHandle in the first 4 bytes of t. The handle starts with no target, and
+    /// SetHandleTarget fills it in later.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal unsafe static ae* AllocateHandle(ae* t)
+    {
+        IntPtr value = (IntPtr)GCHandle.Alloc(null);
+        *(int*)t = (int)value;
+        return t;
+    }
+    /// <summary>
+    /// The slot is zeroed after the handle is freed, so a stale value is not reused.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal unsafe static void FreeHandle(ae* t)
+    {
+        IntPtr intPtr = new IntPtr(*(int*)t);
+        GCHandle gCHandle = (GCHandle)intPtr;
+        gCHandle.Free();
+        *(int*)t = 0;
+    }
+    [DebuggerStepThrough]
+    internal unsafe static ae* SetHandleTarget(ae* t, string value)
+    {
+        IntPtr intPtr = new IntPtr(*(int*)t);
+        GCHandle gCHandle = (GCHandle)intPtr;
+        gCHandle.Target = value;
+        return t;
+    }
+    internal unsafe static string GetHandleTarget(ae* t)
+    {
+        IntPtr intPtr = new IntPtr(*(int*)t);
+        GCHandle gCHandle = (GCHandle)intPtr;
+        return (string)gCHandle.Target;
+    }
+    [DebuggerStepThrough]
+    internal unsafe static ValueType GetDomainHandle()
+    {
+        if (domainHandle != null)
+        {
+            IntPtr intPtr = new IntPtr(domainHandle);
+            return (ValueType)GCHandle.FromIntPtr(intPtr);
+        }
+        return null;
+    }
+    [DebuggerStepThrough]
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool HasDomainObject()
+    {
+        int num = ((ig() != null) ? 1 : 0);
+        return (byte)num != 0;
+    }
+    /// <summary>
+    /// When no domain object exists, a new one is registered and the count is reset before the
+    /// increment, so the first reference leaves the count at 1.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal unsafe static void AddDomainReference()
+    {
+        if (!HasDomainObject())
+        {
+            object value = new object();
+            domainHandle = null;
+            ie(value);
+            domainReferenceCount = 0;
+        }
+        domainReferenceCount++;
+    }
+    [DebuggerStepThrough]
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static bool TryAddDomainReference()
+    {
+        AddDomainReference();
+        return HasDomainObject();
+    }
+    /// <summary>
+    /// The object is released only when the count drops to exactly zero.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal static void ReleaseDomainReference()
+    {
+        if (--domainReferenceCount == 0)
+        {
+            ih();
+        }
+    }
+    /// <summary>
+    /// Allocates the at-exit table as 128 bytes, which is 32 four-byte entries, and stores its
+    /// pointer encoded. Begin equal to end means the list is empty. The return value is 1 only when
+    /// the domain reference succeeds.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal unsafe static int _initatexit_m()
+    {
+        bool flag = true;
+        int result = 0;
+        if (TryAddDomainReference() == flag)
+        {
+            IntPtr intPtr = Marshal.AllocHGlobal(128);
+            gj = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
+            gk = gj;
+            gi = 32;
+            result = 1;
+        }
+        return result;
+    }
+    /// <summary>
+    /// This is the same table setup for the app-domain list, but it returns 1 even if the domain
+    /// reference fails.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal unsafe static int _initatexit_app_domain()
+    {
+        bool flag = true;
+        if (TryAddDomainReference() == flag)
+        {
+            IntPtr intPtr = Marshal.AllocHGlobal(128);
+            __onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
+            __onexitend_app_domain = __onexitbegin_app_domain;
+            __exit_list_size_app_domain = 32;
+        }
+        return 1;
+    }
+    [DebuggerStepThrough]
+    internal static ModuleHandle GetThisModuleHandle()
+    {
+        return typeof(ThisModule).Module.ModuleHandle;
+    }
+    /// <summary>
+    /// Treats the pointer value as a metadata token of this module and resolves it to the method's
+    /// native entry point.
+    /// </summary>
+    [DebuggerStepThrough]
+    internal unsafe static delegate*<void*> ResolveFunctionPointer(delegate*<void*> methodToken)
+    {
+        RuntimeMethodHandle methodHandle = GetThisModuleHandle().ResolveMethodHandle((int)methodToken);
+        IntPtr functionPointer = methodHandle.GetFunctionPointer();
+        return (delegate*<void*>)functionPointer.ToPointer();
+    }
+}

@@ -1,0 +1,456 @@
+namespace PixelWrench2
+{
+    using System;
+    using System.ComponentModel;
+    using System.Drawing;
+    using System.Windows.Forms;
+
+    public partial class HistoForm : Form
+    {
+        private PictureBox pictureBox1;
+        public a.i lum_ary;
+        public a.i red_ary;
+        public a.i grn_ary;
+        public a.i blu_ary;
+        public a.j tenbit_ary;
+        public int BWx;
+        public int BWy;
+        private Label lum_lab;
+        private Label red_lab;
+        private Label grn_lab;
+        private Label blu_lab;
+        private CheckBox l_box;
+        private CheckBox r_box;
+        private CheckBox g_box;
+        private CheckBox b_box;
+        private Label val_lab;
+        private Panel panel1;
+        private Label label1;
+        private Label samp_size;
+        private Label label3;
+        private Label std_lum;
+        private Label std_red;
+        private Label std_grn;
+        private Label std_blu;
+        private Button save_trace_btn;
+        private SaveFileDialog saveFileDialog1;
+        private Label label2;
+        private Label label4;
+        private Label label5;
+        private Label label6;
+        private CheckBox bayerBox;
+        private CheckBox zeroBox;
+        private Label label7;
+        private Label snrLabel;
+        private Label label8;
+        private bool doing_lines;
+        private bool is_tau;
+        private Label label9;
+        private Label label10;
+        private int samplesize;
+        public int val1;
+        public int val2;
+        private float area;
+        private Rectangle therect;
+        private Bitmap map;
+        private Region myreg;
+        private Container components;
+        private int totred;
+        private int totgrn;
+        private int totblu;
+        private int totlum;
+        private int tot10bit;
+        private string redlab;
+        private string grnlab;
+        private string blulab;
+
+        public HistoForm()
+        {
+            this.InitializeComponent();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (this.components != null))
+            {
+                this.components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.pictureBox1 = new PictureBox();
+            this.lum_lab = new Label();
+            this.red_lab = new Label();
+            this.grn_lab = new Label();
+            this.blu_lab = new Label();
+            this.l_box = new CheckBox();
+            this.r_box = new CheckBox();
+            this.g_box = new CheckBox();
+            this.b_box = new CheckBox();
+            this.val_lab = new Label();
+            this.panel1 = new Panel();
+            this.snrLabel = new Label();
+            this.label8 = new Label();
+            this.label7 = new Label();
+            this.zeroBox = new CheckBox();
+            this.bayerBox = new CheckBox();
+            this.label6 = new Label();
+            this.save_trace_btn = new Button();
+            this.label5 = new Label();
+            this.std_blu = new Label();
+            this.std_grn = new Label();
+            this.std_red = new Label();
+            this.std_lum = new Label();
+            this.label3 = new Label();
+            this.samp_size = new Label();
+            this.label1 = new Label();
+            this.saveFileDialog1 = new SaveFileDialog();
+            this.label2 = new Label();
+            this.label4 = new Label();
+            this.label9 = new Label();
+            this.label10 = new Label();
+            ((System.ComponentModel.ISupportInitialize) this.pictureBox1).BeginInit();
+            this.panel1.SuspendLayout();
+            base.SuspendLayout();
+            this.pictureBox1.BackColor = Color.White;
+            this.pictureBox1.Cursor = Cursors.Cross;
+            this.pictureBox1.Location = new Point(6, 6);
+            this.pictureBox1.MaximumSize = new Size(256, 256);
+            this.pictureBox1.MinimumSize = new Size(256, 256);
+            this.pictureBox1.Name = "pictureBox1";
+            this.pictureBox1.Size = new Size(256, 256);
+            this.pictureBox1.TabIndex = 0;
+            this.pictureBox1.TabStop = false;
+            this.pictureBox1.MouseMove += new MouseEventHandler(this.pictureBox1_MouseMove);
+            this.pictureBox1.Paint += new PaintEventHandler(this.pictureBox1_Paint);
+            this.lum_lab.Location = new Point(0x128, 0x18);
+            this.lum_lab.Name = "lum_lab";
+            this.lum_lab.Size = new Size(0x56, 20);
+            this.lum_lab.TabIndex = 1;
+            this.lum_lab.Text = "Lum:";
+            this.lum_lab.TextAlign = ContentAlignment.MiddleLeft;
+            this.red_lab.Location = new Point(0x128, 0x30);
+            this.red_lab.Name = "red_lab";
+            this.red_lab.Size = new Size(0x56, 20);
+            this.red_lab.TabIndex = 2;
+            this.red_lab.Text = "Red:";
+            this.red_lab.TextAlign = ContentAlignment.MiddleLeft;
+            this.grn_lab.Location = new Point(0x128, 0x48);
+            this.grn_lab.Name = "grn_lab";
+            this.grn_lab.Size = new Size(0x56, 20);
+            this.grn_lab.TabIndex = 3;
+            this.grn_lab.Text = "Grn:";
+            this.grn_lab.TextAlign = ContentAlignment.MiddleLeft;
+            this.blu_lab.Location = new Point(0x128, 0x60);
+            this.blu_lab.Name = "blu_lab";
+            this.blu_lab.Size = new Size(0x56, 0x16);
+            this.blu_lab.TabIndex = 4;
+            this.blu_lab.Text = "Blue:";
+            this.blu_lab.TextAlign = ContentAlignment.MiddleLeft;
+            this.l_box.BackColor = Color.Silver;
+            this.l_box.Checked = true;
+            this.l_box.CheckState = CheckState.Checked;
+            this.l_box.Location = new Point(0x110, 0x16);
+            this.l_box.Name = "l_box";
+            this.l_box.Size = new Size(0x18, 0x18);
+            this.l_box.TabIndex = 5;
+            this.l_box.UseVisualStyleBackColor = false;
+            this.l_box.Click += new EventHandler(this.l_box_Click);
+            this.r_box.BackColor = Color.Red;
+            this.r_box.Checked = true;
+            this.r_box.CheckState = CheckState.Checked;
+            this.r_box.Location = new Point(0x110, 0x2e);
+            this.r_box.Name = "r_box";
+            this.r_box.Size = new Size(0x18, 0x18);
+            this.r_box.TabIndex = 6;
+            this.r_box.UseVisualStyleBackColor = false;
+            this.r_box.Click += new EventHandler(this.l_box_Click);
+            this.g_box.BackColor = Color.Green;
+            this.g_box.Checked = true;
+            this.g_box.CheckState = CheckState.Checked;
+            this.g_box.Location = new Point(0x110, 70);
+            this.g_box.Name = "g_box";
+            this.g_box.Size = new Size(0x18, 0x18);
+            this.g_box.TabIndex = 7;
+            this.g_box.UseVisualStyleBackColor = false;
+            this.g_box.Click += new EventHandler(this.l_box_Click);
+            this.b_box.BackColor = Color.Blue;
+            this.b_box.Checked = true;
+            this.b_box.CheckState = CheckState.Checked;
+            this.b_box.Location = new Point(0x110, 0x5e);
+            this.b_box.Name = "b_box";
+            this.b_box.Size = new Size(0x18, 0x18);
+            this.b_box.TabIndex = 8;
+            this.b_box.UseVisualStyleBackColor = false;
+            this.b_box.Click += new EventHandler(this.l_box_Click);
+            this.val_lab.Location = new Point(0x10c, 0xe2);
+            this.val_lab.Name = "val_lab";
+            this.val_lab.Size = new Size(0x32, 0x20);
+            this.val_lab.TabIndex = 9;
+            this.val_lab.TextAlign = ContentAlignment.MiddleLeft;
+            this.panel1.BackColor = Color.White;
+            this.panel1.Controls.Add(this.snrLabel);
+            this.panel1.Controls.Add(this.label8);
+            this.panel1.Controls.Add(this.label7);
+            this.panel1.Controls.Add(this.zeroBox);
+            this.panel1.Controls.Add(this.bayerBox);
+            this.panel1.Controls.Add(this.label6);
+            this.panel1.Controls.Add(this.save_trace_btn);
+            this.panel1.Controls.Add(this.label5);
+            this.panel1.Controls.Add(this.std_blu);
+            this.panel1.Controls.Add(this.std_grn);
+            this.panel1.Controls.Add(this.std_red);
+            this.panel1.Controls.Add(this.std_lum);
+            this.panel1.Controls.Add(this.label3);
+            this.panel1.Controls.Add(this.samp_size);
+            this.panel1.Controls.Add(this.label1);
+            this.panel1.Location = new Point(0x184, 6);
+            this.panel1.Name = "panel1";
+            this.panel1.Size = new Size(0x88, 0x100);
+            this.panel1.TabIndex = 11;
+            this.snrLabel.AutoSize = true;
+            this.snrLabel.Location = new Point(0x2a, 0x5f);
+            this.snrLabel.Name = "snrLabel";
+            this.snrLabel.Size = new Size(0x15, 13);
+            this.snrLabel.TabIndex = 20;
+            this.snrLabel.Text = "snr";
+            this.snrLabel.TextAlign = ContentAlignment.MiddleLeft;
+            this.label8.AutoSize = true;
+            this.label8.Location = new Point(8, 0x5f);
+            this.label8.Name = "label8";
+            this.label8.Size = new Size(0x21, 13);
+            this.label8.TabIndex = 0x13;
+            this.label8.Text = "SNR:";
+            this.label8.TextAlign = ContentAlignment.MiddleLeft;
+            this.label7.AutoSize = true;
+            this.label7.Location = new Point(8, 220);
+            this.label7.Name = "label7";
+            this.label7.Size = new Size(0x2e, 13);
+            this.label7.TabIndex = 0x12;
+            this.label7.Text = "mca dist";
+            this.zeroBox.Location = new Point(8, 0x98);
+            this.zeroBox.Name = "zeroBox";
+            this.zeroBox.Size = new Size(0x70, 0x11);
+            this.zeroBox.TabIndex = 0x11;
+            this.zeroBox.Text = "Ignore Soil Color";
+            this.zeroBox.UseVisualStyleBackColor = true;
+            this.bayerBox.FlatStyle = FlatStyle.System;
+            this.bayerBox.Location = new Point(8, 170);
+            this.bayerBox.Name = "bayerBox";
+            this.bayerBox.Size = new Size(0x74, 0x10);
+            this.bayerBox.TabIndex = 0x10;
+            this.bayerBox.Text = "Plot Bayer Samples";
+            this.bayerBox.UseVisualStyleBackColor = true;
+            this.label6.AutoSize = true;
+            this.label6.Location = new Point(8, 0xbd);
+            this.label6.Name = "label6";
+            this.label6.Size = new Size(0x37, 13);
+            this.label6.TabIndex = 15;
+            this.label6.Text = "line length";
+            this.save_trace_btn.Enabled = false;
+            this.save_trace_btn.FlatStyle = FlatStyle.System;
+            this.save_trace_btn.Location = new Point(12, 0xec);
+            this.save_trace_btn.Name = "save_trace_btn";
+            this.save_trace_btn.Size = new Size(0x74, 0x13);
+            this.save_trace_btn.TabIndex = 7;
+            this.save_trace_btn.Text = "Save Line to File";
+            this.save_trace_btn.UseVisualStyleBackColor = true;
+            this.save_trace_btn.Click += new EventHandler(this.save_trace_btn_Click);
+            this.label5.AutoSize = true;
+            this.label5.Location = new Point(8, 0xcd);
+            this.label5.Name = "label5";
+            this.label5.Size = new Size(0x34, 13);
+            this.label5.TabIndex = 14;
+            this.label5.Text = "line angle";
+            this.std_blu.ForeColor = Color.Blue;
+            this.std_blu.Location = new Point(8, 0x4a);
+            this.std_blu.Name = "std_blu";
+            this.std_blu.Size = new Size(0x44, 20);
+            this.std_blu.TabIndex = 6;
+            this.std_blu.Text = "blu";
+            this.std_blu.TextAlign = ContentAlignment.MiddleLeft;
+            this.std_grn.ForeColor = Color.Green;
+            this.std_grn.Location = new Point(8, 0x37);
+            this.std_grn.Name = "std_grn";
+            this.std_grn.Size = new Size(0x48, 0x10);
+            this.std_grn.TabIndex = 5;
+            this.std_grn.Text = "grn";
+            this.std_grn.TextAlign = ContentAlignment.MiddleLeft;
+            this.std_red.ForeColor = Color.Red;
+            this.std_red.Location = new Point(8, 0x24);
+            this.std_red.Name = "std_red";
+            this.std_red.Size = new Size(0x4c, 0x12);
+            this.std_red.TabIndex = 4;
+            this.std_red.Text = "red";
+            this.std_red.TextAlign = ContentAlignment.MiddleLeft;
+            this.std_lum.ForeColor = Color.DarkGray;
+            this.std_lum.Location = new Point(8, 20);
+            this.std_lum.Name = "std_lum";
+            this.std_lum.Size = new Size(0x48, 14);
+            this.std_lum.TabIndex = 3;
+            this.std_lum.Text = "lum";
+            this.std_lum.TextAlign = ContentAlignment.MiddleLeft;
+            this.label3.Font = new Font("Microsoft Sans Serif", 7f, FontStyle.Regular, GraphicsUnit.Point, 0);
+            this.label3.Location = new Point(4, 4);
+            this.label3.Name = "label3";
+            this.label3.Size = new Size(0x58, 0x10);
+            this.label3.TabIndex = 2;
+            this.label3.Text = "Standard Deviation:";
+            this.label3.TextAlign = ContentAlignment.TopCenter;
+            this.samp_size.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
+            this.samp_size.Location = new Point(0x1b, 0x83);
+            this.samp_size.Name = "samp_size";
+            this.samp_size.Size = new Size(100, 0x10);
+            this.samp_size.TabIndex = 1;
+            this.samp_size.Text = "sample";
+            this.samp_size.TextAlign = ContentAlignment.MiddleLeft;
+            this.label1.Font = new Font("Microsoft Sans Serif", 7f, FontStyle.Regular, GraphicsUnit.Point, 0);
+            this.label1.Location = new Point(8, 110);
+            this.label1.Name = "label1";
+            this.label1.Size = new Size(0x47, 0x10);
+            this.label1.TabIndex = 0;
+            this.label1.Text = "Sample Size: ";
+            this.label1.TextAlign = ContentAlignment.BottomLeft;
+            this.label2.AutoSize = true;
+            this.label2.Location = new Point(0x110, 140);
+            this.label2.Name = "label2";
+            this.label2.Size = new Size(0x21, 13);
+            this.label2.TabIndex = 12;
+            this.label2.Text = "NDVI";
+            this.label2.TextAlign = ContentAlignment.MiddleCenter;
+            this.label4.BackColor = Color.White;
+            this.label4.Location = new Point(0x134, 140);
+            this.label4.Name = "label4";
+            this.label4.Size = new Size(0x3a, 0x13);
+            this.label4.TabIndex = 13;
+            this.label4.Text = "0";
+            this.label4.TextAlign = ContentAlignment.MiddleLeft;
+            this.label9.AutoSize = true;
+            this.label9.Location = new Point(0x119, 0xb0);
+            this.label9.Name = "label9";
+            this.label9.Size = new Size(0x23, 13);
+            this.label9.TabIndex = 14;
+            this.label9.Text = "label9";
+            this.label10.AutoSize = true;
+            this.label10.Location = new Point(0x119, 0xc3);
+            this.label10.Name = "label10";
+            this.label10.Size = new Size(0x29, 13);
+            this.label10.TabIndex = 15;
+            this.label10.Text = "label10";
+            this.AccessibleName = "";
+            base.AutoScaleDimensions = new SizeF(96f, 96f);
+            base.AutoScaleMode = AutoScaleMode.Dpi;
+            this.AutoSize = true;
+            base.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            base.ClientSize = new Size(0x20f, 0x10a);
+            base.Controls.Add(this.label10);
+            base.Controls.Add(this.label9);
+            base.Controls.Add(this.label4);
+            base.Controls.Add(this.label2);
+            base.Controls.Add(this.panel1);
+            base.Controls.Add(this.val_lab);
+            base.Controls.Add(this.b_box);
+            base.Controls.Add(this.g_box);
+            base.Controls.Add(this.r_box);
+            base.Controls.Add(this.l_box);
+            base.Controls.Add(this.blu_lab);
+            base.Controls.Add(this.grn_lab);
+            base.Controls.Add(this.red_lab);
+            base.Controls.Add(this.lum_lab);
+            base.Controls.Add(this.pictureBox1);
+            base.FormBorderStyle = FormBorderStyle.FixedToolWindow;
+            base.Location = new Point(600, 50);
+            base.MaximizeBox = false;
+            base.MaximumSize = new Size(0x217, 0x127);
+            base.MinimizeBox = false;
+            base.MinimumSize = new Size(0x177, 0x127);
+            base.Name = "HistoForm";
+            base.ShowInTaskbar = false;
+            base.StartPosition = FormStartPosition.Manual;
+            this.Text = "Histogram";
+            base.TopMost = true;
+            base.Load += new EventHandler(this.HistoForm_Load);
+            base.Closing += new CancelEventHandler(this.HistoForm_Closing);
+            base.MouseLeave += new EventHandler(this.HistoForm_MouseLeave);
+            ((System.ComponentModel.ISupportInitialize) this.pictureBox1).EndInit();
+            this.panel1.ResumeLayout(false);
+            this.panel1.PerformLayout();
+            base.ResumeLayout(false);
+            base.PerformLayout();
+        }
+
+        /// <summary>
+        /// All four channel check boxes share this handler, and repainting picks up their new
+        /// Checked states.
+        /// </summary>
+        private void l_box_Click(object sender, EventArgs e)
+        {
+            this.pictureBox1.Invalidate();
+        }
+
+        /// <summary>
+        /// When lo is true the value goes to val1, otherwise to val2; the picture box then
+        /// repaints.
+        /// </summary>
+        public void doline(int val, bool lo)
+        {
+            if (lo)
+            {
+                this.val1 = val;
+            }
+            else
+            {
+                this.val2 = val;
+            }
+            this.pictureBox1.Invalidate();
+        }
+
+        private void HistoForm_Load(object sender, EventArgs e)
+        {
+            Microsoft.Win32.RegistryKey key = null;
+            Microsoft.Win32.RegistryKey key2 = null;
+            Microsoft.Win32.RegistryKey key3 = null;
+            Screen primaryScreen = null;
+            string str = null;
+            key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software");
+            key2 = key.CreateSubKey("Lanrolia");
+            key3 = key2.CreateSubKey("PixelWrench2");
+            // Missing values come back null, which Convert turns into false for the check boxes
+            // and 0 for the position, so a first run opens at the top-left.
+            string str2 = (string) key3.GetValue("HistoLeft");
+            string str3 = (string) key3.GetValue("HistoTop");
+            string str4 = (string) key3.GetValue("Histo_ISC");
+            string str5 = (string) key3.GetValue("Histo_PB");
+            this.zeroBox.Checked = Convert.ToBoolean(str4);
+            this.bayerBox.Checked = Convert.ToBoolean(str5);
+            primaryScreen = Screen.PrimaryScreen;
+            Rectangle workingArea = primaryScreen.WorkingArea;
+            // Convert.ToInt16 throws on text that is not a whole number between -32768 and 32767.
+            this.Left = Convert.ToInt16(str2);
+            // Only the upper bound is clamped, leaving 300 pixels of room; a 1920-wide work area
+            // caps Left at 1620.
+            if (this.Left > (workingArea.Width - 300))
+            {
+                this.Left = workingArea.Width - 300;
+            }
+            this.Top = Convert.ToInt16(str3);
+            if (this.Top > (workingArea.Height - 300))
+            {
+                this.Top = workingArea.Height - 300;
+            }
+            // 375 equals the minimum width and leaves panel1, which starts at x 388, outside the
+            // window.
+            this.Width = 0x177;
+            key3.Close();
+            key3 = key2.CreateSubKey("FOV");
+            // A missing SpatialRes reads as null and converts to 0.
+            str = (string) key3.GetValue("SpatialRes");
+            TalkBack.Spatial_res = Convert.ToDouble(str);
+            key3.Close();
+            key2.Close();
+            key.Close();
+        }
+    }
+}
