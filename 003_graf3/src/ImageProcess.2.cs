@@ -4,7 +4,7 @@ using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 namespace graf3
 {
-	public class ImageProcess
+	public partial class ImageProcess
 	{
 		public unsafe void efs(Bitmap t, Rectangle @as, Region by, int dh, int di, [MarshalAs(UnmanagedType.U1)] bool dj, [MarshalAs(UnmanagedType.U1)] bool dk, [MarshalAs(UnmanagedType.U1)] bool dl, [MarshalAs(UnmanagedType.U1)] bool dm)
 		{

@@ -10,7 +10,7 @@ namespace graf3
     /// limited to a Region, and writes only the channels whose flag is set. Byte 0 is treated as B,
     /// byte 1 as G and byte 2 as R.
     /// </summary>
-    public class ImageProcess
+    public partial class ImageProcess
     {
         /// <summary>
         /// Darkens or brightens pixels in ret by a factor that grows with distance from a centre.
