@@ -504,15 +504,14 @@ namespace graf3
             greens =  new byte[t.Width + 5, t.Height+5];
             blues = new byte[t.Width + 5, t.Height+5];
 
-            // Copying starts at row 1 and column 1, so row 0 and column 0 of the copies stay zero.
-            byte* ptr = (byte*)(void*)dstData.Scan0 + dstData.Stride;
+            // Copying starts at row 0 and column 0, so at k 100 every pixel reads its own value.
+            byte* ptr = (byte*)(void*)dstData.Scan0;
                 
-            for (uint row = 1; row < t.Height; row++)
+            for (uint row = 0; row < t.Height; row++)
             {
                 blues[0, row] = 0; greens[0, row] = 0;reds[0, row] = 0;
 
-                ptr = ptr + bytesPerPixel;
-                for (uint column = 1; column < t.Width; column++)
+                for (uint column = 0; column < t.Width; column++)
                 {
                     blues[column, row] = (byte)*ptr; greens[column, row] = (byte)*(ptr + 1);reds[column, row] = (byte)*(ptr + 2);
                     ptr = ptr + bytesPerPixel;

@@ -54,9 +54,9 @@ namespace graf3
                 for (cx = 0; cx < ret.Width; cx++)
                 {
 
-                    // cx and cy are offsets within ret, compared against a centre given in image
-                    // coordinates.
-                    double distance = Math.Sqrt(Math.Pow(Math.Abs(centerX - cx), 2) + Math.Pow(Math.Abs(centerY - cy), 2)) / length;
+                    // cx and cy are offsets within ret, so ret's corner is taken off the centre,
+                    // which is given in image coordinates.
+                    double distance = Math.Sqrt(Math.Pow(Math.Abs(centerX - ret.X - cx), 2) + Math.Pow(Math.Abs(centerY - ret.Y - cy), 2)) / length;
 
                     // With intensity 1, the factor rises linearly with distance. Larger exponents
                     // keep the middle untouched longer before the edge changes.

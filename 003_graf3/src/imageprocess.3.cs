@@ -50,8 +50,8 @@ namespace graf3
 			// sh. For example, sh=40 gives pm=25 and rm=1, which is the strongest sharpening.
 			pm=sh-15;
 			rm=pm-24;
-			// With sh=39, rm would be 0. It is forced to 1, so flat areas then come out as 0.
-			if(rm==0) rm=1;
+			// With sh=39, rm would be 0. It is taken as sh=40 (pm=25, rm=1), so flat areas stay unchanged.
+			if(rm==0) {pm=25; rm=1;}
 
 			// Filtering starts two pixels inside the rect on every side, so the 5x5 window never
 			// reads outside the copied area. The two-pixel frame is left untouched.
@@ -279,7 +279,7 @@ namespace graf3
 				p+=imgData.Stride-rect.Width*bpp;
 			}
 
-			p = (byte*)imgData.Scan0 + imgData.Stride*rect.Y + rect.X*bpp;
+			p = (byte*)imgData.Scan0 + imgData.Stride*(rect.Y+2) + rect.X*bpp;
 
 			for(gy=2; gy<rect.Height-2; gy++)
 			{
