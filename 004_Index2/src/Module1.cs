@@ -6,203 +6,115 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Security.Permissions;
 using System.Threading;
-using b;
 
 internal partial class Module1
 {
-    [FixedAddressValueType]
-    internal static int unloadHandled;
+    // Row geometry and sample ceiling for InterpolateRows, DemosaicRow and CopyImageBorders.
+    internal static int ba;
+    internal static int az;
+    internal static ushort bf;
 
-    [FixedAddressValueType]
-    internal static Progress.State firstInitState;
+    // xformPix: 3x3 colour matrix (au..ap) and channel gains (am, al, ak), all in percent.
+    internal static int au, av, aw, aq, ar, at, an, ao, ap;
+    internal static int am, al, ak;
 
-    [FixedAddressValueType]
-    internal static bool initializedFlag;
+    // idct_int32: butterfly temporaries, and ca, the centre of a clip table for -512..511.
+    internal static int bo, bp, bq, br, bs, bt, bu, bv, bw, bz;
+    internal unsafe static short* bx;
+    internal unsafe static short* ca;
 
-    [FixedAddressValueType]
-    internal static Progress.State secondInitState;
+    // Bit reader of DecodeDiffRow: bits left in fc, the accumulator, and fd, the next word.
+    internal static ushort fb;
+    internal static uint fc;
+    internal unsafe static ushort* fd;
 
-    [FixedAddressValueType]
-    internal static int unloadRegistered;
+    unsafe static Module1()
+    {
+        // The column pass of idct_int32 can index ca from -512 to 511; results clip to -256..255.
+        short* table = (short*)Marshal.AllocHGlobal(1024 * sizeof(short));
+        for (int i = -512; i < 512; i++)
+        {
+            table[i + 512] = (short)(i < -256 ? -256 : (i > 255 ? 255 : i));
+        }
+        ca = table + 512;
+    }
 
-    [FixedAddressValueType]
-    internal static Progress.State thirdInitState;
-
-    [FixedAddressValueType]
-    internal static Progress.State fourthInitState;
-
-    [FixedAddressValueType]
-    internal static uint __exit_list_size_app_domain;
-
-    [FixedAddressValueType]
-    internal unsafe static delegate*<void>* __onexitbegin_app_domain;
-
-    [FixedAddressValueType]
-    internal unsafe static delegate*<void>* __onexitend_app_domain;
-
-    [FixedAddressValueType]
-    internal unsafe static void* domainHandle;
-
-    [FixedAddressValueType]
-    internal static int domainReferenceCount;
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* GlobalFree(void* p0);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe int GlobalUnlock(void* p0);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern uint GetTickCount();
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* GlobalLock(void* p0);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* GlobalAlloc(uint p0, uint p1);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe int CloseHandle(void* p0);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe int DeviceIoControl(void* p0, uint p1, void* p2, uint p3, void* p4, uint p5, uint* p6, _OVERLAPPED* p7);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* CreateFileW(char* p0, uint p1, uint p2, _SECURITY_ATTRIBUTES* p3, uint p4, uint p5, void* p6);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe int QueryPerformanceCounter(_LARGE_INTEGER* p0);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe int QueryPerformanceFrequency(_LARGE_INTEGER* p0);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* VirtualAlloc(void* p0, uint p1, uint p2, uint p3);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe int WriteFile(void* p0, void* p1, uint p2, uint* p3, _OVERLAPPED* p4);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe uint SetFilePointer(void* p0, int p1, int* p2, uint p3);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("msvcr90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void exit(int p0);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* LocalFree(void* p0);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe uint FormatMessageW(uint p0, void* p1, uint p2, uint p3, char* p4, uint p5, sbyte** p6);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern uint GetLastError();
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void GetLocalTime(_SYSTEMTIME* p0);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe _iobuf* __iob_func();
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void __CxxUnregisterExceptionObject(void* p0, int p1);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern int __CxxQueryExceptionSize();
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int __CxxDetectRethrow(void* p0);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int __CxxRegisterExceptionObject(void* p0, void* p1);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void delete(void* p0);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* @new(uint p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* _getFiberPtrId();
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void _amsg_exit(int p0);
-    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void __security_init_cookie();
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void Sleep(uint p0);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void ip(string p0, Exception p1);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void ip(string p0);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void iq();
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void ir(Exception p0, Exception p1);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void it(EventHandler p0);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern void _cexit();
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* _encode_pointer(void* p0);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* _decode_pointer(void* p0);
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void* _encoded_null();
-    [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-    [MethodImplAttribute(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
     /// <summary>
     /// Converts one 10-bit studio-range YUV sample to RGB in place, using integer BT.601 weights
     /// scaled by 256 with +128 for rounding. The triplet is read as Y,U,V and written back as
@@ -1242,6 +1154,53 @@ internal partial class Module1
     }
 
     /// <summary>
+    /// Reads one difference written by EncodeDiffRow. The prefix gives the bit length of the value:
+    /// 00 is 0, 010..110 are 1..5, then 1110 is 6, one more 1 per length, up to ten 1s for 12.
+    /// runValue then reads that many value bits; length 0 has none, so runValue is not called.
+    /// </summary>
+    internal unsafe static short getNextValue()
+    {
+        if (fb < 16)
+        {
+            fc |= (uint)(*fd << 16 - fb);
+            fd = (ushort*)((byte*)fd + 2);
+            fb = (ushort)(fb + 16);
+        }
+
+        ushort bits;
+        ushort length;
+        uint top = fc >> 29;
+        if (top < 2)
+        {
+            bits = 0;
+            length = 2;
+        }
+        else if (top < 7)
+        {
+            bits = (ushort)(top - 1);
+            length = 3;
+        }
+        else
+        {
+            ushort ones = 3;
+            while (ones < 10 && (fc << ones & 0x80000000u) != 0)
+            {
+                ones = (ushort)(ones + 1);
+            }
+            bits = (ushort)(ones > 8 ? 12 : ones + 3);
+            length = (ushort)(ones > 8 ? 10 : ones + 1);
+        }
+
+        fc <<= length;
+        fb = (ushort)((uint)fb - (uint)length);
+        if (bits == 0)
+        {
+            return 0;
+        }
+        return runValue(bits);
+    }
+
+    /// <summary>
     /// Decodes width differences from cPtr and returns the number of 16-bit words consumed. The
     /// accumulator is primed with two words, so fd always runs ahead of the bits actually used.
     /// </summary>
@@ -1509,348 +1468,31 @@ internal partial class Module1
     {
         *dl = (*((ushort*)((byte*)cData + 2)) << 16 | *cData) << 1;
     }
+}
 
-    /// <summary>
-    /// uint.MaxValue marks a reason that was never set. The result is true when the native DllMain
-    /// reason is unset, or when the vcclrit reason is set. Otherwise it is true only if the DllMain
-    /// reason is neither process attach (1) nor process detach (0).
-    /// </summary>
-    [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool IsNativeReasonValid()
-    {
-        int num = (__native_dllmain_reason == uint.MaxValue ? 0 : 1);
-        if ((byte)num == 0)
-        {
-            return true;
-        }
-        int num2 = (__native_vcclrit_reason == uint.MaxValue ? 0 : 1);
-        if ((byte)num2 != 0)
-        {
-            return true;
-        }
-        int num3 = (byte)(__native_dllmain_reason == 1 ? 1 : 0) == 0 && (byte)(__native_dllmain_reason == 0 ? 1 : 0) == 0 ? 1 : 0;
-        return (byte)num3 != 0;
-    }
+// Parameter blocks of the Win32 volume calls declared in Module1.
+internal struct _OVERLAPPED
+{
+    internal UIntPtr Internal;
+    internal UIntPtr InternalHigh;
+    internal uint Offset;
+    internal uint OffsetHigh;
+    internal IntPtr hEvent;
+}
 
-    internal unsafe static int EmptyDomainCallback(void* cookie)
-    {
-        GC.KeepAlive(int.MaxValue);
-        return 0;
-    }
+internal struct _SECURITY_ATTRIBUTES
+{
+    internal uint nLength;
+    internal IntPtr lpSecurityDescriptor;
+    internal int bInheritHandle;
+}
 
-    [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool IsInitializationNeeded()
-    {
-        // Initialization is needed if the first flag is off while gz() holds, or if the native
-        // startup state is still uninitialized while ha() holds and ga is off.
-        int num = ((gz() && !fy) || (ha() && !ga && (int)__native_startup_state == 0)) ? 1 : 0;
-        return (byte)num != 0;
-    }
+internal struct _LARGE_INTEGER
+{
+    internal long QuadPart;
+}
 
-    internal static void ResetUnloadRegistered()
-    {
-        unloadRegistered = 0;
-    }
-
-    internal static void ResetUnloadHandled()
-    {
-        unloadHandled = 0;
-    }
-
-    internal static void ResetInitializedFlag()
-    {
-        initializedFlag = false;
-    }
-
-    internal static void ResetThirdInitState()
-    {
-        thirdInitState = 0;
-    }
-
-    internal static void ResetSecondInitState()
-    {
-        secondInitState = 0;
-    }
-
-    internal static void ResetFourthInitState()
-    {
-        fourthInitState = 0;
-    }
-
-    internal static void ResetFirstInitState()
-    {
-        firstInitState = 0;
-    }
-
-    internal unsafe static void LoadDefaultDomain(LanguageSupport* t)
-    {
-        SetHandleTarget((ae*)t, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        hc();
-    }
-
-    [DebuggerStepThrough]
-    internal unsafe static void RegisterUnloadEvents(LanguageSupport* t)
-    {
-        SetHandleTarget((ae*)t, "The C++ module failed to load during registration for the unload events.\n");
-        it(OnDomainUnload);
-    }
-
-    internal static void RunAppExitCallback()
-    {
-        _app_exit_callback();
-    }
-
-    /// <summary>
-    /// Runs the exit callbacks, then shuts down the native runtime only if it was started (ge). The
-    /// startup state is reset, so a later load can start from scratch.
-    /// </summary>
-    internal unsafe static int UnloadDefaultDomain(void* cookie)
-    {
-        _exit_callback();
-        fy = false;
-        if (ge)
-        {
-            _cexit();
-            __native_startup_state = __enative_startup_state.__uninitialized;
-            ge = false;
-        }
-
-        ga = false;
-        return 0;
-    }
-    /// <summary>
-    /// Interlocked.Exchange makes sure the body runs only once, even if unload is raised more than
-    /// once. The reference count gb is decremented once per load, and only the last one calls ht().
-    /// </summary>
-    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    [PrePrepareMethod]
-    internal static void OnDomainUnload(object source, EventArgs arguments)
-    {
-        if (unloadRegistered != 0 && Interlocked.Exchange(ref unloadHandled, 1) == 0)
-        {
-            bool flag = Interlocked.Decrement(ref gb) == 0;
-            _app_exit_callback();
-            if (flag)
-            {
-                ht();
-            }
-        }
-    }
-    /// <summary>
-    /// Undoes the reference that LoadModule took. If the cleanup itself throws, both exceptions are
-    /// passed to ir so that neither is lost.
-    /// </summary>
-    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    [DebuggerStepThrough]
-    internal unsafe static void CleanupOnFailure(LanguageSupport* t, Exception innerException)
-    {
-        try
-        {
-            bool flag = Interlocked.Decrement(ref gb) == 0;
-            RunAppExitCallback();
-            if (flag)
-            {
-                ht();
-            }
-        }
-        catch (Exception ex)
-        {
-            ir(innerException, ex);
-        }
-        catch
-        {
-            ir(innerException, null);
-        }
-    }
-    /// <summary>
-    /// Each stage sets the handle's message before doing its work, so a failure reports the stage
-    /// it happened in.
-    /// </summary>
-    [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    [DebuggerStepThrough]
-    internal unsafe static void LoadModule(LanguageSupport* t)
-    {
-        bool flag = false;
-        RuntimeHelpers.PrepareConstrainedRegions();
-        try
-        {
-            SetHandleTarget((ae*)t, "The C++ module failed to load.\n");
-            RuntimeHelpers.PrepareConstrainedRegions();
-            // The increment and the flag run in a finally block inside a constrained region, so
-            // they cannot be split by an asynchronous abort. Cleanup then decrements only when the
-            // increment really happened.
-            try { }
-            finally
-            {
-                Interlocked.Increment(ref gb);
-                flag = true;
-            }
-            hq(t);
-        }
-        catch (Exception exceptionData)
-        {
-            if (flag)
-            {
-                CleanupOnFailure(t, exceptionData);
-            }
-            ip(GetHandleTarget((ae*)t), exceptionData);
-        }
-        catch
-        {
-            if (flag)
-            {
-                CleanupOnFailure(t, null);
-            }
-            ip(GetHandleTarget((ae*)t), null);
-        }
-    }
-    internal unsafe static LanguageSupport* ConstructLanguageSupport(LanguageSupport* t)
-    {
-        AllocateHandle((ae*)t);
-        return t;
-    }
-    internal unsafe static void DestructLanguageSupport(LanguageSupport* t)
-    {
-        FreeHandle((ae*)t);
-    }
-    /// <summary>
-    /// Stores a new GCHandle in the first 4 bytes of t. The handle starts with no target, and
-    /// SetHandleTarget fills it in later.
-    /// </summary>
-    [DebuggerStepThrough]
-    internal unsafe static ae* AllocateHandle(ae* t)
-    {
-        IntPtr value = (IntPtr)GCHandle.Alloc(null);
-        *(int*)t = (int)value;
-        return t;
-    }
-    /// <summary>
-    /// The slot is zeroed after the handle is freed, so a stale value is not reused.
-    /// </summary>
-    [DebuggerStepThrough]
-    internal unsafe static void FreeHandle(ae* t)
-    {
-        IntPtr intPtr = new IntPtr(*(int*)t);
-        GCHandle gCHandle = (GCHandle)intPtr;
-        gCHandle.Free();
-        *(int*)t = 0;
-    }
-    [DebuggerStepThrough]
-    internal unsafe static ae* SetHandleTarget(ae* t, string value)
-    {
-        IntPtr intPtr = new IntPtr(*(int*)t);
-        GCHandle gCHandle = (GCHandle)intPtr;
-        gCHandle.Target = value;
-        return t;
-    }
-    internal unsafe static string GetHandleTarget(ae* t)
-    {
-        IntPtr intPtr = new IntPtr(*(int*)t);
-        GCHandle gCHandle = (GCHandle)intPtr;
-        return (string)gCHandle.Target;
-    }
-    [DebuggerStepThrough]
-    internal unsafe static ValueType GetDomainHandle()
-    {
-        if (domainHandle != null)
-        {
-            IntPtr intPtr = new IntPtr(domainHandle);
-            return (ValueType)GCHandle.FromIntPtr(intPtr);
-        }
-        return null;
-    }
-    [DebuggerStepThrough]
-    [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool HasDomainObject()
-    {
-        int num = ((ig() != null) ? 1 : 0);
-        return (byte)num != 0;
-    }
-    /// <summary>
-    /// When no domain object exists, a new one is registered and the count is reset before the
-    /// increment, so the first reference leaves the count at 1.
-    /// </summary>
-    [DebuggerStepThrough]
-    internal unsafe static void AddDomainReference()
-    {
-        if (!HasDomainObject())
-        {
-            object value = new object();
-            domainHandle = null;
-            ie(value);
-            domainReferenceCount = 0;
-        }
-        domainReferenceCount++;
-    }
-    [DebuggerStepThrough]
-    [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool TryAddDomainReference()
-    {
-        AddDomainReference();
-        return HasDomainObject();
-    }
-    /// <summary>
-    /// The object is released only when the count drops to exactly zero.
-    /// </summary>
-    [DebuggerStepThrough]
-    internal static void ReleaseDomainReference()
-    {
-        if (--domainReferenceCount == 0)
-        {
-            ih();
-        }
-    }
-    /// <summary>
-    /// Allocates the at-exit table as 128 bytes, which is 32 four-byte entries, and stores its
-    /// pointer encoded. Begin equal to end means the list is empty. The return value is 1 only when
-    /// the domain reference succeeds.
-    /// </summary>
-    [DebuggerStepThrough]
-    internal unsafe static int _initatexit_m()
-    {
-        bool flag = true;
-        int result = 0;
-        if (TryAddDomainReference() == flag)
-        {
-            IntPtr intPtr = Marshal.AllocHGlobal(128);
-            gj = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
-            gk = gj;
-            gi = 32;
-            result = 1;
-        }
-        return result;
-    }
-    /// <summary>
-    /// This is the same table setup for the app-domain list, but it returns 1 even if the domain
-    /// reference fails.
-    /// </summary>
-    [DebuggerStepThrough]
-    internal unsafe static int _initatexit_app_domain()
-    {
-        bool flag = true;
-        if (TryAddDomainReference() == flag)
-        {
-            IntPtr intPtr = Marshal.AllocHGlobal(128);
-            __onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
-            __onexitend_app_domain = __onexitbegin_app_domain;
-            __exit_list_size_app_domain = 32;
-        }
-        return 1;
-    }
-    [DebuggerStepThrough]
-    internal static ModuleHandle GetThisModuleHandle()
-    {
-        return typeof(ThisModule).Module.ModuleHandle;
-    }
-    /// <summary>
-    /// Treats the pointer value as a metadata token of this module and resolves it to the method's
-    /// native entry point.
-    /// </summary>
-    [DebuggerStepThrough]
-    internal unsafe static delegate*<void*> ResolveFunctionPointer(delegate*<void*> methodToken)
-    {
-        RuntimeMethodHandle methodHandle = GetThisModuleHandle().ResolveMethodHandle((int)methodToken);
-        IntPtr functionPointer = methodHandle.GetFunctionPointer();
-        return (delegate*<void*>)functionPointer.ToPointer();
-    }
+internal struct _SYSTEMTIME
+{
+    internal ushort wYear, wMonth, wDayOfWeek, wDay, wHour, wMinute, wSecond, wMilliseconds;
 }

@@ -3223,6 +3223,14 @@ namespace Index2
             Module1.delete((void*)buffer);
         }
 
+        // get capture time: the seconds (since 1970) at which the camera wrote the image file, so
+        // that the images of one set, shot together, lie within a second or two of each other
+        public int GetTicks(string fileName)
+        {
+            return (int)(File.GetLastWriteTimeUtc(fileName) - new DateTime(1970, 1, 1)).TotalSeconds;
+        }
+        // END get capture time
+
 
         #endregion Image Processing Methods
 
