@@ -40,7 +40,7 @@ unsafe partial class Module1 {
                 if (254 < (double)(*(bitmap8 + pixel) - min) * ratio)
                     value = 254;
                 else
-                    value = (float)((double)(*(bitmap8 + pixel) - min) * ratio);
+                    value = (float)Math.Max(0d, (double)(*(bitmap8 + pixel) - min) * ratio);
                 *(bitmap8 + pixel) = (byte)((uint)value & 0xff);
 
                 // Inverse gamma lookup for 8-bit w/o round-off errors
@@ -72,7 +72,7 @@ unsafe partial class Module1 {
                 if (65534 < ((double)(*(bitmap16 + pixel) - min) * ratio))
                     value = 65534;
                 else
-                    value = (float)((double)(*(bitmap16 + pixel) - min) * ratio);
+                    value = (float)Math.Max(0d, (double)(*(bitmap16 + pixel) - min) * ratio);
                 *(bitmap16 + pixel) = (ushort)((uint)value & 0xffff);
 
                 // Inverse gamma lookup for 16-bit w/o round-off errors

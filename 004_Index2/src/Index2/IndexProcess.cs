@@ -510,7 +510,7 @@ namespace Index2
                                     red = 1e-11f;
                                 }
                                 double scaled = (double)red * (double)gain;
-                                float adjusted = (float)(scaled - (scaled - blue));
+                                float adjusted = (float)(scaled - (blue - scaled));
                                 float value = (float)(((double)nir - (double)adjusted) / ((double)adjusted + (double)nir));
                                 if (maskWater)
                                 {
@@ -537,7 +537,7 @@ namespace Index2
                                 red = 1e-11f;
                             }
                             double scaled = (double)red * (double)gain;
-                            float adjusted = (float)(scaled - (scaled - blue));
+                            float adjusted = (float)(scaled - (blue - scaled));
                             float value = (float)(((double)nir - (double)adjusted) / ((double)adjusted + (double)nir));
                             if (maskWater)
                             {
@@ -1504,7 +1504,7 @@ namespace Index2
                             if (mask.IsVisible((float)(area.Left + (int)x), (float)(area.Top + (int)y)))
                             {
                                 int threshold = high - step * 16;
-                                if (*pixel < threshold)
+                                if (*pixel <= threshold)
                                 {
                                     color = Color.FromArgb(settings[17]);
                                     settings[34] = settings[34] + 1;
@@ -1630,7 +1630,7 @@ namespace Index2
                         else
                         {
                             int threshold = high - step * 16;
-                            if (value < threshold)
+                            if (value <= threshold)
                             {
                                 color = Color.FromArgb(settings[17]);
                                 settings[34] = settings[34] + 1;
@@ -3153,6 +3153,10 @@ namespace Index2
                     {
                         min = lowByte;
                     }
+                    if (lowByte > max)
+                    {
+                        max = lowByte;
+                    }
 
                     output++;
                     byte highByte = ((byte*)buffer)[index * 2 + 1];
@@ -3160,6 +3164,10 @@ namespace Index2
                     if (highByte < min)
                     {
                         min = highByte;
+                    }
+                    if (highByte > max)
+                    {
+                        max = highByte;
                     }
 
                     output++;
@@ -3178,6 +3186,10 @@ namespace Index2
                     if (value < min)
                     {
                         min = value;
+                    }
+                    if (value > max)
+                    {
+                        max = value;
                     }
 
                     output++;
