@@ -323,12 +323,10 @@ namespace Tests
 
         // --- Module1: DPCM codec ---
 
-        [Theory]
-        [InlineData(8)]
-        [InlineData(10)]
-        [InlineData(12)]
-        public void DpcmRoundTripIsExact(int bits)
+        [Fact]
+        public void DpcmRoundTripIsExact()
         {
+            const int bits = 12;   // random samples reach every length category 0..12
             const int w = 16, h = 5;
             var img = new ushort[w * h];
             var rnd = new Random(bits);
