@@ -388,6 +388,14 @@ namespace Tests
             block[0] = 4000;   // 500 clipped by ca
             fixed (short* p = block) Module1.idct_int32(p);
             Assert.All(block, v => Assert.Equal(255, v));
+            block = new short[64];
+            block[0] = -80;   // negative results index ca below its centre
+            fixed (short* p = block) Module1.idct_int32(p);
+            Assert.All(block, v => Assert.Equal(-10, v));
+            block = new short[64];
+            block[0] = -80; block[1] = 8;   // the full column path
+            fixed (short* p = block) Module1.idct_int32(p);
+            Assert.All(block, v => Assert.InRange(v, -11, -8));
         }
 
         [Fact]

@@ -19,7 +19,7 @@ internal partial class Module1
     internal static int am, al, ak;
 
     // idct_int32: butterfly temporaries, and ca, the centre of a clip table for -512..511.
-    internal static int bo, bp, bq, br, bs, bt, bu, bv, bw, bz;
+    internal static long bo, bp, bq, br, bs, bt, bu, bv, bw, bz;
     internal unsafe static short* bx;
     internal unsafe static short* ca;
 
@@ -841,7 +841,7 @@ internal partial class Module1
             {
                 // When a column has only a DC term, every output is (DC+32)>>6 through ca, which
                 // rounds and clips it the same way the full path would.
-                short num4 = *(short*)((*ptr3 + 32 >> 6) * sizeof(short) + (byte*)ca);
+                short num4 = *(short*)(((long)*ptr3 + 32 >> 6) * sizeof(short) + (byte*)ca);
                 *(short*)((byte*)ptr2 + 16 * 5) = num4;
                 *(short*)((byte*)ptr2 + 32 * 2) = num4;
                 *(short*)((byte*)ptr2 + 16 * 3) = num4;
