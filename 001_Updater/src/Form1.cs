@@ -119,14 +119,14 @@ public partial class Form1 : Form
             string rstr = null;
             int return_val;
             // Both buffers come from Module1.@new and must be returned with Module1.delete once
-            // the reply string has been read. The 28 bytes are the size of PixRequest that this
-            // call expects.
+            // the reply string has been read. The request block takes the size of PixRequest (28
+            // bytes on 32-bit, more on 64-bit, where its pointers are wider).
             name = (sbyte*)Module1.@new(400);
-            pix = (PixRequest*)Module1.@new(28);
+            pix = (PixRequest*)Module1.@new((uint)sizeof(PixRequest));
             (*pix).command = 8;
             (*pix).trigger = 1;
             (*pix).image = 0;
-            (*pix).rows = 0;
+            (*pix).rows = (sbyte*)0;
             (*pix).columns = 0;
             (*pix).depth = 0;
             (*pix).image_ptr = name;
@@ -170,6 +170,14 @@ public partial class Form1 : Form
             return return_val;
         }
 
+        /// <summary>
+        /// Reads the first len characters of hexstr as a hexadecimal number: "0012" gives 18.
+        /// </summary>
+        private int ParseHextoInt(string hexstr, int len)
+        {
+            return Convert.ToInt32(hexstr.Substring(0, len), 16);
+        }
+
         unsafe private int HookUp(int the_camtype, int camera)
         {
             PixRequest* pix;
@@ -183,11 +191,11 @@ public partial class Form1 : Form
             // For the multi-unit type, camera 0 is treated as unit 8. The same mapping is used in
             // load_mca.
             if ((camera == 0) && (the_camtype == 2)) { camera = 8; }
-            pix = (PixRequest*)Module1.@new(28);
+            pix = (PixRequest*)Module1.@new((uint)sizeof(PixRequest));
             (*pix).command = 0;
             (*pix).trigger = 1;
             (*pix).image = camera;
-            (*pix).rows = 0;
+            (*pix).rows = (sbyte*)0;
             (*pix).columns = 0;
             (*pix).depth = 0;
             (*pix).image_ptr = status;
@@ -390,7 +398,7 @@ public partial class Form1 : Form
                 Module1.Sleep(3500);
                 label1.Text = ("Sending and storing " + Path.GetFileName(thefile) + " to camera........");
                 label1.Update();
-                pix = (PixRequest*)Module1.@new(28);
+                pix = (PixRequest*)Module1.@new((uint)sizeof(PixRequest));
                 (*pix).command = 11;
                 (*pix).trigger = 1;
                 (*pix).image = 0;
@@ -449,7 +457,7 @@ public partial class Form1 : Form
                 tmpstr[4] = ".......";
                 label1.Text = (tmpstr[0] + tmpstr[1] + tmpstr[2] + tmpstr[3] + tmpstr[4]);
                 label1.Update();
-                pix = (PixRequest*)Module1.@new(28);
+                pix = (PixRequest*)Module1.@new((uint)sizeof(PixRequest));
                 (*pix).command = 11;
                 (*pix).trigger = 1;
                 (*pix).image = 0;
