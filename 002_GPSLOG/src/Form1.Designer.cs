@@ -996,6 +996,11 @@ namespace GPSLOG
             //
             this.listBox2.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.listBox2.FormattingEnabled = true;
+            this.listBox2.Items.AddRange(new object[] {
+            "DCM",
+            "RAW",
+            "DCS",
+            "RWS"});
             this.listBox2.Location = new System.Drawing.Point(93, 159);
             this.listBox2.Name = "listBox2";
             this.listBox2.Size = new System.Drawing.Size(88, 56);
@@ -1649,9 +1654,13 @@ namespace GPSLOG
             }
             global::System.IO.DirectoryInfo targetInfo = new global::System.IO.DirectoryInfo(this.target);
             string userName = String.Concat(global::System.Environment.UserDomainName, "\\", global::System.Environment.UserName);
-            global::System.Security.AccessControl.DirectorySecurity security = targetInfo.GetAccessControl();
-            security.AddAccessRule(new global::System.Security.AccessControl.FileSystemAccessRule(userName, global::System.Security.AccessControl.FileSystemRights.FullControl, global::System.Security.AccessControl.AccessControlType.Allow));
-            targetInfo.SetAccessControl(security);
+            // Folder rights are Windows ACLs; other systems have none to grant (Mono throws PlatformNotSupportedException).
+            if (global::System.Environment.OSVersion.Platform == global::System.PlatformID.Win32NT)
+            {
+                global::System.Security.AccessControl.DirectorySecurity security = targetInfo.GetAccessControl();
+                security.AddAccessRule(new global::System.Security.AccessControl.FileSystemAccessRule(userName, global::System.Security.AccessControl.FileSystemRights.FullControl, global::System.Security.AccessControl.AccessControlType.Allow));
+                targetInfo.SetAccessControl(security);
+            }
             global::System.IO.FileInfo[] logFiles = targetInfo.GetFiles("*.LOG");
             gpsLogs = new String[logFiles.Length];
             autoLogs = new String[logFiles.Length];
@@ -1944,6 +1953,7 @@ namespace GPSLOG
                 this.cam_count = 0;
                 this.slBox.Visible = false;
                 this.label23.Visible = false;
+                this.panel6.Visible = false;
                 this.is_snap = false;
                 this.label14.Text = "Exposure (mSec.)";
                 for (int driveIndex = 0; driveIndex < drives.Length; driveIndex++)
@@ -2058,7 +2068,7 @@ namespace GPSLOG
                                         {
                                             global::System.IO.Directory.SetCurrentDirectory(folder.Name);
                                             folderFound = true;
-                                            this.image_folder = String.Concat("\\", folder.Name);
+                                            this.image_folder = folder.FullName.ToString();
                                         }
                                         try
                                         {
@@ -2139,6 +2149,7 @@ namespace GPSLOG
                         {
                             this.slBox.Visible = true;
                             this.label23.Visible = true;
+                            this.panel6.Visible = true;
                         }
                         if (volumeLabel.Contains("TTCSNAP8") || volumeLabel.Contains("TTCDISKS"))
                         {
@@ -2733,6 +2744,8 @@ namespace GPSLOG
                         }
                         if (entries[key].Contains("291") && isMasterOrSingle == true)
                         {
+                            // Read before the mask is set again: Mono's MaskedTextBox empties its text on a Mask assignment.
+                            string exposureText = this.etBox.Text;
                             double exposureScale = 1000d;
                             if (this.is_snap == true)
                             {
@@ -2743,7 +2756,7 @@ namespace GPSLOG
                             {
                                 this.etBox.Mask = "00.00";
                             }
-                            double exposure = global::System.Convert.ToDouble(this.etBox.Text) * exposureScale;
+                            double exposure = global::System.Convert.ToDouble(exposureText) * exposureScale;
                             int exposureValue = (int)exposure;
                             entries[value] = exposureValue.ToString() + "\n";
                         }
@@ -2772,7 +2785,7 @@ namespace GPSLOG
                 key = key + 1;
                 value = key + 1;
             }
-            while (key < entries.Length - 2);
+            while (key < entries.Length - 1);
             string settingsLine = String.Concat(" ", entries[0]);
             for (int index = 1; index < entries.Length; index++)
             {
@@ -2947,7 +2960,7 @@ namespace GPSLOG
                 key = key + 1;
                 value = key + 1;
             }
-            while (key < entries.Length - 2);
+            while (key < entries.Length - 1);
             string alarmLine = String.Concat(" ", entries[0]);
             for (int index = 1; index < entries.Length; index++)
             {
@@ -3259,9 +3272,13 @@ namespace GPSLOG
                 string targetFolder = this.folderBrowserDialog1.SelectedPath;
                 global::System.IO.DirectoryInfo targetInfo = new global::System.IO.DirectoryInfo(targetFolder);
                 string userName = String.Concat(global::System.Environment.UserDomainName, "\\", global::System.Environment.UserName);
-                global::System.Security.AccessControl.DirectorySecurity security = targetInfo.GetAccessControl();
-                security.AddAccessRule(new global::System.Security.AccessControl.FileSystemAccessRule(userName, global::System.Security.AccessControl.FileSystemRights.FullControl, global::System.Security.AccessControl.AccessControlType.Allow));
-                targetInfo.SetAccessControl(security);
+                // Folder rights are Windows ACLs; other systems have none to grant (Mono throws PlatformNotSupportedException).
+                if (global::System.Environment.OSVersion.Platform == global::System.PlatformID.Win32NT)
+                {
+                    global::System.Security.AccessControl.DirectorySecurity security = targetInfo.GetAccessControl();
+                    security.AddAccessRule(new global::System.Security.AccessControl.FileSystemAccessRule(userName, global::System.Security.AccessControl.FileSystemRights.FullControl, global::System.Security.AccessControl.AccessControlType.Allow));
+                    targetInfo.SetAccessControl(security);
+                }
                 global::System.IO.FileInfo[] imageFiles = new global::System.IO.DirectoryInfo(sourceFolder).GetFiles("*.R**");
                 masterFileNames = new String[imageFiles.Length];
                 slaveFileNames = new String[imageFiles.Length];
@@ -3270,7 +3287,7 @@ namespace GPSLOG
                 int masterCount = -1;
                 for (int fileIndex = 0; fileIndex < imageFiles.Length; fileIndex++)
                 {
-                    string upperName = imageFiles[fileIndex].ToString().ToUpper();
+                    string upperName = imageFiles[fileIndex].Name.ToUpper();
                     if (upperName.ToUpper().StartsWith("TC0") || upperName.ToUpper().StartsWith("TTC0"))
                     {
                         masterCount = masterCount + 1;
@@ -3284,7 +3301,7 @@ namespace GPSLOG
                 int slaveCount = -1;
                 for (int fileIndex = 0; fileIndex < imageFiles.Length; fileIndex++)
                 {
-                    string upperName = imageFiles[fileIndex].ToString().ToUpper();
+                    string upperName = imageFiles[fileIndex].Name.ToUpper();
                     if (upperName.ToUpper().StartsWith("TC0") == false && upperName.ToUpper().StartsWith("TTC0") == false)
                     {
                         slaveCount = slaveCount + 1;
@@ -3368,7 +3385,7 @@ namespace GPSLOG
             string cameraPath = this.current_camera;
             if (cameraPath != null)
             {
-                uint driveNumber = global::System.Convert.ToUInt32(cameraPath.ToCharArray()[0]) - 65u;
+                uint driveNumber = global::System.Convert.ToUInt32(cameraPath.TrimStart('/').ToCharArray()[0]) - 65u;
                 SHFormatDrive(windowHandle, driveNumber, 65535u, 1u);
             }
         }

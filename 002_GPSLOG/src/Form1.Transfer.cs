@@ -1,0 +1,137 @@
+#pragma warning disable 1591
+
+namespace GPSLOG
+{
+    using global::System;
+    using global::System.IO;
+    using global::System.Windows.Forms;
+
+    public partial class Form1
+    {
+        private void button2_Click(object sender, global::System.EventArgs e)
+        {
+            if (this.batchstart != true)
+            {
+                this.folderBrowserDialog1.Description = "Select or create the folder to transfer the camera files to";
+                this.folderBrowserDialog1.ShowNewFolderButton = true;
+                if (this.last_target != " ")
+                {
+                    this.folderBrowserDialog1.SelectedPath = this.last_target;
+                }
+                if (this.folderBrowserDialog1.ShowDialog() != global::System.Windows.Forms.DialogResult.OK)
+                {
+                    return;
+                }
+                this.last_target = this.folderBrowserDialog1.SelectedPath;
+            }
+            this.target = this.last_target;
+            this.label21.Text = this.target;
+            // "Transfer only new files": XferFiles skips image numbers up to the highest one already in the target.
+            this.last_image = 0;
+            if (this.shortDL.Checked == true)
+            {
+                string[] targetFiles = global::System.IO.Directory.GetFiles(this.target, "T*");
+                for (int fileIndex = 0; fileIndex < targetFiles.Length; fileIndex++)
+                {
+                    string bareName = global::System.IO.Path.GetFileNameWithoutExtension(targetFiles[fileIndex]);
+                    int imageNumber;
+                    if (bareName.Length > 5 && int.TryParse(bareName.Substring(bareName.Length - 5), out imageNumber) && imageNumber > this.last_image)
+                    {
+                        this.last_image = imageNumber;
+                    }
+                }
+            }
+            this.moved = 0;
+            this.sup_moved = 0;
+            this.threads = 0;
+            this.getout = false;
+            this.xfer_start = global::System.DateTime.Now;
+            this.button2.Enabled = false;
+            this.button3.Enabled = false;
+            this.button4.Enabled = false;
+            this.progressBar1.Value = 0;
+            this.progressBar1.Visible = true;
+            this.listBox1.Items.Clear();
+            this.listBox1.Items.Add(String.Concat("Transferring files to ", this.target, "   (Esc stops)"));
+            this.bWorker = new global::System.ComponentModel.BackgroundWorker[this.cam_count];
+            for (int index = 0; index < this.cam_count; index++)
+            {
+                this.bWorker[index] = new global::System.ComponentModel.BackgroundWorker();
+                this.bWorker[index].WorkerReportsProgress = true;
+                this.bWorker[index].WorkerSupportsCancellation = true;
+                this.bWorker[index].DoWork += new global::System.ComponentModel.DoWorkEventHandler(this.backgroundWorker1_DoWork);
+                this.bWorker[index].RunWorkerCompleted += new global::System.ComponentModel.RunWorkerCompletedEventHandler(this.backgroundWorker1_RunWorkerCompleted);
+                this.bWorker[index].RunWorkerAsync(this.valid_drives[index]);
+            }
+        }
+
+        private void finishup()
+        {
+            // The logs at a card's root are no image files; they go along too (Info counted them).
+            for (int camera = 0; camera < this.cam_count; camera++)
+            {
+                string[] rootLogs = global::System.IO.Directory.GetFiles(this.valid_drives[camera].Substring(0, 3), "*.LOG");
+                for (int fileIndex = 0; fileIndex < rootLogs.Length; fileIndex++)
+                {
+                    global::System.IO.File.Copy(rootLogs[fileIndex], String.Concat(this.target, "\\", global::System.IO.Path.GetFileName(rootLogs[fileIndex])), true);
+                    this.sup_moved = this.sup_moved + 1;
+                }
+            }
+            global::System.TimeSpan elapsed = global::System.DateTime.Now - this.xfer_start;
+            this.xfer_rate = ((double)this.moved / global::System.Math.Max(elapsed.TotalSeconds, 0.001)).ToString("0.0");
+            this.progressBar1.Visible = false;
+            this.button2.Enabled = true;
+            this.button3.Enabled = true;
+            this.button4.Enabled = true;
+            this.listBox1.Items.Add(String.Concat("Transferred ", this.moved.ToString(), " images and ", this.sup_moved.ToString(), " logs to ", this.target));
+            this.listBox1.Items.Add(String.Concat("Rate ", this.xfer_rate, " files per second"));
+            this.label1.Text = String.Concat("Transfer complete, ", this.moved.ToString(), " files");
+            if (this.eraseBox.Checked == true)
+            {
+                this.button3_Click(this.button2, global::System.EventArgs.Empty);
+            }
+            if (this.autoBox.Checked == true)
+            {
+                this.button1_Click(this.button2, global::System.EventArgs.Empty);
+            }
+            this.verbal_abuse(String.Concat("transfer complete, ", this.moved.ToString(), " files"));
+        }
+
+        private void button3_Click(object sender, global::System.EventArgs e)
+        {
+            // "Erase files after transfer" (sender button2) and a batch start are the confirmation themselves.
+            if (sender != this.button2 && this.batchstart != true && global::System.Windows.Forms.MessageBox.Show("Erase all image and log files from the cameras?", "Erase Camera", global::System.Windows.Forms.MessageBoxButtons.YesNo, global::System.Windows.Forms.MessageBoxIcon.Warning) != global::System.Windows.Forms.DialogResult.Yes)
+            {
+                return;
+            }
+            string[] patterns = new string[] { "*.DCM", "*.RAW", "*.DCS", "*.RWS", "*.LOG" };
+            string[] report = new string[this.cam_count];
+            for (int camera = 0; camera < this.cam_count; camera++)
+            {
+                int erased = 0;
+                string[] folders = new string[] { this.valid_drives[camera], this.valid_drives[camera].Substring(0, 3) };
+                for (int folderIndex = 0; folderIndex < folders.Length; folderIndex++)
+                {
+                    for (int patternIndex = 0; patternIndex < patterns.Length; patternIndex++)
+                    {
+                        // The card's root holds no images, only logs.
+                        if (folderIndex == 1 && patternIndex < 4)
+                        {
+                            continue;
+                        }
+                        string[] files = global::System.IO.Directory.GetFiles(folders[folderIndex], patterns[patternIndex]);
+                        for (int fileIndex = 0; fileIndex < files.Length; fileIndex++)
+                        {
+                            global::System.IO.File.Delete(files[fileIndex]);
+                            erased = erased + 1;
+                        }
+                    }
+                }
+                report[camera] = String.Concat("Erased ", erased.ToString(), " files from ", this.valid_drives[camera]);
+            }
+            // Info lists the emptied cards anew; the erase counts follow.
+            this.button4_Click(sender, e);
+            this.listBox1.Items.AddRange(report);
+        }
+    }
+}
