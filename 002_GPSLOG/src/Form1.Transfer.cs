@@ -83,7 +83,7 @@ namespace GPSLOG
             this.button2.Enabled = true;
             this.button3.Enabled = true;
             this.button4.Enabled = true;
-            this.listBox1.Items.Add(String.Concat("Transferred ", this.moved.ToString(), " images and ", this.sup_moved.ToString(), " logs to ", this.target));
+            this.listBox1.Items.Add(String.Concat("Transferred ", this.moved.ToString(), " files and ", this.sup_moved.ToString(), " card logs to ", this.target));
             this.listBox1.Items.Add(String.Concat("Rate ", this.xfer_rate, " files per second"));
             this.label1.Text = String.Concat("Transfer complete, ", this.moved.ToString(), " files");
             if (this.eraseBox.Checked == true)

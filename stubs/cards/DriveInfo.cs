@@ -7,7 +7,7 @@
 // so card folders are three-character roots such as /E/.
 namespace System.IO
 {
-    public sealed class DriveInfo
+    internal sealed class DriveInfo
     {
         private readonly string name;
         private readonly string label;
