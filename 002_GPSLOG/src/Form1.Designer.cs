@@ -3393,7 +3393,9 @@ namespace GPSLOG
         private void log_help_Click(object sender, global::System.EventArgs e)
         {
             global::System.IO.Directory.SetCurrentDirectory(this.this_dir);
-            global::System.Windows.Forms.Help.ShowHelp(this, "PW2help.chm", global::System.Windows.Forms.HelpNavigator.Topic, "/html/gpslog.htm");
+            // The topic rides in the URL ("file::/topic"): Mono's Topic overload does nothing, its URL overload
+            // hands the URL to the viewer named by MONO_HELP_VIEWER.
+            global::System.Windows.Forms.Help.ShowHelp(this, "PW2help.chm::/html/gpslog.htm");
         }
 
         private void capture_SelectedIndexChanged(object sender, global::System.EventArgs e)
