@@ -97,7 +97,12 @@ namespace GPSLOG
                     return;
                 }
                 this.is_tau = this.listBox3.SelectedItem.ToString().Contains("TTCTAU");
-                this.alarms("getcard", true);
+                // Info keeps the image folder of the ADC camera, the one with alarms; other cards have none.
+                this.save_alarms.Enabled = false;
+                if (this.image_folder != null && this.image_folder.StartsWith(this.current_camera))
+                {
+                    this.alarms("getcard", true);
+                }
             }
             this.save_settings.Enabled = false;
             if (global::System.IO.File.Exists(settingsPath) == false)
