@@ -1501,7 +1501,7 @@ namespace PixelWrench2
 
 			// The request is allocated through Module1 and must be released with Module1.delete
 			// after the port is closed.
-			PixelWrench2.PixRequest* request4=(PixelWrench2.PixRequest*)(PixelWrench2.Module1.@new(28));
+			PixelWrench2.PixRequest* request4=(PixelWrench2.PixRequest*)(PixelWrench2.Module1.@new((uint)sizeof(PixelWrench2.PixRequest)));
 			request4->command=17;
 			request4->is_burst=0;
 			request4->subarray_n=0;
@@ -1534,7 +1534,7 @@ namespace PixelWrench2
 			// The 400-byte buffer is passed as filter_str and freed once the call returns, so the
 			// plug call must not keep the pointer.
 			exposure_rc=(sbyte*)PixelWrench2.Module1.@new(400);
-			request2=(PixelWrench2.PixRequest*)(PixelWrench2.Module1.@new(28));
+			request2=(PixelWrench2.PixRequest*)(PixelWrench2.Module1.@new((uint)sizeof(PixelWrench2.PixRequest)));
 			request2->command=0;
 			request2->is_burst=1;
 			request2->subarray_n=0;

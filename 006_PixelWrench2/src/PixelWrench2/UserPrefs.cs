@@ -522,5 +522,61 @@ namespace PixelWrench2
 				parent.Activate();
 			}
 		}
+
+		/// <summary>
+		/// Fills the controls from TalkBack. The special-tool list holds the tools in the order of
+		/// their special_tool codes: smear 1, desaturate 2, saturate 3, blur 4, pick 5.
+		/// </summary>
+		private void UserPrefs_Load(object sender, System.EventArgs e)
+		{
+			System.Resources.ResourceManager rm = new System.Resources.ResourceManager("PixelWrench2.Strings", typeof(UserPrefs).Assembly);
+			this.spec_toolbox.Items.AddRange(new object[] {
+				rm.GetString("smear"),
+				rm.GetString("desaturate"),
+				rm.GetString("saturate"),
+				rm.GetString("blur"),
+				rm.GetString("pick")});
+			UpdateColorButton();
+
+			this.drop_control.Value = (decimal)TalkBack.drop_transparency;
+			this.trans_color_checkbox.Checked = TalkBack.do_transparent;
+			this.widthbox.Text = TalkBack.new_width.ToString();
+			this.heightbox.Text = TalkBack.new_height.ToString();
+			this.clone_width_control.Value = TalkBack.clone_width;
+			this.clone_al_box.Checked = TalkBack.cloneAligned;
+			this.renderBox.SelectedIndex = TalkBack.renderquality;
+			this.jpeg_box.SelectedIndex = TalkBack.jpegquality / 25 - 1;
+			// The control shows the gamma itself and TalkBack keeps its reciprocal.
+			this.gamma_control.Value = Math.Round((decimal)(1 / TalkBack.monitor_gamma), 2);
+			this.commBox.Text = TalkBack.image_comment;
+			this.LZWbox.Checked = (TalkBack.tif_compression == 2);
+			this.blackpointBox.Checked = TalkBack.set_blackpoint;
+			this.groundBox.Checked = TalkBack.use_groundlog;
+		}
+
+		/// <summary>
+		/// Writes every preference from TalkBack, as strings, under the key Form1_Load reads.
+		/// </summary>
+		public static void Update_Registry()
+		{
+			Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\Lanrolia\\PixelWrench2");
+			System.Globalization.CultureInfo inv = System.Globalization.CultureInfo.InvariantCulture;
+			key.SetValue("NewWidth", TalkBack.new_width.ToString());
+			key.SetValue("NewHeight", TalkBack.new_height.ToString());
+			key.SetValue("MonitorGamma", TalkBack.monitor_gamma.ToString(inv));
+			key.SetValue("RenderQuality", TalkBack.renderquality.ToString());
+			key.SetValue("JpegQuality", TalkBack.jpegquality.ToString());
+			key.SetValue("TifCompression", TalkBack.tif_compression.ToString());
+			key.SetValue("Color", TalkBack.color.ToArgb().ToString());
+			key.SetValue("SpecialTool", TalkBack.special_tool.ToString());
+			key.SetValue("CloneWidth", TalkBack.clone_width.ToString());
+			key.SetValue("CloneAligned", TalkBack.cloneAligned.ToString());
+			key.SetValue("DropTransparency", TalkBack.drop_transparency.ToString(inv));
+			key.SetValue("DoTransparent", TalkBack.do_transparent.ToString());
+			key.SetValue("ImageComment", TalkBack.image_comment + "");
+			key.SetValue("SetBlackpoint", TalkBack.set_blackpoint.ToString());
+			key.SetValue("UseGroundlog", TalkBack.use_groundlog.ToString());
+			key.Close();
+		}
 	}
 }
