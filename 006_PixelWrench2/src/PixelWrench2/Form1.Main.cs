@@ -19,7 +19,7 @@ namespace PixelWrench2
 			// The help file, Updater.exe and gpslog.exe are looked for beside the program.
 			this_dir = Path.GetDirectoryName(Application.ExecutablePath);
 			TalkBack.home_dir = this_dir;
-			LateBind.version = Application.ProductVersion;
+			LateBind.version = typeof(Form1).Assembly.GetName().Version.ToString();
 
 			TalkBack.SetStat(sbPanel1, 1);
 			TalkBack.SetStat(sbPanel2, 2);
