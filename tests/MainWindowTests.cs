@@ -16,10 +16,14 @@ namespace Tests
         const string KeyName = "Software\\Lanrolia\\PixelWrench2";
         readonly string cwd = Directory.GetCurrentDirectory();
         readonly string log = Path.Combine(Path.GetTempPath(), "mainwindow-camera.log");
+        readonly System.Collections.Generic.Dictionary<string, object> saved = new System.Collections.Generic.Dictionary<string, object>();
         Main form;
 
         public MainWindowTests()
         {
+            // The user's own preferences are put back afterwards.
+            using (var key = Registry.CurrentUser.OpenSubKey(KeyName))
+                if (key != null) foreach (var n in key.GetValueNames()) saved[n] = key.GetValue(n);
             Registry.CurrentUser.DeleteSubKeyTree(KeyName, false);
             File.Delete(log);
             Environment.SetEnvironmentVariable("CAMERA_LOG", log);
@@ -30,6 +34,8 @@ namespace Tests
         {
             form?.Dispose();
             Registry.CurrentUser.DeleteSubKeyTree(KeyName, false);
+            using (var key = Registry.CurrentUser.CreateSubKey(KeyName))
+                foreach (var v in saved) key.SetValue(v.Key, v.Value);
             Directory.SetCurrentDirectory(cwd);
             Environment.SetEnvironmentVariable("CAMERA_LOG", null);
             File.Delete(log);
