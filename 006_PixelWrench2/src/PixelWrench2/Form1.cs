@@ -1248,9 +1248,9 @@ namespace PixelWrench2
 			Rectangle rect;
 			// When the clipboard holds no bitmap, nothing is opened and only the cursor is reset.
 			data_thing=Clipboard.GetDataObject();
-			if (data_thing.GetDataPresent(System.Windows.Forms.DataFormats.Bitmap, true))
+			if (data_thing.GetDataPresent(typeof(System.Drawing.Bitmap).FullName, true))
 			{
-				is_img=(System.Drawing.Bitmap) data_thing.GetData(System.Windows.Forms.DataFormats.Bitmap, true);
+				is_img=(System.Drawing.Bitmap) data_thing.GetData(typeof(System.Drawing.Bitmap).FullName, true);
 			
 				// Copies the clipboard image into a new Bitmap before converting it, so the new
 				// window works on its own copy.

@@ -98,6 +98,33 @@ namespace PixelWrench2
 		private void listBox1_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 		}
+
+		/// <summary>
+		/// Opens where it was last closed, as HistoForm does, under the same key. A first run
+		/// opens at the top-left with the designer's size.
+		/// </summary>
+		private void MetaForm_Load(object sender, System.EventArgs e)
+		{
+			Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\Lanrolia\\PixelWrench2");
+			string left = (string) key.GetValue("MetaLeft");
+			string top = (string) key.GetValue("MetaTop");
+			string width = (string) key.GetValue("MetaWidth");
+			string height = (string) key.GetValue("MetaHeight");
+			key.Close();
+			this.Left = Convert.ToInt16(left);
+			this.Top = Convert.ToInt16(top);
+			if (width != null) this.Size = new Size(Convert.ToInt16(width), Convert.ToInt16(height));
+		}
+
+		private void MetaForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		{
+			Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\Lanrolia\\PixelWrench2");
+			key.SetValue("MetaLeft", this.Left.ToString());
+			key.SetValue("MetaTop", this.Top.ToString());
+			key.SetValue("MetaWidth", this.Width.ToString());
+			key.SetValue("MetaHeight", this.Height.ToString());
+			key.Close();
+		}
  
 	}
 }
