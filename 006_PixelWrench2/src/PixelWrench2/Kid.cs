@@ -62,6 +62,7 @@ namespace PixelWrench2
 			this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.Kid_MouseDown);
 			this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.Kid_MouseMove);
 			this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.Kid_MouseUp);
+			this.Activated += new System.EventHandler(this.Kid_Activated);
 		}
 
 		partial void ToolMouseDown(Point p, MouseEventArgs e, ref bool handled);
@@ -151,6 +152,13 @@ namespace PixelWrench2
 			if (region != null) path.AddRectangle(screen ? ToClient(rect) : rect);
 			if (!sel.IsEmpty) path.AddRectangle(screen ? ToClient(sel) : sel);
 			return path;
+		}
+
+		// Mono does not always raise the parent's MdiChildActivate when a window is clicked, but
+		// it does raise the window's own Activated.
+		private void Kid_Activated(object sender, System.EventArgs e)
+		{
+			parent.KidChanged(this);
 		}
 
 		private void Kid_Paint(object sender, System.Windows.Forms.PaintEventArgs e)

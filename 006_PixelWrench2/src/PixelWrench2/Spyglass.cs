@@ -31,6 +31,9 @@ namespace PixelWrench2
 			this.Controls.Add(this.size_control);
 			this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
 			this.ShowInTaskbar = false;
+			// At the right of the screen, clear of the image windows it looks into.
+			this.StartPosition = FormStartPosition.Manual;
+			this.Location = new Point(Screen.PrimaryScreen.WorkingArea.Right - 280, 40);
 			this.Text = "Spyglass";
 			this.Load += new System.EventHandler(this.Spyglass_Load);
 			this.Closing += new System.ComponentModel.CancelEventHandler(this.Spyglass_Closing);
