@@ -128,6 +128,7 @@ namespace PixelWrench2
 			foreach (string name in args)
 			{
 				OpenImage(Path.GetFullPath(name));
+				managemenu(Path.GetFullPath(name));
 			}
 		}
 
