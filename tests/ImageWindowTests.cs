@@ -159,11 +159,15 @@ namespace Tests
             Drop(Picture("a.png"));
             Drag(f.kid, 5, 2, 35, 22);
             Click("copy_Click");
+            ((MenuItem)Get(f, "menuItem16")).Checked = true;
             Click("paste_Click");
             Assert.Equal(2, f.MdiChildren.Length);
             Assert.Equal("Clipboard Image", f.kid.file_name);
             Assert.Equal(new Size(30, 20), f.kid.map.Size);
             Assert.Equal(Color.Lime.ToArgb(), f.kid.map.GetPixel(5, 3).ToArgb());
+            // "Paste As Raw": the status bar reads the pixel as 10-bit raw, 5 * green - blue
+            Mouse(f.kid, "Move", 5, 3);
+            Assert.Equal("Raw: 1275", ((StatusBarPanel)Get(f, "sbPanel2")).Text);
         }
 
         [Fact]
@@ -194,6 +198,12 @@ namespace Tests
             }
             Assert.Equal(dir, f.SaveDir);
             Assert.Equal("out.gif", f.kid.Text);
+
+            // a picture made in memory takes the comment too
+            Click("newbox_Click");
+            Call("SaveAs", f.kid, Path.Combine(dir, "new.tif"));
+            using (var b = new Bitmap(Path.Combine(dir, "new.tif")))
+                Assert.Equal("field 7\0", System.Text.Encoding.ASCII.GetString(b.GetPropertyItem(0x010E).Value));
             TalkBack.image_comment = null;
         }
 

@@ -85,7 +85,8 @@ namespace PixelWrench2
 			Bitmap b = ReadImage(name, out pix_props);
 			if (b == null) return;
 			numkids++;
-			kid = new Kid(this, b, numkids, name, this_dir, pix_props, menuItem16.Checked);
+			// Only clipboard images follow menuItem16 ("Paste As Raw"); files open as plain pictures.
+			kid = new Kid(this, b, numkids, name, this_dir, pix_props, false);
 			kid.Show();
 			this_file = name;
 			OpenDir = Path.GetDirectoryName(name);
@@ -154,9 +155,12 @@ namespace PixelWrench2
 		private void SaveImage(Kid k, string name)
 		{
 			string ext = Path.GetExtension(name).ToLower();
-			Bitmap b = k.map.Clone(new Rectangle(0, 0, k.map.Width, k.map.Height), k.map.PixelFormat);
-			// libgdiplus takes only text items back into a file; a copied numeric TIFF layout tag
-			// corrupts its TIFF writer, so those are left to the encoder.
+			// libgdiplus takes property items only on a bitmap read from a file or stream, so the
+			// copy is made through one; it writes only text items back into a file (a copied
+			// numeric TIFF layout tag corrupts its TIFF writer), so the others are left to the encoder.
+			MemoryStream ms = new MemoryStream();
+			k.map.Save(ms, ImageFormat.Png);
+			Bitmap b = new Bitmap(ms);
 			foreach (PropertyItem p in k.props)
 				if (p.Type == 2) b.SetPropertyItem(p);
 			if ((TalkBack.image_comment != null) && (TalkBack.image_comment.Length > 0))

@@ -24,8 +24,9 @@ namespace PixelWrench2
 		public float zoom;
 		public int number;
 		/// <summary>
-		/// menuItem16's check when the window was made: the pixels hold a raw mosaic, read as
-		/// 10-bit values the way Index2 reads them (5 * green - blue), so the status bar shows that value.
+		/// menuItem16's check ("Paste As Raw") for a clipboard image, false otherwise: the pixels hold
+		/// a raw mosaic, read as 10-bit values the way Index2 reads them (5 * green - blue), so the
+		/// status bar shows that value.
 		/// </summary>
 		public bool raw;
 		public bool ctrl_key;
