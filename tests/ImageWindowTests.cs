@@ -199,6 +199,11 @@ namespace Tests
             Assert.Equal(dir, f.SaveDir);
             Assert.Equal("out.gif", f.kid.Text);
 
+            // a folder that is not there: nothing written, the window keeps its name
+            Call("SaveAs", f.kid, Path.Combine(dir, "none", "x.jpg"));
+            Assert.Equal("out.gif", f.kid.Text);
+            Assert.StartsWith("Cannot save", ((StatusBarPanel)Get(f, "sbPanel1")).Text);
+
             // a picture made in memory takes the comment too
             Click("newbox_Click");
             Call("SaveAs", f.kid, Path.Combine(dir, "new.tif"));

@@ -150,9 +150,10 @@ namespace PixelWrench2
 		/// <summary>
 		/// Writes the window's picture in the format its extension names: JPEG at
 		/// TalkBack.jpegquality, TIFF with TalkBack.tif_compression (2 LZW, 6 none), others plainly.
-		/// The text property items and the comment (ImageDescription) go with it.
+		/// The text property items and the comment (ImageDescription) go with it. Returns false,
+		/// and says so in the status bar, when the file cannot be written.
 		/// </summary>
-		private void SaveImage(Kid k, string name)
+		private bool SaveImage(Kid k, string name)
 		{
 			string ext = Path.GetExtension(name).ToLower();
 			// libgdiplus takes property items only on a bitmap read from a file or stream, so the
@@ -185,15 +186,27 @@ namespace PixelWrench2
 				mime = "image/tiff";
 				ep.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Compression, (long)TalkBack.tif_compression);
 			}
-			if (mime != null)
+			try
 			{
-				foreach (ImageCodecInfo codec in ImageCodecInfo.GetImageEncoders())
-					if (codec.MimeType == mime) b.Save(name, codec, ep);
+				if (mime != null)
+				{
+					foreach (ImageCodecInfo codec in ImageCodecInfo.GetImageEncoders())
+						if (codec.MimeType == mime) b.Save(name, codec, ep);
+				}
+				else if (ext == ".png") b.Save(name, ImageFormat.Png);
+				else if (ext == ".gif") b.Save(name, ImageFormat.Gif);
+				else b.Save(name, ImageFormat.Bmp);
 			}
-			else if (ext == ".png") b.Save(name, ImageFormat.Png);
-			else if (ext == ".gif") b.Save(name, ImageFormat.Gif);
-			else b.Save(name, ImageFormat.Bmp);
-			b.Dispose();
+			catch (Exception ex)
+			{
+				TalkBack.StatBarText("Cannot save " + name + ": " + ex.Message, 1);
+				return false;
+			}
+			finally
+			{
+				b.Dispose();
+			}
+			return true;
 		}
 
 		private void save_Click(object sender, System.EventArgs e)
@@ -218,7 +231,7 @@ namespace PixelWrench2
 
 		private void SaveAs(Kid k, string name)
 		{
-			SaveImage(k, name);
+			if (!SaveImage(k, name)) return;
 			SaveDir = Path.GetDirectoryName(name);
 			k.file_name = name;
 			k.Text = Path.GetFileName(name);
