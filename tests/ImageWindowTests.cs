@@ -256,14 +256,16 @@ namespace Tests
         {
             Drop(Picture("a.png"));
             Click("ShowMeta_Click");
-            object kept = Key("PixelWrench2").GetValue("MetaLeft", "0");
+            object kept;
+            using (var key = Key("PixelWrench2")) kept = key.GetValue("MetaLeft", "0");
             var list = (ListBox)Get(f.meta, "listBox1");
             Assert.Equal("60 x 40  Format24bppRgb", list.Items[0]);
             f.meta.Left = 123;
             f.meta.Close();
             Click("ShowMeta_Click");
             Assert.Equal(123, f.meta.Left);
-            Key("PixelWrench2").SetValue("MetaLeft", kept);
+            f.meta.Close();
+            using (var key = Key("PixelWrench2")) key.SetValue("MetaLeft", kept);
         }
 
         [Fact]
@@ -283,14 +285,16 @@ namespace Tests
         [Fact]
         public void FovStoresTheSpatialResolutionWhereTheHistogramReadsIt()
         {
-            object kept = Key("FOV").GetValue("SpatialRes");
+            object kept;
+            using (var key = Key("FOV")) kept = key.GetValue("SpatialRes");
             Click("ShowFOV_Click");
             Form fov = f.OwnedForms.Single(o => o.Text == "FOV");
             ((TextBox)Get(fov, "res_box")).Text = "0.5";
             ((Button)Get(fov, "ok_btn")).PerformClick();
             Assert.Equal(0.5, TalkBack.Spatial_res);
-            Assert.Equal(0.5.ToString(), Key("FOV").GetValue("SpatialRes"));
-            if (kept != null) Key("FOV").SetValue("SpatialRes", kept); else Key("FOV").DeleteValue("SpatialRes");
+            using (var key = Key("FOV")) Assert.Equal(0.5.ToString(), key.GetValue("SpatialRes"));
+            using (var key = Key("FOV"))
+                if (kept != null) key.SetValue("SpatialRes", kept); else key.DeleteValue("SpatialRes");
         }
 
         [Fact]
