@@ -87,6 +87,13 @@ namespace Tests
             Click("op1_Click", "op2");
             Assert.Equal(3, f.MdiChildren.Length);
             Assert.Equal(a, f.kid.file_name);
+
+            // close all leaves the menus nothing to work on
+            Click("close_all_Click");
+            Application.DoEvents();
+            Assert.Empty(f.MdiChildren);
+            Assert.Null(f.kid);
+            Click("crop_Click");
         }
 
         [Fact]

@@ -35,7 +35,7 @@ namespace PixelWrench2
 		{
 			Kid k = this.ActiveMdiChild as Kid;
 			if (k != null) KidChanged(k);
-			else if (this.MdiChildren.Length == 0) kid = null;
+			else kid = null;
 		}
 
 		private void Form1_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)

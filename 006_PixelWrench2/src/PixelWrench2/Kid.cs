@@ -64,6 +64,7 @@ namespace PixelWrench2
 			this.MouseMove += new System.Windows.Forms.MouseEventHandler(this.Kid_MouseMove);
 			this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.Kid_MouseUp);
 			this.Activated += new System.EventHandler(this.Kid_Activated);
+			this.Closed += new System.EventHandler(this.Kid_Closed);
 		}
 
 		partial void ToolMouseDown(Point p, MouseEventArgs e, ref bool handled);
@@ -160,6 +161,12 @@ namespace PixelWrench2
 		private void Kid_Activated(object sender, System.EventArgs e)
 		{
 			parent.KidChanged(this);
+		}
+
+		// A closed window is no longer the one the menus work on; the next one activated takes its place.
+		private void Kid_Closed(object sender, System.EventArgs e)
+		{
+			if (parent.kid == this) parent.kid = null;
 		}
 
 		private void Kid_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
