@@ -115,6 +115,7 @@ namespace Tests
             Drop(bad);
             Assert.Empty(f.MdiChildren);
             Assert.StartsWith("Cannot open", ((StatusBarPanel)Get(f, "sbPanel1")).Text);
+            Assert.NotEqual(bad, ((MenuItem)Get(f, "op1")).Text);
         }
 
         [Fact]

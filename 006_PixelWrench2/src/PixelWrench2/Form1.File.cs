@@ -79,17 +79,18 @@ namespace PixelWrench2
 			return b;
 		}
 
-		private void OpenImage(string name)
+		private bool OpenImage(string name)
 		{
 			PropertyItem[] pix_props;
 			Bitmap b = ReadImage(name, out pix_props);
-			if (b == null) return;
+			if (b == null) return false;
 			numkids++;
 			// Only clipboard images follow menuItem16 ("Paste As Raw"); files open as plain pictures.
 			kid = new Kid(this, b, numkids, name, this_dir, pix_props, false);
 			kid.Show();
 			this_file = name;
 			OpenDir = Path.GetDirectoryName(name);
+			return true;
 		}
 
 		private void open_Click(object sender, System.EventArgs e)
@@ -98,10 +99,7 @@ namespace PixelWrench2
 			if (OpenDir != null) openFileDialog1.InitialDirectory = OpenDir;
 			if (openFileDialog1.ShowDialog() != DialogResult.OK) return;
 			foreach (string name in openFileDialog1.FileNames)
-			{
-				OpenImage(name);
-				managemenu(name);
-			}
+				if (OpenImage(name)) managemenu(name);
 		}
 
 		// The recent list: each item's text is a path.
@@ -115,10 +113,7 @@ namespace PixelWrench2
 			string[] names = (string[])e.Data.GetData(DataFormats.FileDrop);
 			if (names == null) return;
 			foreach (string name in names)
-			{
-				OpenImage(name);
-				managemenu(name);
-			}
+				if (OpenImage(name)) managemenu(name);
 		}
 
 		// The files named on the command line open once this window is on screen.
@@ -127,10 +122,7 @@ namespace PixelWrench2
 			base.OnShown(e);
 			if (args == null) return;
 			foreach (string name in args)
-			{
-				OpenImage(Path.GetFullPath(name));
-				managemenu(Path.GetFullPath(name));
-			}
+				if (OpenImage(Path.GetFullPath(name))) managemenu(Path.GetFullPath(name));
 		}
 
 		/// <summary>
