@@ -204,7 +204,10 @@ namespace PixelWrench2
 		private void save_Click(object sender, System.EventArgs e)
 		{
 			if (kid == null) return;
-			if (!System.IO.File.Exists(kid.file_name))
+			// A window with no file, or from a camera file (.RAW, .DCM, written by their own items),
+			// is saved through Save As in a picture format.
+			string[] formats = { ".jpg", ".jpeg", ".tif", ".tiff", ".png", ".gif", ".bmp" };
+			if (!System.IO.File.Exists(kid.file_name) || (Array.IndexOf(formats, Path.GetExtension(kid.file_name).ToLower()) < 0))
 			{
 				saveAs_Click(sender, e);
 				return;
