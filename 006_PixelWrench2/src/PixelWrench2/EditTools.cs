@@ -2575,6 +2575,238 @@ namespace PixelWrench2
 			// Every keystroke is copied to TalkBack.edit_text.
 			TalkBack.edit_text = textBox.Text ;
 		}
+
+		/// <summary>
+		/// The fifteen slider filters share this handler: it picks the filter that trackBar1_MouseUp
+		/// reruns, puts the sliders in the range and start value that filter reads, and runs it
+		/// once.
+		/// </summary>
+		private void set_action_Click(object sender, System.EventArgs e)
+		{
+			if (sender == gam_btn) action = 1 ;
+			if (sender == ld_btn) action = 2 ;
+			if (sender == sat_btn) action = 3 ;
+			if (sender == cont_btn) action = 4 ;
+			if (sender == scale_btn) action = 5 ;
+			if (sender == freerotate_btn) action = 6 ;
+			if (sender == shrpblr_btn) action = 7 ;
+			if (sender == efs_btn) action = 8 ;
+			if (sender == topo_btn) action = 9 ;
+			if (sender == colorkey_btn) action = 10 ;
+			if (sender == distort_btn) action = 11 ;
+			if (sender == gauss_btn) action = 12 ;
+			if (sender == median_btn) action = 13 ;
+			if (sender == vig_btn) action = 14 ;
+			if (sender == usm_btn) action = 15 ;
+
+			// The designer's 1..199 at 100 (neutral for most filters) and 0..255 at 255.
+			trackBar1.SetRange(1, 199) ;
+			trackBar1.Value = 100 ;
+			trackBar2.SetRange(0, 255) ;
+			trackBar2.Value = 255 ;
+
+			// Contrast maps trackBar1..trackBar2 onto 0..255, so 0 and 255 leave the image as it is.
+			if (action == 4)
+			{
+				trackBar1.SetRange(0, 255) ;
+				trackBar1.Value = 0 ;
+			}
+
+			// Scale copies one slider into the other and makes a bitmap of that percentage, so
+			// both stay within 1..199.
+			if (action == 5)
+			{
+				trackBar2.SetRange(1, 199) ;
+				trackBar2.Value = 100 ;
+			}
+
+			// The angle is trackBar1 - 179, so 0..358 turns -179..179 degrees and starts at 0.
+			// topomap divides by trackBar2 / 10, which must be at least 1.
+			if ((action == 6) || (action == 9))
+			{
+				trackBar1.SetRange(0, 358) ;
+				trackBar1.Value = 179 ;
+			}
+			if (action == 9)
+			{
+				trackBar2.SetRange(10, 255) ;
+			}
+
+			// The colour keys are grey levels; 0..255 keys every pixel, which leaves all as they are.
+			if (action == 10)
+			{
+				trackBar1.SetRange(0, 255) ;
+				trackBar1.Value = 0 ;
+			}
+
+			trkbar1_val = trackBar1.Value ;
+			trkbar2_val = trackBar2.Value ;
+			label1.Text = ((Button) sender).Text ;
+
+			trackBar1_MouseUp(sender, null) ;
+		}
+
+		private void trackBar1_Scroll(object sender, System.EventArgs e)
+		{
+			trkbar1_val = trackBar1.Value ;
+
+			label1.Text = trackBar1.Value.ToString() ;
+
+			// Free rotate and topo show the angle.
+			if ((action == 6) || (action == 9))
+			{
+				label1.Text = (trackBar1.Value - 179).ToString() ;
+			}
+
+			// When scaling without Ctrl, the height follows the width.
+			if (action == 5)
+			{
+				if (!ctrl_key)
+				{
+					trackBar2.Value = trackBar1.Value ;
+				}
+				label1.Text = ((int)(editmap.Width * (float)trackBar1.Value/100)).ToString() + " x " + ((int)(editmap.Height * (float)trackBar2.Value/100)).ToString();
+			}
+
+			// The high colour key (trackBar2) is kept no lower than the low key.
+			if ((action == 10) && (trackBar1.Value > trackBar2.Value))
+			{
+				trackBar2.Value = trackBar1.Value ;
+			}
+		}
+
+		private void curv_panel_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+			// The panel's diagonal runs from (0,190) to (255,0): x is the input level and
+			// (190 - y) * 1.342107 the output.
+			xlabel.Text = e.X.ToString() + " > " + ((int)((190 - e.Y) * 1.342107)).ToString() ;
+
+			if ((e.Button == MouseButtons.Left) && (point_ary != null) && (num_points < 999))
+			{
+				num_points++ ;
+				point_ary[num_points] = new Point(e.X, e.Y) ;
+				curv_panel.Invalidate() ;
+			}
+		}
+
+		/// <summary>
+		/// Turns the stroke into curv_ary, the offset each input level gets, and applies it to the
+		/// checked channels of a fresh copy of editmap inside therect and myreg.
+		/// </summary>
+		private unsafe void curv_panel_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+			if ((e.Button != MouseButtons.Left) || (point_ary == null) || (num_points < 1))
+			{
+				return ;
+			}
+
+			int i1, x, y, last ;
+			int [] outv = new int[256] ;
+			bool [] set = new bool[256] ;
+
+			for (i1 = 0; i1 <= num_points; i1++)
+			{
+				x = Math.Max(0, Math.Min(255, point_ary[i1].X)) ;
+				outv[x] = Math.Max(0, Math.Min(255, (int)((190 - point_ary[i1].Y) * 1.342107))) ;
+				set[x] = true ;
+			}
+
+			// Levels the stroke did not reach keep their value at the ends and are joined by
+			// straight lines in between.
+			if (!set[0]) { outv[0] = 0 ; set[0] = true ; }
+			if (!set[255]) { outv[255] = 255 ; set[255] = true ; }
+			last = 0 ;
+			for (i1 = 1; i1 < 256; i1++)
+			{
+				if (set[i1])
+				{
+					for (x = last + 1; x < i1; x++)
+					{
+						outv[x] = outv[last] + (outv[i1] - outv[last]) * (x - last) / (i1 - last) ;
+					}
+					last = i1 ;
+				}
+			}
+
+			curv_ary = new int[256] ;
+			for (i1 = 0; i1 < 256; i1++)
+			{
+				curv_ary[i1] = outv[i1] - i1 ;
+			}
+
+			Rectangle r = new Rectangle (0, 0, editmap.Width, editmap.Height);
+			tempmap = editmap.Clone(r, editmap.PixelFormat) ;
+			curv_panel.Invalidate() ;
+
+			int psize = 0 ;
+			if (tempmap.PixelFormat == PixelFormat.Format24bppRgb) psize = 3 ;
+			if (tempmap.PixelFormat == PixelFormat.Format32bppArgb) psize = 4 ;
+			if (psize == 0)
+			{
+				return ;
+			}
+
+			Rectangle area = Rectangle.Intersect(therect, r) ;
+			BitmapData bd = tempmap.LockBits(r, ImageLockMode.ReadWrite, tempmap.PixelFormat) ;
+			for (y = area.Top; y < area.Bottom; y++)
+			{
+				byte* p = (byte*) bd.Scan0 + bd.Stride * y + area.Left * psize ;
+				for (x = area.Left; x < area.Right; x++, p += psize)
+				{
+					if ((myreg != null) && !myreg.IsVisible(x, y))
+					{
+						continue ;
+					}
+					// Bytes are blue, green, red.
+					if (bbox.Checked) p[0] = (byte) (p[0] + curv_ary[p[0]]) ;
+					if (gbox.Checked) p[1] = (byte) (p[1] + curv_ary[p[1]]) ;
+					if (rbox.Checked) p[2] = (byte) (p[2] + curv_ary[p[2]]) ;
+				}
+			}
+			tempmap.UnlockBits(bd) ;
+			pictureBox1.Invalidate() ;
+		}
+
+		private void EditTools_Load(object sender, System.EventArgs e)
+		{
+			// The text tab starts with the font dialog's font and colour until one is chosen.
+			if (TalkBack.edit_font == null)
+			{
+				TalkBack.edit_font = fontDialog1.Font ;
+				TalkBack.font_color = fontDialog1.Color ;
+			}
+			textBox.Font = TalkBack.edit_font ;
+			textBox.ForeColor = TalkBack.font_color ;
+			textBox.Text = TalkBack.edit_text ;
+		}
+
+		/// <summary>
+		/// Drops the preview and lets the owner repaint without it; text placing ends with the
+		/// window.
+		/// </summary>
+		private void EditTools_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		{
+			TalkBack.setting_text = false ;
+			tempmap = editmap ;
+			edit_accept = false ;
+			TalkBack.activeForm = 1 ;
+			if (this.Owner != null)
+			{
+				this.Owner.Invalidate() ;
+			}
+		}
+
+		private void EditTools_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
+		{
+			ctrl_key = e.Control ;
+			shift_key = e.Shift ;
+			pictureBox1.Invalidate() ;
+		}
+
+		private void edit_help_Click(object sender, System.EventArgs e)
+		{
+			System.Windows.Forms.Help.ShowHelp(this, System.IO.Path.Combine(Application.StartupPath, "PW2help.chm")) ;
+		}
 	}
 
 

@@ -452,5 +452,261 @@ namespace PixelWrench2
             key2.Close();
             key.Close();
         }
+
+        /// <summary>
+        /// Counts the pixels of amap inside zrect (and areg, when set) into the 256-bin arrays and
+        /// fills the statistics. A selection one pixel high or wide is taken as a line: the
+        /// trace then shows the values along it, and Save Line to File writes them.
+        /// </summary>
+        public unsafe void SendToHisto(Bitmap amap, Rectangle zrect, Region areg)
+        {
+            int psize = 0;
+            this.map = amap;
+            this.therect = Rectangle.Intersect(zrect, new Rectangle(0, 0, amap.Width, amap.Height));
+            this.myreg = areg;
+            this.lum_ary = new a.i();
+            this.red_ary = new a.i();
+            this.grn_ary = new a.i();
+            this.blu_ary = new a.i();
+            this.tenbit_ary = new a.j();
+            this.samplesize = 0;
+            this.totred = this.totgrn = this.totblu = this.totlum = this.tot10bit = 0;
+            this.doing_lines = (this.therect.Width == 1) || (this.therect.Height == 1);
+            this.save_trace_btn.Enabled = this.doing_lines;
+            if (amap.PixelFormat == System.Drawing.Imaging.PixelFormat.Format24bppRgb) psize = 3;
+            if (amap.PixelFormat == System.Drawing.Imaging.PixelFormat.Format32bppArgb) psize = 4;
+            if (psize != 0)
+            {
+                System.Drawing.Imaging.BitmapData bd = amap.LockBits(new Rectangle(0, 0, amap.Width, amap.Height), System.Drawing.Imaging.ImageLockMode.ReadOnly, amap.PixelFormat);
+                for (int y = this.therect.Top; y < this.therect.Bottom; y++)
+                {
+                    byte* p = (byte*)bd.Scan0 + (bd.Stride * y) + (this.therect.Left * psize);
+                    for (int x = this.therect.Left; x < this.therect.Right; x++, p += psize)
+                    {
+                        if ((areg != null) && !areg.IsVisible(x, y))
+                        {
+                            continue;
+                        }
+                        // Soil colour pixels are left out when asked.
+                        if (this.zeroBox.Checked && (p[2] == TalkBack.soil_color.R) && (p[1] == TalkBack.soil_color.G) && (p[0] == TalkBack.soil_color.B))
+                        {
+                            continue;
+                        }
+                        int lum = ((12 * p[2]) + (64 * p[1]) + (32 * p[0])) / 108;
+                        // Bayer samples: red sits on even rows and columns, blue on odd ones, green
+                        // on the rest; each channel counts only its own sites.
+                        bool bayer = this.bayerBox.Checked;
+                        if (!bayer || (((x & 1) == 0) && ((y & 1) == 0))) { this.red_ary[p[2]]++; this.totred += p[2]; }
+                        if (!bayer || (((x ^ y) & 1) == 1)) { this.grn_ary[p[1]]++; this.totgrn += p[1]; }
+                        if (!bayer || (((x & 1) == 1) && ((y & 1) == 1))) { this.blu_ary[p[0]]++; this.totblu += p[0]; }
+                        this.lum_ary[lum]++;
+                        this.totlum += lum;
+                        // The raw 10-bit value these images carry as 5G - B.
+                        int ten = (5 * p[1]) - p[0];
+                        if ((ten >= 0) && (ten < 1024)) { this.tenbit_ary[ten]++; this.tot10bit += ten; }
+                        this.samplesize++;
+                    }
+                }
+                amap.UnlockBits(bd);
+            }
+            this.area = this.samplesize;
+
+            float ml = this.Mean(this.lum_ary), mr = this.Mean(this.red_ary), mg = this.Mean(this.grn_ary), mb = this.Mean(this.blu_ary);
+            float sl = this.Std(this.lum_ary, ml);
+            this.lum_lab.Text = "Lum: " + ml.ToString("0.0");
+            this.redlab = "Red: " + mr.ToString("0.0");
+            this.grnlab = "Grn: " + mg.ToString("0.0");
+            this.blulab = "Blue: " + mb.ToString("0.0");
+            this.red_lab.Text = this.redlab;
+            this.grn_lab.Text = this.grnlab;
+            this.blu_lab.Text = this.blulab;
+            this.std_lum.Text = sl.ToString("0.00");
+            this.std_red.Text = this.Std(this.red_ary, mr).ToString("0.00");
+            this.std_grn.Text = this.Std(this.grn_ary, mg).ToString("0.00");
+            this.std_blu.Text = this.Std(this.blu_ary, mb).ToString("0.00");
+            this.samp_size.Text = this.samplesize.ToString();
+            this.snrLabel.Text = (sl > 0f) ? (ml / sl).ToString("0.00") : "-";
+            // NIR in the red channel and red in the green one.
+            this.label4.Text = ((mr + mg) > 0f) ? ((mr - mg) / (mr + mg)).ToString("0.000") : "0";
+            this.label9.Text = "";
+            this.label10.Text = "";
+            if (this.doing_lines)
+            {
+                int n = Math.Max(this.therect.Width, this.therect.Height);
+                double res = (TalkBack.Spatial_res > 0.0) ? TalkBack.Spatial_res : 1.0;
+                this.label9.Text = (n * res).ToString("0.##");
+                this.label10.Text = (Math.Atan2(this.therect.Height - 1, this.therect.Width - 1) * 180.0 / Math.PI).ToString("0");
+            }
+            this.pictureBox1.Invalidate();
+        }
+
+        private float Mean(a.i ary)
+        {
+            float n = 0f, t = 0f;
+            for (int k = 0; k < 256; k++) { n += ary[k]; t += ary[k] * k; }
+            return (n > 0f) ? (t / n) : 0f;
+        }
+
+        private float Std(a.i ary, float mean)
+        {
+            float n = 0f, t = 0f;
+            for (int k = 0; k < 256; k++) { n += ary[k]; t += ary[k] * (k - mean) * (k - mean); }
+            return (n > 0f) ? (float)Math.Sqrt(t / n) : 0f;
+        }
+
+        /// <summary>
+        /// The pixel at step k of the line (0 .. length - 1) from the top-left to the
+        /// bottom-right of therect.
+        /// </summary>
+        private Color LinePixel(int k)
+        {
+            int n = Math.Max(this.therect.Width, this.therect.Height);
+            int x = this.therect.X + ((n > 1) ? ((k * (this.therect.Width - 1)) / (n - 1)) : 0);
+            int y = this.therect.Y + ((n > 1) ? ((k * (this.therect.Height - 1)) / (n - 1)) : 0);
+            return this.map.GetPixel(x, y);
+        }
+
+        private void pictureBox1_Paint(object sender, PaintEventArgs e)
+        {
+            if (this.lum_ary == null)
+            {
+                return;
+            }
+            Graphics g = e.Graphics;
+            CheckBox[] boxes = new CheckBox[] { this.l_box, this.r_box, this.g_box, this.b_box };
+            Pen[] pens = new Pen[] { Pens.Silver, Pens.Red, Pens.Green, Pens.Blue };
+            if (this.doing_lines)
+            {
+                // The line profile: position across, value up.
+                int n = Math.Max(this.therect.Width, this.therect.Height);
+                Point[][] trace = new Point[4][];
+                for (int c = 0; c < 4; c++) trace[c] = new Point[n];
+                for (int k = 0; k < n; k++)
+                {
+                    Color col = this.LinePixel(k);
+                    int px = (n > 1) ? ((k * 255) / (n - 1)) : 0;
+                    trace[0][k] = new Point(px, 255 - (((12 * col.R) + (64 * col.G) + (32 * col.B)) / 108));
+                    trace[1][k] = new Point(px, 255 - col.R);
+                    trace[2][k] = new Point(px, 255 - col.G);
+                    trace[3][k] = new Point(px, 255 - col.B);
+                }
+                for (int c = 0; c < 4; c++)
+                {
+                    if (boxes[c].Checked && (n > 1)) g.DrawLines(pens[c], trace[c]);
+                }
+            }
+            else
+            {
+                a.i[] arys = new a.i[] { this.lum_ary, this.red_ary, this.grn_ary, this.blu_ary };
+                // Scaled to the largest count of the checked traces.
+                int max = 1;
+                for (int c = 0; c < 4; c++)
+                {
+                    for (int k = 0; boxes[c].Checked && (k < 256); k++) max = Math.Max(max, arys[c][k]);
+                }
+                for (int k = 0; (k < 256) && this.l_box.Checked; k++)
+                {
+                    g.DrawLine(Pens.Silver, k, 255, k, 255 - ((this.lum_ary[k] * 255) / max));
+                }
+                for (int c = 1; c < 4; c++)
+                {
+                    if (!boxes[c].Checked) continue;
+                    Point[] pts = new Point[256];
+                    for (int k = 0; k < 256; k++) pts[k] = new Point(k, 255 - ((arys[c][k] * 255) / max));
+                    g.DrawLines(pens[c], pts);
+                }
+            }
+            // The markers set through doline.
+            if (this.val1 > 0) g.DrawLine(Pens.Black, this.val1, 0, this.val1, 255);
+            if (this.val2 > 0) g.DrawLine(Pens.Black, this.val2, 0, this.val2, 255);
+        }
+
+        private void pictureBox1_MouseMove(object sender, MouseEventArgs e)
+        {
+            if ((this.lum_ary == null) || (e.X < 0) || (e.X > 255))
+            {
+                return;
+            }
+            if (this.doing_lines)
+            {
+                int n = Math.Max(this.therect.Width, this.therect.Height);
+                int k = (e.X * (n - 1)) / 255;
+                Color col = this.LinePixel(k);
+                this.val_lab.Text = k.ToString() + "\n" + col.R + "," + col.G + "," + col.B;
+                return;
+            }
+            this.val_lab.Text = e.X.ToString() + "\n" + this.lum_ary[e.X].ToString();
+        }
+
+        /// <summary>
+        /// Writes the line's values, one step a row: position, red, green, blue, luminance.
+        /// </summary>
+        private void save_trace_btn_Click(object sender, EventArgs e)
+        {
+            this.saveFileDialog1.Filter = "Text (*.txt)|*.txt|All files (*.*)|*.*";
+            if (this.saveFileDialog1.ShowDialog() != DialogResult.OK)
+            {
+                return;
+            }
+            int n = Math.Max(this.therect.Width, this.therect.Height);
+            using (System.IO.StreamWriter w = new System.IO.StreamWriter(this.saveFileDialog1.FileName))
+            {
+                for (int k = 0; k < n; k++)
+                {
+                    Color col = this.LinePixel(k);
+                    w.WriteLine(k + "\t" + col.R + "\t" + col.G + "\t" + col.B + "\t" + (((12 * col.R) + (64 * col.G) + (32 * col.B)) / 108));
+                }
+            }
+        }
+
+        private void HistoForm_Closing(object sender, CancelEventArgs e)
+        {
+            // Stored as strings, as Load reads them.
+            Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software").CreateSubKey("Lanrolia").CreateSubKey("PixelWrench2");
+            key.SetValue("HistoLeft", this.Left.ToString());
+            key.SetValue("HistoTop", this.Top.ToString());
+            key.SetValue("Histo_ISC", this.zeroBox.Checked.ToString());
+            key.SetValue("Histo_PB", this.bayerBox.Checked.ToString());
+            key.Close();
+        }
+
+        private void HistoForm_MouseLeave(object sender, EventArgs e)
+        {
+            if (this.Owner != null)
+            {
+                this.Owner.Activate();
+            }
+        }
+    }
+}
+
+namespace a
+{
+    /// <summary>
+    /// A 256-bin histogram.
+    /// </summary>
+    public class i
+    {
+        private int[] bins = new int[256];
+
+        public int this[int n]
+        {
+            get { return this.bins[n]; }
+            set { this.bins[n] = value; }
+        }
+    }
+
+    /// <summary>
+    /// A 1024-bin histogram, for 10-bit values.
+    /// </summary>
+    public class j
+    {
+        private int[] bins = new int[1024];
+
+        public int this[int n]
+        {
+            get { return this.bins[n]; }
+            set { this.bins[n] = value; }
+        }
     }
 }
