@@ -2711,10 +2711,14 @@ namespace PixelWrench2
 				set[x] = true ;
 			}
 
-			// Levels the stroke did not reach keep their value at the ends and are joined by
-			// straight lines in between.
-			if (!set[0]) { outv[0] = 0 ; set[0] = true ; }
-			if (!set[255]) { outv[255] = 255 ; set[255] = true ; }
+			// Levels the stroke did not reach take the stroke's nearest end beyond it and are
+			// joined by straight lines in between.
+			for (x = 0; !set[x]; x++) ;
+			outv[0] = outv[x] ;
+			set[0] = true ;
+			for (x = 255; !set[x]; x--) ;
+			outv[255] = outv[x] ;
+			set[255] = true ;
 			last = 0 ;
 			for (i1 = 1; i1 < 256; i1++)
 			{
@@ -2769,10 +2773,11 @@ namespace PixelWrench2
 
 		private void EditTools_Load(object sender, System.EventArgs e)
 		{
-			// The text tab starts with the font dialog's font and colour until one is chosen.
+			// The text tab starts with the font dialog's font and colour until one is chosen. The
+			// font is made again here: Mono's FontDialog gives back 6 point for the 20 pixel one.
 			if (TalkBack.edit_font == null)
 			{
-				TalkBack.edit_font = fontDialog1.Font ;
+				TalkBack.edit_font = new System.Drawing.Font("Arial", 20F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((byte)(0))) ;
 				TalkBack.font_color = fontDialog1.Color ;
 			}
 			textBox.Font = TalkBack.edit_font ;
