@@ -2098,8 +2098,9 @@ namespace PixelWrench2
 			c2 = Color.FromArgb(t2,t2,t2);
 			// Pixels whose red, green and blue all fall between the two grey keys draw as
 			// transparent. The bitmap is drawn onto itself with default SourceOver compositing, so
-			// those pixels stay as they were and only pixels outside the range are tinted.
-			ia.SetColorKey(c2, c3, ColorAdjustType.Bitmap);
+			// those pixels stay as they were and only pixels outside the range are tinted. The key
+			// is made per pixel, since libgdiplus' SetColorKey draws keyed pixels white.
+			Bitmap keyed = ColorKey(tempmap, c2, c3) ;
 
 			ColorMatrix mat = new ColorMatrix();
 
@@ -2142,10 +2143,39 @@ namespace PixelWrench2
 
 			Rectangle r1 = new Rectangle(therect.X,therect.Y,therect.Width,therect.Height);
 
-			g.DrawImage(tempmap,r1,therect.X,therect.Y,therect.Width,therect.Height,GraphicsUnit.Pixel,ia);
+			g.DrawImage(keyed,r1,therect.X,therect.Y,therect.Width,therect.Height,GraphicsUnit.Pixel,ia);
 			pictureBox1.Invalidate();
 			g.Dispose () ;
+			keyed.Dispose () ;
 
+		}
+
+		/// <summary>
+		/// A 32 bit copy of map in which the pixels whose red, green and blue all lie between low
+		/// and high are transparent.
+		/// </summary>
+		public static Bitmap ColorKey(Bitmap map, Color low, Color high)
+		{
+			Rectangle r = new Rectangle(0, 0, map.Width, map.Height) ;
+			// Drawn rather than cloned: libgdiplus' 32 bit clone of a 24 bit bitmap keeps no alpha.
+			Bitmap keyed = new Bitmap(map.Width, map.Height, PixelFormat.Format32bppArgb) ;
+			Graphics g = Graphics.FromImage(keyed) ;
+			g.DrawImage(map, r, r, GraphicsUnit.Pixel) ;
+			g.Dispose () ;
+			BitmapData bd = keyed.LockBits(r, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb) ;
+			int [] px = new int[map.Width * map.Height] ;
+			System.Runtime.InteropServices.Marshal.Copy(bd.Scan0, px, 0, px.Length) ;
+			for (int i = 0; i < px.Length; i++)
+			{
+				Color c = Color.FromArgb(px[i]) ;
+				if ((c.R >= low.R) && (c.R <= high.R) && (c.G >= low.G) && (c.G <= high.G) && (c.B >= low.B) && (c.B <= high.B))
+				{
+					px[i] = 0 ;
+				}
+			}
+			System.Runtime.InteropServices.Marshal.Copy(px, 0, bd.Scan0, px.Length) ;
+			keyed.UnlockBits(bd) ;
+			return keyed ;
 		}
 
 		private void distort_btn_Click(object sender, System.EventArgs e)

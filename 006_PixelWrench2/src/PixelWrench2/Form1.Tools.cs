@@ -191,7 +191,8 @@ namespace PixelWrench2
 
 			if (TalkBack.do_transparent)
 			{
-				clip.MakeTransparent(TalkBack.color);
+				// Keyed per pixel: Mono's MakeTransparent, like SetColorKey, leaves them white.
+				clip = EditTools.ColorKey(clip, TalkBack.color, TalkBack.color);
 			}
 			ColorMatrix mat = new ColorMatrix();
 			mat.Matrix33 = (100 - TalkBack.drop_transparency) / 100;

@@ -7,14 +7,17 @@ using System.Windows.Forms;
 namespace PixelWrench2
 {
 	/// <summary>
-	/// What the image window does under the mouse besides selecting: the text stamp while the edit
-	/// tools' text tab is chosen, clone painting while clone is on, and with Ctrl held the special
-	/// tool of the preferences (1 smear, 2 desaturate, 3 saturate, 4 blur, 5 pick), all with a
-	/// round brush TalkBack.clone_width wide.
+	/// What the image window does under the mouse besides selecting: the text stamp (left click)
+	/// while the edit tools' text tab is chosen, clone painting (left drag) while clone is on, and
+	/// the special tool of the preferences (1 smear, 2 desaturate, 3 saturate, 4 blur, 5 pick)
+	/// with the middle button, which selecting and the right-click menu leave free; the brushes
+	/// are round and TalkBack.clone_width wide.
 	/// </summary>
 	public partial class Kid
 	{
 		private bool tool_down;
+		// The stroke clones (left button with clone on) rather than using the special tool.
+		private bool tool_clone;
 		private Point tool_last;
 		// Source minus target of the clone brush; with cloneAligned it is kept for later strokes.
 		private static Size clone_offset;
@@ -22,19 +25,16 @@ namespace PixelWrench2
 
 		partial void ToolMouseDown(Point p, MouseEventArgs e, ref bool handled)
 		{
-			if (e.Button != MouseButtons.Left)
-			{
-				return;
-			}
-			if (TalkBack.setting_text)
+			if ((e.Button == MouseButtons.Left) && TalkBack.setting_text)
 			{
 				StampText(p);
 				handled = true;
 				return;
 			}
-			if (TalkBack.get_Cloneing() || ((Control.ModifierKeys & Keys.Control) != 0))
+			tool_clone = (e.Button == MouseButtons.Left) && TalkBack.get_Cloneing();
+			if (tool_clone || (e.Button == MouseButtons.Middle))
 			{
-				if (TalkBack.get_Cloneing() && (!TalkBack.cloneAligned || (clone_offset_for != TalkBack.get_CloneSource())))
+				if (tool_clone && (!TalkBack.cloneAligned || (clone_offset_for != TalkBack.get_CloneSource())))
 				{
 					clone_offset = new Size(TalkBack.cloneX - p.X, TalkBack.cloneY - p.Y);
 					clone_offset_for = TalkBack.get_CloneSource();
@@ -102,7 +102,7 @@ namespace PixelWrench2
 				return;
 			}
 
-			if (TalkBack.get_Cloneing())
+			if (tool_clone)
 			{
 				Bitmap src = TalkBack.get_CloneSource();
 				Point s = p + clone_offset;
