@@ -129,7 +129,10 @@ namespace Tests
             Assert.Equal(150, k.map.GetPixel(4, 4).R);
             k.Undo();
             Assert.Equal(100, k.map.GetPixel(4, 4).R);
+            // closing the tools drops the preview
             et.Close();
+            Call(f, "Form1_Paint", f, null);
+            Assert.Null(k.preview);
             f.Dispose();
         }
 
@@ -164,6 +167,12 @@ namespace Tests
             h.SendToHisto(b, new Rectangle(0, 0, 10, 10), new Region(new Rectangle(0, 0, 5, 10)));
             Assert.Equal(50, h.red_ary[200]);
             Assert.Equal(0, h.red_ary[0]);
+            // the position is kept as strings, which Load reads back
+            h.Show();
+            h.Close();
+            var again = new HistoForm();
+            again.Show();
+            again.Close();
         }
 
         [Fact]
