@@ -1611,7 +1611,7 @@ namespace PixelWrench2
 			double realang ;
 			double xcos_val,ysin_val ;
 
-			// Maps slider 1..199 to -178..20 degrees; the default of 100 gives -79.
+			// Maps slider 0..358 (the range set_action_Click gives it) to -179..179 degrees.
 			realang = ((double)trackBar1.Value - 179) ;
 
 			// Ctrl gives tenth-degree steps, except when action is 9.
