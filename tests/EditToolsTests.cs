@@ -176,34 +176,35 @@ namespace Tests
         }
 
         [Fact]
-        public void SpecialToolsWorkUnderTheMiddleButton()
+        public void SpecialToolsWorkWithCtrlHeld()
         {
             var f = new Form1();
             TalkBack.SetCloneing(false);
             TalkBack.clone_width = 6;
             var k = Image(f, Flat(20, 20, Color.FromArgb(200, 100, 100)));
             using (var g = Graphics.FromImage(k.map)) g.FillRectangle(Brushes.Black, 10, 0, 10, 20);
+            k.ctrl_key = true;
 
             TalkBack.special_tool = 5;
-            Mouse(k, MouseButtons.Middle, new Point(3, 3));
+            Mouse(k, MouseButtons.Left, new Point(3, 3));
             Assert.Equal(Color.FromArgb(200, 100, 100).ToArgb(), TalkBack.color.ToArgb());
 
             TalkBack.special_tool = 2;
-            Mouse(k, MouseButtons.Middle, new Point(4, 4));
+            Mouse(k, MouseButtons.Left, new Point(4, 4));
             Color d = k.map.GetPixel(4, 4);
             Assert.True(d.R - d.G < 100, "desaturate");
 
             TalkBack.special_tool = 3;
-            Mouse(k, MouseButtons.Middle, new Point(4, 14));
+            Mouse(k, MouseButtons.Left, new Point(4, 14));
             Color s = k.map.GetPixel(4, 14);
             Assert.True(s.R - s.G > 100, "saturate");
 
             TalkBack.special_tool = 4;
-            Mouse(k, MouseButtons.Middle, new Point(10, 10));
+            Mouse(k, MouseButtons.Left, new Point(10, 10));
             Assert.InRange(k.map.GetPixel(10, 10).R, 1, 199);
 
             TalkBack.special_tool = 1;
-            Mouse(k, MouseButtons.Middle, new Point(6, 4), new Point(8, 4), new Point(10, 4), new Point(12, 4));
+            Mouse(k, MouseButtons.Left, new Point(6, 4), new Point(8, 4), new Point(10, 4), new Point(12, 4));
             Assert.True(k.map.GetPixel(12, 4).R > 0, "smear");
             k.Undo();
             Assert.Equal(0, k.map.GetPixel(12, 4).R);
@@ -323,7 +324,8 @@ namespace Tests
             TalkBack.clone_width = 10;
             TalkBack.special_tool = 4;
             var k = WithClipboard(f, Color.FromArgb(100, 100, 100), Color.FromArgb(10, 10, 10), 4);
-            Mouse(k, MouseButtons.Middle, new Point(0, 0), new Point(9, 9));
+            k.ctrl_key = true;
+            Mouse(k, MouseButtons.Left, new Point(0, 0), new Point(9, 9));
             Call(f, "subtractItem_Click", null, EventArgs.Empty);
             Assert.Equal(90, k.map.GetPixel(3, 3).R);
             Assert.Equal(100, k.map.GetPixel(5, 5).R);

@@ -10,8 +10,8 @@ namespace PixelWrench2
 	/// What the image window does under the mouse besides selecting: the text stamp (left click)
 	/// while the edit tools' text tab is chosen, clone painting (left drag) while clone is on, and
 	/// the special tool of the preferences (1 smear, 2 desaturate, 3 saturate, 4 blur, 5 pick)
-	/// with the middle button, which selecting and the right-click menu leave free; the brushes
-	/// are round and TalkBack.clone_width wide.
+	/// with Ctrl held (ctrl_key, which the main window's keys set); the brushes are round and
+	/// TalkBack.clone_width wide.
 	/// </summary>
 	public partial class Kid
 	{
@@ -32,7 +32,7 @@ namespace PixelWrench2
 				return;
 			}
 			tool_clone = (e.Button == MouseButtons.Left) && TalkBack.get_Cloneing();
-			if (tool_clone || (e.Button == MouseButtons.Middle))
+			if (tool_clone || ((e.Button == MouseButtons.Left) && ctrl_key))
 			{
 				if (tool_clone && (!TalkBack.cloneAligned || (clone_offset_for != TalkBack.get_CloneSource())))
 				{
