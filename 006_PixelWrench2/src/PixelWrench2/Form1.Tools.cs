@@ -28,7 +28,12 @@ namespace PixelWrench2
 					other.Invalidate();
 				}
 			}
-			if ((etools != null) && (etools.Visible == true)) etools.SendUpdateToEdit(k.map, k.rect, k.region);
+			if ((etools != null) && (etools.Visible == true))
+			{
+				etools.SendUpdateToEdit(k.map, k.rect, k.region);
+				// SendUpdateToEdit leaves the repaint to its caller.
+				etools.Invalidate(true);
+			}
 			if ((histo != null) && (histo.Visible == true)) histo.SendToHisto(k.map, k.rect, k.region);
 		}
 
