@@ -32,14 +32,14 @@ public class DCM
         uPhi = (short*)Module1.@new((uint)(rowLength * 2));
 
         // set bit position
-        Module1.bs = 31;
+        Module1.fb = 31;
 
         ushort N = (ushort)(rowLength / 2);
 
         for (i = 0; i < numberBlocks; i++)
         {
             // uncompress this block
-            compressedBlockLength = (ushort)Module1.us(cBlock, N, uPhi);
+            compressedBlockLength = (ushort)Module1.DecodeDiffRow(cBlock, N, uPhi);
             cBlock += compressedBlockLength;
 
             for (j = 0, deltas = uPhi, Phi = (short)(1 << (bitDepth - 1)), bits = bitmap + i * rowLength; j < N; j++)
@@ -51,7 +51,7 @@ public class DCM
                 bits += 2;
             }
 
-            compressedBlockLength = (ushort)Module1.us(cBlock, N, uPhi);
+            compressedBlockLength = (ushort)Module1.DecodeDiffRow(cBlock, N, uPhi);
             cBlock += compressedBlockLength;
 
             for (j = 0, deltas = uPhi, Phi = (short)(1 << (bitDepth - 1)), bits = bitmap + i * rowLength + 1; j < N; j++)
