@@ -75,9 +75,33 @@ namespace Tests
             Assert.Equal(2, TalkBack.activeForm);
             Assert.Equal(routine, TalkBack.index_type);
             Assert.False(t.index_accept);
-            if (routine == "ndvi") Assert.Equal(170, t.GetTempFromIndex().GetPixel(1, 0).B);
             if (routine == "canopy") Assert.Equal(Color.FromArgb(1, 2, 3).ToArgb(), t.GetTempFromIndex().GetPixel(1, 0).ToArgb());
             Assert.Equal(Color.FromArgb(50, 0, 100).ToArgb(), b.GetPixel(1, 0).ToArgb());
+        }
+
+        [Fact]
+        public void IndexToolsPreviewAndOkReachTheActiveImageThroughTheMainWindowsPaint()
+        {
+            var f = new Form1();
+            var b = new Bitmap(2, 1, PixelFormat.Format24bppRgb);
+            b.SetPixel(1, 0, Color.FromArgb(50, 0, 100));
+            f.kid = new Kid(f, b, 1, "New", "", new PropertyItem[0], false);
+            Call(f, "openindex_Click", f, EventArgs.Empty);
+            Set(f.itools, "index_box", "SelectedItem", "ndvi");
+
+            Call(f.itools, "preview_btn_Click", f.itools, EventArgs.Empty);
+            Call(f, "Form1_Paint", f, null);
+            Assert.Equal(170, f.kid.preview.GetPixel(1, 0).B);
+            Assert.Equal(100, f.kid.map.GetPixel(1, 0).B);
+            Assert.Equal(0, TalkBack.activeForm);
+
+            Call(f.itools, "ok_btn_Click", f.itools, EventArgs.Empty);
+            Call(f, "Form1_Paint", f, null);
+            Assert.Null(f.kid.preview);
+            Assert.Equal(170, f.kid.map.GetPixel(1, 0).B);
+            f.kid.Undo();
+            Assert.Equal(100, f.kid.map.GetPixel(1, 0).B);
+            f.itools.Close();
         }
 
         [Theory]

@@ -36,13 +36,13 @@ namespace PixelWrench2
 		partial void IndexToolsPaint()
 		{
 			TalkBack.activeForm = 0;
-			if ((kid == null) || (itools == null))
+			if ((kid == null) || kid.IsDisposed || (itools == null))
 				return;
 			if (itools.index_accept)
 			{
+				kid.preview = null;
 				kid.SaveUndo();
 				kid.SetMap(itools.GetFromIndex());
-				kid.preview = null;
 			}
 			else
 			{
