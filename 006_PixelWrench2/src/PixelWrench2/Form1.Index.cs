@@ -159,12 +159,12 @@ namespace PixelWrench2
 			if (kid == null)
 				return;
 			bool compress = (sender == makeHAWKRAW);
-			saveFileDialog1.Filter = compress ? "DCM files (*.DCM)|*.DCM" : "RAW files (*.RAW)|*.RAW";
 			saveFileDialog1.InitialDirectory = SaveDir;
 			if (saveFileDialog1.ShowDialog() == DialogResult.OK)
 			{
+				// the extension is what Open goes by
 				SaveDir = Path.GetDirectoryName(saveFileDialog1.FileName);
-				WriteCameraFile(saveFileDialog1.FileName, kid.map, compress);
+				WriteCameraFile(Path.ChangeExtension(saveFileDialog1.FileName, compress ? ".DCM" : ".RAW"), kid.map, compress);
 			}
 		}
 
@@ -344,28 +344,26 @@ namespace PixelWrench2
 		{
 			if (kid == null)
 				return;
-			saveFileDialog1.Filter = "TIF files (*.TIF)|*.TIF";
 			saveFileDialog1.InitialDirectory = SaveDir;
 			if (saveFileDialog1.ShowDialog() == DialogResult.OK)
 			{
 				SaveDir = Path.GetDirectoryName(saveFileDialog1.FileName);
-				WriteMcaTif(saveFileDialog1.FileName, new ushort[][] { GetPlane(kid.map, 0), GetPlane(kid.map, 1), GetPlane(kid.map, 2) }, kid.map.Width, kid.map.Height);
+				WriteMcaTif(Path.ChangeExtension(saveFileDialog1.FileName, ".TIF"), new ushort[][] { GetPlane(kid.map, 0), GetPlane(kid.map, 1), GetPlane(kid.map, 2) }, kid.map.Width, kid.map.Height);
 			}
 		}
 
 		// Build TIF: several chosen images, one grey plane each, in the first one's size
 		private void buildTif_Click(object sender, System.EventArgs e)
 		{
-			openFileDialog1.Filter = "Images|*.*";
 			openFileDialog1.InitialDirectory = OpenDir;
 			if (openFileDialog1.ShowDialog() != DialogResult.OK)
 				return;
-			saveFileDialog1.Filter = "TIF files (*.TIF)|*.TIF";
+			OpenDir = Path.GetDirectoryName(openFileDialog1.FileName);
 			saveFileDialog1.InitialDirectory = SaveDir;
 			if (saveFileDialog1.ShowDialog() == DialogResult.OK)
 			{
 				SaveDir = Path.GetDirectoryName(saveFileDialog1.FileName);
-				BuildTif(openFileDialog1.FileNames, saveFileDialog1.FileName);
+				BuildTif(openFileDialog1.FileNames, Path.ChangeExtension(saveFileDialog1.FileName, ".TIF"));
 			}
 		}
 
@@ -389,10 +387,10 @@ namespace PixelWrench2
 		// TIF Export: chosen camera files each become a one-plane TIF beside them
 		private void tifExport_launch_Click(object sender, System.EventArgs e)
 		{
-			openFileDialog1.Filter = "Camera files (*.RAW;*.DCM)|*.RAW;*.DCM;*.raw;*.dcm";
 			openFileDialog1.InitialDirectory = OpenDir;
 			if (openFileDialog1.ShowDialog() == DialogResult.OK)
 			{
+				OpenDir = Path.GetDirectoryName(openFileDialog1.FileName);
 				TalkBack.StatBarText(TifExport(openFileDialog1.FileNames) + " TIF files written", 1);
 			}
 		}
