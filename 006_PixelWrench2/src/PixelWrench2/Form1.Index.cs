@@ -370,12 +370,14 @@ namespace PixelWrench2
 		internal void BuildTif(string[] files, string path)
 		{
 			ushort[][] planes = new ushort[files.Length][];
+			PropertyItem[] props;
 			Bitmap first = null;
 			for (int k = 0; k < files.Length; k++)
 			{
-				Bitmap b = null;
-				ReadCameraFile(files[k], ref b);
-				if (b == null) b = new Bitmap(files[k]);
+				// a file that cannot be read is named in the status bar, and no TIF is made
+				Bitmap b = ReadImage(files[k], out props);
+				if (b == null)
+					return;
 				if (first == null) first = b;
 				// planes of another size are drawn to the first one's
 				if (b.Size != first.Size) b = new Bitmap(b, first.Size);
