@@ -49,10 +49,18 @@ namespace Tests
             Application.DoEvents();
         }
 
-        void Restart()
+        void Stop()
         {
             if (form.Visible) form.Close();
             form.Dispose();
+            // The closed windows' last events (the preferences' own Closing writes the registry)
+            // are handled before a test changes what they would write.
+            Application.DoEvents();
+        }
+
+        void Restart()
+        {
+            Stop();
             Start();
         }
 
@@ -74,12 +82,12 @@ namespace Tests
             Get<CheckBox>(prefs, "LZWbox").Checked = true;
             Click("spec_choice_item_Click", Get<MenuItem>("blur_item"));
             // Left open at exit, so it comes back with the next start.
-            form.Close();
+            Stop();
             TalkBack.new_width = 0;
             TalkBack.monitor_gamma = 0;
             TalkBack.tif_compression = 0;
             TalkBack.special_tool = 0;
-            Restart();
+            Start();
             Assert.Equal(321, TalkBack.new_width);
             Assert.Equal(0.5f, TalkBack.monitor_gamma);
             Assert.Equal(2, TalkBack.tif_compression);
