@@ -322,6 +322,55 @@ namespace Tests
             Assert.False(File.Exists(Path.Combine(tmp, "TTC00001.GPS")));
         }
 
+        // Time Sort with these folders chosen in its two folder dialogs: while each runs, a timer sets
+        // its path and presses its OK button, as a user would.
+        void TimeSort(string source, string target)
+        {
+            var dlg = Get<FolderBrowserDialog>("folderBrowserDialog1");
+            const BindingFlags any = BindingFlags.Instance | BindingFlags.NonPublic;
+            string done = null;
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                if (!((Form)typeof(CommonDialog).GetField("form", any).GetValue(dlg)).Visible || dlg.Description == done) return;
+                done = dlg.Description;
+                dlg.SelectedPath = done.Contains("Source") ? source : target;
+                ((Button)typeof(FolderBrowserDialog).GetField("okButton", any).GetValue(dlg)).PerformClick();
+            };
+            timer.Start();
+            try { Click("convertSnap_Click", "convertSnap"); }
+            finally { timer.Dispose(); }
+        }
+
+        // An MCA file set: the master and a slave shot the given seconds after it, under the slave's own number.
+        string[] FileSet(int slaveSeconds)
+        {
+            string source = Directory.CreateDirectory(Path.Combine(tmp, "set")).FullName;
+            string target = Directory.CreateDirectory(Path.Combine(tmp, "sorted")).FullName;
+            var shot = new DateTime(2020, 5, 1, 12, 0, 0, DateTimeKind.Utc);
+            File.WriteAllText(Path.Combine(source, "TTC000003.RAW"), "master");
+            File.WriteAllText(Path.Combine(source, "TTC100042.RAW"), "slave");
+            File.SetLastWriteTimeUtc(Path.Combine(source, "TTC000003.RAW"), shot);
+            File.SetLastWriteTimeUtc(Path.Combine(source, "TTC100042.RAW"), shot.AddSeconds(slaveSeconds));
+            TimeSort(source, target);
+            return Directory.GetFiles(target).Select(Path.GetFileName).OrderBy(n => n).ToArray();
+        }
+
+        [Fact]
+        public void TimeSortCopiesTheMasterAndItsSlaveUnderTheMastersNumber()
+        {
+            Assert.Equal(new[] { "TTC000003.RAW", "TTC100003.RAW" }, FileSet(1));
+            Assert.Equal("slave", File.ReadAllText(Path.Combine(tmp, "sorted", "TTC100003.RAW")));
+            Assert.Contains("Process Complete. Copied 1 matching slave images", Listed());
+        }
+
+        [Fact]
+        public void TimeSortLeavesASlaveOutsideTheTolerance()
+        {
+            Assert.Equal(new[] { "TTC000003.RAW" }, FileSet(2));
+            Assert.Contains("Process Complete. Copied 0 matching slave images", Listed());
+        }
+
         [Fact]
         public void ClosingWritesTheToolsOwnLogInTheLastTarget()
         {

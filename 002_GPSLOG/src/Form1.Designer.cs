@@ -3369,7 +3369,7 @@ namespace GPSLOG
                             }
                         }
                     }
-                    this.progressBar1.Value = (int)((double)masterIndex / (double)(masterFileNames.Length - 1) * 100d);
+                    this.progressBar1.Value = (int)((double)masterIndex / (double)global::System.Math.Max(masterFileNames.Length - 1, 1) * 100d);
                 }
                 this.listBox1.Items.Add("");
                 this.listBox1.Items.Add(String.Concat("Process Complete. Copied ", matchedCount.ToString(), " matching slave images"));
