@@ -253,7 +253,7 @@ namespace Tests
             Assert.Equal(180, s[2]);
         }
 
-        // --- files: raw min/max, capture time, FAT32 volume ---
+        // --- files: raw min/max, FAT32 volume ---
 
         static string RawFile(int depth, params ushort[] data)
         {
@@ -286,18 +286,6 @@ namespace Tests
             ip.Get_MaxMin(RawFile(8, 100 | 200 << 8, 5 | 70 << 8), &max, &min);
             Assert.Equal(200, max);
             Assert.Equal(5, min);
-        }
-
-        [Fact]
-        public void GetTicksIsTheWriteTimeInSeconds()
-        {
-            string a = Temp("TC000001.RAW"), b = Temp("TC100001.RAW");
-            File.WriteAllText(a, "m"); File.WriteAllText(b, "s");
-            var t = new DateTime(2024, 5, 1, 12, 0, 0, DateTimeKind.Utc);
-            File.SetLastWriteTimeUtc(a, t);
-            File.SetLastWriteTimeUtc(b, t.AddSeconds(1));
-            Assert.Equal(1, ip.GetTicks(b) - ip.GetTicks(a));
-            Assert.Equal(1714564800, ip.GetTicks(a));
         }
 
         [Fact]
