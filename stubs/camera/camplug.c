@@ -9,7 +9,7 @@
  *   CAMERA_LOG    file that gets one line per request, so a run shows what reached the camera.
  * Commands: 0 hook-up (unit in slot 2; a reply text and the unit's image count back),
  * 8 status ("V" and the firmware version as four hex digits), 11 store firmware (slot 3 is the
- * file's path; the file is read and its build number, the four digits before ".bin", becomes
+ * file's path; the file must open, and its build number, the four digits before ".bin", becomes
  * the unit's version), 17 fast shot (the unit's image count goes up). Any other command is
  * logged only.
  * Built by the build (Directory.Build.targets, UsesCamera) into bin/libcamplug.so.
