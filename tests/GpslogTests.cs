@@ -274,7 +274,7 @@ namespace Tests
         public void EraseEmptiesTheImageFoldersAndKeepsTheSettings()
         {
             Info();
-            Click("button3_Click", "button2");
+            Click("button3_Click", "button3");
             Assert.Empty(Directory.GetFiles("/J/TTCMCA0"));
             Assert.Equal(new[] { "/L/ADC/ALARMS.TXT" }, Directory.GetFiles("/L/ADC"));
             Assert.True(File.Exists("/L/SETTINGS.TXT"));

@@ -99,11 +99,6 @@ namespace GPSLOG
 
         private void button3_Click(object sender, global::System.EventArgs e)
         {
-            // "Erase files after transfer" (sender button2) and a batch start are the confirmation themselves.
-            if (sender != this.button2 && this.batchstart != true && global::System.Windows.Forms.MessageBox.Show("Erase all image and log files from the cameras?", "Erase Camera", global::System.Windows.Forms.MessageBoxButtons.YesNo, global::System.Windows.Forms.MessageBoxIcon.Warning) != global::System.Windows.Forms.DialogResult.Yes)
-            {
-                return;
-            }
             string[] patterns = new string[] { "*.DCM", "*.RAW", "*.DCS", "*.RWS", "*.LOG" };
             string[] report = new string[this.cam_count];
             for (int camera = 0; camera < this.cam_count; camera++)
