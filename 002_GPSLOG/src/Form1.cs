@@ -229,7 +229,6 @@ namespace GPSLOG
             this.listBox4.Enabled = true;
             this.gps_dBox.Enabled = true;
             this.gps_hBox.Enabled = true;
-            this.capture_SelectedIndexChanged(sender, e);
         }
 
         // A list entry by number; a number the list does not hold is refused like a value that does not parse
