@@ -4,35 +4,23 @@ namespace System.Speech.Synthesis
 {
     public enum VoiceGender
     {
-        NotSet,
-        Male,
-        Female,
-        Neutral
+        Female
     }
 
     public enum VoiceAge
     {
-        NotSet,
-        Child = 10,
-        Teen = 15,
-        Adult = 30,
-        Senior = 65
+        Teen
     }
 
     public sealed class SpeechSynthesizer
     {
-        private VoiceGender gender;
-        private VoiceAge age;
-
         public int Volume { get; set; } = 100;
 
         public int Rate { get; set; }
 
-        // There is one voice: the hints are kept and change nothing.
+        // There is one voice, so the hints have nothing to choose from.
         public void SelectVoiceByHints(VoiceGender gender, VoiceAge age)
         {
-            this.gender = gender;
-            this.age = age;
         }
 
         public void Speak(string textToSpeak)
