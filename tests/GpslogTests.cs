@@ -121,6 +121,7 @@ namespace Tests
             Assert.Contains("Camera type is: MCA SLAVE 1", listed);
             Assert.Contains("Camera type is: ADC CAMERA", listed);
             Assert.Contains("3 images on drive", listed);
+            Assert.Contains("1 logs on drive", listed);
             Assert.Contains("Image folder is /L/ADC", listed);
             Assert.Equal(new[] { "/J/TTCMCA0", "/K/TTCMCA1", "/L/ADC" }, Get<string[]>("valid_drives").OrderBy(s => s));
             Assert.Equal("TTCDISK8", Get<ListBox>("listBox3").SelectedItem);

@@ -2101,10 +2101,6 @@ namespace GPSLOG
                                             for (int fileIndex = 0; fileIndex < folderFiles.Length; fileIndex++)
                                             {
                                                 string extension = global::System.IO.Path.GetExtension(folderFiles[fileIndex].ToUpper());
-                                                if (extension.EndsWith("LOG"))
-                                                {
-                                                    logCount = logCount + 1;
-                                                }
                                                 if (extension.EndsWith("DCM") || extension.EndsWith("RAW") || extension.EndsWith("DCS") || extension.EndsWith("RWS"))
                                                 {
                                                     imageCount = imageCount + 1;
