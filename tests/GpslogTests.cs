@@ -252,11 +252,14 @@ namespace Tests
             var shot = new DateTime(2020, 5, 1, 12, 0, 0);
             File.SetLastWriteTime("/J/TTCMCA0/TTC00001.RAW", shot);
             File.SetCreationTime("/J/TTCMCA0/TTC00001.RAW", shot);
+            // the card with the log first: the progress takes every card's logs, not the last card's only
+            Environment.SetEnvironmentVariable("CAMERA_CARDS", "/L/=TTCDISK0;/J/=TTCDISK8;/K/=TTCDISK1");
             Info();
             Transfer();
             Assert.Equal(7, Directory.GetFiles(tmp, "*.RAW").Length);
             Assert.Equal(shot, File.GetLastWriteTime(Path.Combine(tmp, "TTC00001.RAW")));
             Assert.Contains(Listed(), l => l.StartsWith("Transferred 8 files"));
+            Assert.DoesNotContain(Listed(), l => l.StartsWith("Write Error"));
         }
 
         [Fact]

@@ -2153,7 +2153,7 @@ namespace GPSLOG
                             this.label14.Text = "Exposure (uSec.)";
                         }
                         string currentDirectory = global::System.IO.Directory.GetCurrentDirectory();
-                        this.all_images = this.all_images + imageCount;
+                        this.all_images = this.all_images + imageCount + logCount;
                         string cameraType = " ";
                         if (volumeLabel.Contains("TTCDISK0"))
                         {
@@ -2240,7 +2240,6 @@ namespace GPSLOG
                     }
                 }
                 global::System.Array.Resize<global::System.String>(ref this.valid_drives, this.cam_count);
-                this.all_images = this.all_images + logCount;
                 if (this.cam_count > 0)
                 {
                     this.button2.Enabled = true;
