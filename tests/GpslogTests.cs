@@ -121,6 +121,7 @@ namespace Tests
             Assert.Contains("Camera type is: MCA SLAVE 1", listed);
             Assert.Contains("Camera type is: ADC CAMERA", listed);
             Assert.Contains("3 images on drive", listed);
+            Assert.Contains("1 logs on drive", listed);
             Assert.Contains("Image folder is /L/ADC", listed);
             Assert.Equal(new[] { "/J/TTCMCA0", "/K/TTCMCA1", "/L/ADC" }, Get<string[]>("valid_drives").OrderBy(s => s));
             Assert.Equal("TTCDISK8", Get<ListBox>("listBox3").SelectedItem);
@@ -251,11 +252,14 @@ namespace Tests
             var shot = new DateTime(2020, 5, 1, 12, 0, 0);
             File.SetLastWriteTime("/J/TTCMCA0/TTC00001.RAW", shot);
             File.SetCreationTime("/J/TTCMCA0/TTC00001.RAW", shot);
+            // the card with the log first: the progress takes every card's logs, not the last card's only
+            Environment.SetEnvironmentVariable("CAMERA_CARDS", "/L/=TTCDISK0;/J/=TTCDISK8;/K/=TTCDISK1");
             Info();
             Transfer();
             Assert.Equal(7, Directory.GetFiles(tmp, "*.RAW").Length);
             Assert.Equal(shot, File.GetLastWriteTime(Path.Combine(tmp, "TTC00001.RAW")));
             Assert.Contains(Listed(), l => l.StartsWith("Transferred 8 files"));
+            Assert.DoesNotContain(Listed(), l => l.StartsWith("Write Error"));
         }
 
         [Fact]
@@ -274,7 +278,7 @@ namespace Tests
         public void EraseEmptiesTheImageFoldersAndKeepsTheSettings()
         {
             Info();
-            Click("button3_Click", "button2");
+            Click("button3_Click", "button3");
             Assert.Empty(Directory.GetFiles("/J/TTCMCA0"));
             Assert.Equal(new[] { "/L/ADC/ALARMS.TXT" }, Directory.GetFiles("/L/ADC"));
             Assert.True(File.Exists("/L/SETTINGS.TXT"));

@@ -2101,10 +2101,6 @@ namespace GPSLOG
                                             for (int fileIndex = 0; fileIndex < folderFiles.Length; fileIndex++)
                                             {
                                                 string extension = global::System.IO.Path.GetExtension(folderFiles[fileIndex].ToUpper());
-                                                if (extension.EndsWith("LOG"))
-                                                {
-                                                    logCount = logCount + 1;
-                                                }
                                                 if (extension.EndsWith("DCM") || extension.EndsWith("RAW") || extension.EndsWith("DCS") || extension.EndsWith("RWS"))
                                                 {
                                                     imageCount = imageCount + 1;
@@ -2157,7 +2153,7 @@ namespace GPSLOG
                             this.label14.Text = "Exposure (uSec.)";
                         }
                         string currentDirectory = global::System.IO.Directory.GetCurrentDirectory();
-                        this.all_images = this.all_images + imageCount;
+                        this.all_images = this.all_images + imageCount + logCount;
                         string cameraType = " ";
                         if (volumeLabel.Contains("TTCDISK0"))
                         {
@@ -2244,7 +2240,6 @@ namespace GPSLOG
                     }
                 }
                 global::System.Array.Resize<global::System.String>(ref this.valid_drives, this.cam_count);
-                this.all_images = this.all_images + logCount;
                 if (this.cam_count > 0)
                 {
                     this.button2.Enabled = true;
