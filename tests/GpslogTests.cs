@@ -285,6 +285,17 @@ namespace Tests
             Assert.Contains("Erased 4 files from /L/ADC", Listed());
         }
 
+        [Fact]
+        public void EscDuringTransferLeavesTheCardsUnerased()
+        {
+            Info();
+            Get<CheckBox>("eraseBox").Checked = true;
+            Set("target", tmp);
+            Call("Escape");
+            Call("finishup");
+            Assert.True(File.Exists("/J/TTCMCA0/TTC00001.RAW"));
+        }
+
         void Distill(string name, string log)
         {
             File.WriteAllText(Path.Combine(tmp, name), log);

@@ -67,6 +67,8 @@ namespace GPSLOG
 
         private void finishup()
         {
+            // Escape leaves this text: a stopped transfer erases nothing, as not every file was copied.
+            bool stopped = this.label1.Text == "Process Terminated";
             // The logs at a card's root are no image files; they go along too (Info counted them).
             for (int camera = 0; camera < this.cam_count; camera++)
             {
@@ -86,7 +88,7 @@ namespace GPSLOG
             this.listBox1.Items.Add(String.Concat("Transferred ", this.moved.ToString(), " files and ", this.sup_moved.ToString(), " card logs to ", this.target));
             this.listBox1.Items.Add(String.Concat("Rate ", this.xfer_rate, " files per second"));
             this.label1.Text = String.Concat("Transfer complete, ", this.moved.ToString(), " files");
-            if (this.eraseBox.Checked == true)
+            if (this.eraseBox.Checked == true && stopped == false)
             {
                 this.button3_Click(this.button2, global::System.EventArgs.Empty);
             }
