@@ -119,6 +119,16 @@ namespace Tests
         }
 
         [Fact]
+        public void AGifOpensAsA24BitPicture()
+        {
+            string gif = Path.Combine(dir, "a.gif");
+            new Bitmap(Picture("a.png")).Save(gif, ImageFormat.Gif);
+            Drop(gif);
+            Assert.Equal(PixelFormat.Format24bppRgb, f.kid.map.PixelFormat);
+            Assert.Equal(new Bitmap(gif).GetPixel(10, 5), f.kid.map.GetPixel(10, 5));
+        }
+
+        [Fact]
         public void CropKeepsTheDraggedRectangleAndUndoBringsThePictureBack()
         {
             Drop(Picture("a.png"));

@@ -69,6 +69,13 @@ namespace PixelWrench2
 				{
 					PixelFormat f = (src.PixelFormat == PixelFormat.Format32bppArgb) ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb;
 					b = src.Clone(new Rectangle(0, 0, src.Width, src.Height), f);
+					// libgdiplus' Clone keeps an indexed format (a GIF, a palette PNG), whose pixels
+					// SetPixel and the filters cannot write, so such a picture is drawn instead.
+					if (b.PixelFormat != f)
+					{
+						b = new Bitmap(src.Width, src.Height, f);
+						using (Graphics g = Graphics.FromImage(b)) g.DrawImage(src, 0, 0, src.Width, src.Height);
+					}
 					pix_props = src.PropertyItems;
 				}
 			}
