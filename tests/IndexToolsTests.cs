@@ -111,7 +111,8 @@ namespace Tests
         {
             var f = new Form1();
             string path = Temp("cam" + ext);
-            Bitmap src = Ramp(32, 6);
+            // 32 bpp, as Mono makes a pasted picture
+            Bitmap src = new Bitmap(Ramp(32, 6));
             Call(typeof(Form1), "WriteCameraFile", path, src, compress);
             byte[] d = File.ReadAllBytes(path);
             Assert.Equal(10, d[4]);

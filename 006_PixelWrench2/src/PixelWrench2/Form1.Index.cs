@@ -137,7 +137,8 @@ namespace PixelWrench2
 		private static unsafe ushort[] GetPlane(Bitmap map, int plane)
 		{
 			Bitmap b = map.Clone(new Rectangle(0, 0, map.Width, map.Height), PixelFormat.Format24bppRgb);
-			BitmapData bd = b.LockBits(new Rectangle(0, 0, b.Width, b.Height), ImageLockMode.ReadOnly, b.PixelFormat);
+			// libgdiplus' Clone keeps a 32 bpp picture's format; LockBits gives it as 24 bpp.
+			BitmapData bd = b.LockBits(new Rectangle(0, 0, b.Width, b.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
 			ushort[] p = new ushort[b.Width * b.Height];
 			for (int y = 0; y < b.Height; y++)
 			{
