@@ -42,15 +42,13 @@ namespace PixelWrench2
 		{
 			if (kid == null) return;
 			kid.ctrl_key = e.Control;
-			kid.shift_key = e.Shift;
 		}
 
-		// As in EditTools, releasing any key clears both.
+		// As in EditTools, releasing any key clears it.
 		private void Form1_KeyUp(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
 			if (kid == null) return;
 			kid.ctrl_key = false;
-			kid.shift_key = false;
 		}
 
 		/// <summary>

@@ -18,11 +18,9 @@ namespace PixelWrench2
 		public Rectangle rect;
 		public Region region;
 		public string file_name;
-		public string dir;
 		public PropertyItem[] props;
 		public Bitmap preview;
 		public float zoom;
-		public int number;
 		/// <summary>
 		/// menuItem16's check ("Paste As Raw") for a clipboard image, false otherwise: the pixels hold
 		/// a raw mosaic, read as 10-bit values the way Index2 reads them (5 * green - blue), so the
@@ -30,7 +28,6 @@ namespace PixelWrench2
 		/// </summary>
 		public bool raw;
 		public bool ctrl_key;
-		public bool shift_key;
 
 		// The dragged rectangle; rect and region are made from it. Empty when nothing is selected.
 		private Rectangle sel;
@@ -42,9 +39,7 @@ namespace PixelWrench2
 		{
 			this.parent = parent;
 			this.map = image;
-			this.number = number;
 			this.file_name = name;
-			this.dir = dir;
 			this.props = props;
 			this.raw = flag;
 			this.zoom = 1;
