@@ -240,6 +240,8 @@ namespace Tests
         void Transfer()
         {
             Set("batchstart", true);
+            // The copying runs on the window's thread, through its handle.
+            Assert.NotEqual(IntPtr.Zero, form.Handle);
             Click("button2_Click", "button2");
             DateTime end = DateTime.Now.AddSeconds(30);
             while (!Get<Button>("button4").Enabled && DateTime.Now < end) Application.DoEvents();

@@ -3064,7 +3064,9 @@ namespace GPSLOG
             do
             {
                 string address = (string)e.Argument;
-                int result = this.XferFiles(address);
+                // XferFiles works the form's controls; Mono's controls are not safe from another thread
+                // (Windows hands such calls to the form's thread), so the form's thread runs it.
+                int result = (int)this.Invoke(new global::System.Func<global::System.String, int>(this.XferFiles), address);
                 worker.ReportProgress((int)((double)this.moved / (double)this.all_images * 100d));
                 if (result > -1)
                 {
