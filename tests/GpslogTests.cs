@@ -112,6 +112,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ATooltipShowsAndTheToolRunsOn()
+        {
+            // Mono's tooltip timer, as when the pointer rests on Distill Logs: its tick shows the tip and times how long it stays.
+            ToolTip tip = Get<ToolTip>("toolTip1");
+            const BindingFlags inner = BindingFlags.Instance | BindingFlags.NonPublic;
+            typeof(ToolTip).GetField("active_control", inner).SetValue(tip, Get<Button>("button1"));
+            typeof(ToolTip).GetMethod("timer_Tick", inner).Invoke(tip, new object[] { null, EventArgs.Empty });
+            Assert.True((bool)typeof(ToolTip).GetProperty("Visible", inner).GetValue(tip));
+        }
+
+        [Fact]
         public void InfoListsEachCardWithItsTypeAndCountsAndSelectsTheMaster()
         {
             Info();
@@ -277,6 +288,17 @@ namespace Tests
         }
 
         [Fact]
+        public void TransferWithEraseCopiesTheImageFoldersLogsFirst()
+        {
+            File.WriteAllText("/J/TTCMCA0/GPS00002.LOG", "log");
+            Info();
+            Get<CheckBox>("eraseBox").Checked = true;
+            Transfer();
+            Assert.False(File.Exists("/J/TTCMCA0/GPS00002.LOG"));
+            Assert.Equal("log", File.ReadAllText(Path.Combine(tmp, "GPS00002.LOG")));
+        }
+
+        [Fact]
         public void EraseEmptiesTheImageFoldersAndKeepsTheSettings()
         {
             Info();
@@ -321,6 +343,16 @@ namespace Tests
             Assert.Equal(new[] { "TTC00002.RAW,37.1,-122.1,50", "TTC00003.RAW,37.2,-122.2,55" },
                 File.ReadAllLines(Path.Combine(tmp, "S_LINK.GPS")));
             Assert.Contains("1 image tags came before any telemetry and were left out", Listed());
+        }
+
+        [Fact]
+        public void DistillReadsTheLogsInNameOrder()
+        {
+            // ext4 lists B.LOG before A.LOG; B's first image takes the last telemetry of A.
+            File.WriteAllText(Path.Combine(tmp, "B.LOG"), "S_LINK\r\n IMG,TTC00002.RAW\r\n $RBT,2,37.2,-122.2,55\r\n IMG,TTC00003.RAW\r\n");
+            Distill("A.LOG", "S_LINK\r\n $RBT,1,37.1,-122.1,50\r\n IMG,TTC00001.RAW\r\n");
+            Assert.Equal(new[] { "TTC00001.RAW,37.1,-122.1,50", "TTC00002.RAW,37.1,-122.1,50", "TTC00003.RAW,37.2,-122.2,55" },
+                File.ReadAllLines(Path.Combine(tmp, "S_LINK.GPS")));
         }
 
         [Fact]

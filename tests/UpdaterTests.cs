@@ -135,6 +135,19 @@ namespace Tests
         }
 
         [Fact]
+        public void OpenFileGatesTheUpperUnitsOnTheirOwnUnit()
+        {
+            // From suffix 8 on a file's unit is one above its slot: MCA9 goes to unit 10.
+            Environment.SetEnvironmentVariable("CAMERA_UNITS", "8,10");
+            Start("2");
+            OpenFile("MCA0_0100.bin", "MCA9_0100.bin");
+            var stored = Log.Where(l => l.Contains("store firmware")).ToArray();
+            Assert.Equal(2, stored.Length);
+            Assert.StartsWith("type 2: store firmware unit 10: " + Path.Combine(dir, "MCA9_0100.bin"), stored[0]);
+            Assert.StartsWith("type 2: store firmware unit 8: ", stored[1]);
+        }
+
+        [Fact]
         public void OpenFileRefusesWrongNamesAndMixedBuilds()
         {
             Start("2");

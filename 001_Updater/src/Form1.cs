@@ -360,10 +360,7 @@ public partial class Form1 : Form
                     }
                     for (sub_camera = 0; sub_camera < 11; sub_camera++)
                     {
-                        // The test on got_cam[sub_camera] uses the slot index, not
-                        // bin_bins[sub_camera] - 1. From slot 7 on, the two differ by one, so the
-                        // file for unit 9 is gated on slot 7 (unit 8).
-                        if ((bin_files[sub_camera] != null) && (got_cam[sub_camera] == 1)) { load_mca(bin_files[sub_camera], bin_bins[sub_camera]); }
+                        if ((bin_files[sub_camera] != null) && (got_cam[bin_bins[sub_camera] - 1] == 1)) { load_mca(bin_files[sub_camera], bin_bins[sub_camera]); }
                     }
                     // The suffix 0 file goes to unit 8 last, after every other unit. load_mca
                     // prints the reconnect prompt only for unit 8, so it belongs at the end of the

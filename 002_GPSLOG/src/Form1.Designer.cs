@@ -1009,7 +1009,8 @@ namespace GPSLOG
             //
             // toolTip1
             //
-            this.toolTip1.AutomaticDelay = 0;
+            // Tips at once; AutomaticDelay = 0 would also zero the display time, which Mono's timer refuses.
+            this.toolTip1.InitialDelay = 0;
             this.toolTip1.BackColor = global::System.Drawing.Color.LightSteelBlue;
             //
             // label16
@@ -1662,6 +1663,8 @@ namespace GPSLOG
                 targetInfo.SetAccessControl(security);
             }
             global::System.IO.FileInfo[] logFiles = targetInfo.GetFiles("*.LOG");
+            // The readers carry telemetry from one log into the next, so they take the logs in name order, as Windows lists them.
+            global::System.Array.Sort(logFiles, (first, second) => String.Compare(first.Name, second.Name, global::System.StringComparison.OrdinalIgnoreCase));
             gpsLogs = new String[logFiles.Length];
             autoLogs = new String[logFiles.Length];
             int gpsCount = -1;

@@ -69,14 +69,23 @@ namespace GPSLOG
         {
             // Escape leaves this text: a stopped transfer erases nothing, as not every file was copied.
             bool stopped = this.label1.Text == "Process Terminated";
-            // The logs at a card's root are no image files; they go along too (Info counted them).
+            // The logs are no image files; they go along too, from the places Info counted them and Erase
+            // clears them: the card's root and the image folder, where XferFiles took those named T* already.
             for (int camera = 0; camera < this.cam_count; camera++)
             {
-                string[] rootLogs = global::System.IO.Directory.GetFiles(this.valid_drives[camera].Substring(0, 3), "*.LOG");
-                for (int fileIndex = 0; fileIndex < rootLogs.Length; fileIndex++)
+                string[] folders = new string[] { this.valid_drives[camera], this.valid_drives[camera].Substring(0, 3) };
+                for (int folderIndex = 0; folderIndex < folders.Length; folderIndex++)
                 {
-                    global::System.IO.File.Copy(rootLogs[fileIndex], String.Concat(this.target, "\\", global::System.IO.Path.GetFileName(rootLogs[fileIndex])), true);
-                    this.sup_moved = this.sup_moved + 1;
+                    string[] logs = global::System.IO.Directory.GetFiles(folders[folderIndex], "*.LOG");
+                    for (int fileIndex = 0; fileIndex < logs.Length; fileIndex++)
+                    {
+                        if (folderIndex == 0 && global::System.IO.Path.GetFileName(logs[fileIndex]).StartsWith("T"))
+                        {
+                            continue;
+                        }
+                        global::System.IO.File.Copy(logs[fileIndex], String.Concat(this.target, "\\", global::System.IO.Path.GetFileName(logs[fileIndex])), true);
+                        this.sup_moved = this.sup_moved + 1;
+                    }
                 }
             }
             global::System.TimeSpan elapsed = global::System.DateTime.Now - this.xfer_start;
