@@ -73,6 +73,19 @@ namespace Tests
         }
 
         [Fact]
+        public void FlipAfterAFilterMirrorsThePreview()
+        {
+            var b = Flat(16, 8, Color.Red, PixelFormat.Format32bppArgb);
+            using (var g = Graphics.FromImage(b)) g.FillRectangle(Brushes.Blue, 8, 0, 8, 8);
+            var et = Tools(b, new Rectangle(0, 0, 16, 8));
+            Slide(et, "gam_btn", 120);
+            Call(et, "flip_btn_Click", null, EventArgs.Empty);
+            Assert.Equal(255, et.GetTempFromEdit().GetPixel(0, 0).B);
+            Call(et, "rotate_btn_Click", null, EventArgs.Empty);
+            Assert.Equal(new Size(8, 16), et.GetTempFromEdit().Size);
+        }
+
+        [Fact]
         public void EachFilterGetsTheSliderRangeItsCodeNeeds()
         {
             // topomap needs a tall picture

@@ -116,6 +116,11 @@ namespace Tests
             Assert.Empty(f.MdiChildren);
             Assert.StartsWith("Cannot open", ((StatusBarPanel)Get(f, "sbPanel1")).Text);
             Assert.NotEqual(bad, ((MenuItem)Get(f, "op1")).Text);
+
+            // a camera file that is gone is said the same way
+            Drop(Path.Combine(dir, "gone.RAW"));
+            Assert.Empty(f.MdiChildren);
+            Assert.StartsWith("Cannot open", ((StatusBarPanel)Get(f, "sbPanel1")).Text);
         }
 
         [Fact]
@@ -186,6 +191,14 @@ namespace Tests
             // "Paste As Raw": the status bar reads the pixel as 10-bit raw, 5 * green - blue
             Mouse(f.kid, "Move", 5, 3);
             Assert.Equal("Raw: 1275", ((StatusBarPanel)Get(f, "sbPanel2")).Text);
+        }
+
+        [Fact]
+        public void PasteWithAnEmptyClipboardOpensNothing()
+        {
+            Clipboard.Clear();
+            Click("paste_Click");
+            Assert.Empty(f.MdiChildren);
         }
 
         [Fact]

@@ -54,6 +54,7 @@ namespace Tests
 
         [Theory]
         [InlineData("ndvi", "1, 0, 0", "mean ndvi = 0.333")]
+        [InlineData("ndvi", "one, 0, 0", "mean ndvi = 1.000")]
         [InlineData("canopy", "0, 100, 200, 100, 3000, 500, 0", "soil 1 of 2 pixels")]
         [InlineData("set_sieve", "0", "lowest red = 50, highest NIR = 100")]
         public void IndexToolsPreviewRunsTheRoutineAndShowsItsResult(string routine, string parms, string shown)
@@ -221,6 +222,13 @@ namespace Tests
             Bitmap t = Open(f, Temp("export.TIF"));
             Assert.Equal(src.GetPixel(7, 3).ToArgb(), t.GetPixel(7, 3).ToArgb());
             Assert.Null(Open(f, other));
+
+            // a chosen camera TIF is not written over: its three planes stay
+            string three = Temp("export3.TIF");
+            var plane = new ushort[32];
+            Call(typeof(Form1), "WriteMcaTif", three, new[] { plane, plane, plane }, 8, 4);
+            Assert.Equal(0, Call(f, "TifExport", (object)new[] { three }));
+            using (var g = new Bitmap(three)) Assert.Equal(3, g.GetFrameCount(FrameDimension.Page));
         }
     }
 }

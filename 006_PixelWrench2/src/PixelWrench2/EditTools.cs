@@ -953,8 +953,7 @@ namespace PixelWrench2
 
 		/// <summary>
 		/// Commits the preview by making editmap and tempmap the same Bitmap, so later filters
-		/// start from the accepted result. Until a filter clones tempmap again, an in-place flip or
-		/// rotate also changes editmap.
+		/// start from the accepted result.
 		/// </summary>
 		public Bitmap GetFromEdit()
 		{
@@ -997,8 +996,10 @@ namespace PixelWrench2
 
 		private void flip_btn_Click(object sender, System.EventArgs e)
 		{
-			// Works on tempmap in place, so repeated clicks toggle instead of starting again from
-			// editmap. With Ctrl, Rotate180FlipX is the same as a vertical flip.
+			// Works on tempmap, so repeated clicks toggle instead of starting again from editmap.
+			// With Ctrl, Rotate180FlipX is the same as a vertical flip. A fresh copy is turned:
+			// libgdiplus fails on a bitmap that a filter has drawn onto itself.
+			tempmap = (Bitmap) tempmap.Clone() ;
 			if (ctrl_key == false)
 			{
 				tempmap.RotateFlip(RotateFlipType.RotateNoneFlipX) ;
@@ -1023,7 +1024,9 @@ namespace PixelWrench2
 				therect.Height = editmap.Height;
 			}
 
-			// In place and cumulative. Rotate90FlipNone turns clockwise; Ctrl turns the other way.
+			// Cumulative, on a fresh copy as in flip_btn_Click. Rotate90FlipNone turns clockwise;
+			// Ctrl turns the other way.
+			tempmap = (Bitmap) tempmap.Clone() ;
 			if (ctrl_key == false)
 			{
 				tempmap.RotateFlip(RotateFlipType.Rotate90FlipNone);

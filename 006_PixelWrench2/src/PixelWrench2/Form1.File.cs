@@ -59,10 +59,10 @@ namespace PixelWrench2
 		{
 			Bitmap b = null;
 			pix_props = new PropertyItem[0];
-			ReadCameraFile(name, ref b);
-			if (b != null) return b;
 			try
 			{
+				ReadCameraFile(name, ref b);
+				if (b != null) return b;
 				using (Bitmap src = new Bitmap(new MemoryStream(System.IO.File.ReadAllBytes(name))))
 				{
 					PixelFormat f = (src.PixelFormat == PixelFormat.Format32bppArgb) ? PixelFormat.Format32bppArgb : PixelFormat.Format24bppRgb;
@@ -100,7 +100,7 @@ namespace PixelWrench2
 
 		private void open_Click(object sender, System.EventArgs e)
 		{
-			openFileDialog1.Filter = "Images|*.bmp;*.jpg;*.jpeg;*.tif;*.tiff;*.png;*.gif;*.RAW;*.raw;*.DCM;*.dcm|All files|*.*";
+			openFileDialog1.Filter = "Images|*.bmp;*.jpg;*.jpeg;*.tif;*.tiff;*.TIF;*.png;*.gif;*.RAW;*.raw;*.DCM;*.dcm|All files|*.*";
 			if (OpenDir != null) openFileDialog1.InitialDirectory = OpenDir;
 			if (openFileDialog1.ShowDialog() != DialogResult.OK) return;
 			foreach (string name in openFileDialog1.FileNames)

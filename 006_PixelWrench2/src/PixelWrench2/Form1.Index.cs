@@ -404,10 +404,14 @@ namespace PixelWrench2
 			foreach (string name in files)
 			{
 				Bitmap b = null;
+				string tif = Path.ChangeExtension(name, ".TIF");
+				// a chosen .TIF would be written over by its own export
+				if (tif == name)
+					continue;
 				ReadCameraFile(name, ref b);
 				if (b == null)
 					continue;
-				WriteMcaTif(Path.ChangeExtension(name, ".TIF"), new ushort[][] { GetPlane(b, 3) }, b.Width, b.Height);
+				WriteMcaTif(tif, new ushort[][] { GetPlane(b, 3) }, b.Width, b.Height);
 				done++;
 			}
 			return done;

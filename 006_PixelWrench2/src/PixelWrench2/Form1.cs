@@ -1248,7 +1248,7 @@ namespace PixelWrench2
 			Rectangle rect;
 			// When the clipboard holds no bitmap, nothing is opened and only the cursor is reset.
 			data_thing=Clipboard.GetDataObject();
-			if (data_thing.GetDataPresent(typeof(System.Drawing.Bitmap).FullName, true))
+			if ((data_thing != null) && data_thing.GetDataPresent(typeof(System.Drawing.Bitmap).FullName, true))
 			{
 				is_img=(System.Drawing.Bitmap) data_thing.GetData(typeof(System.Drawing.Bitmap).FullName, true);
 			

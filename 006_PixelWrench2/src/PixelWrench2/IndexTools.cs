@@ -160,7 +160,8 @@ namespace PixelWrench2
 			if (indexmap == null) return;
 			string[] t = parm_box.Text.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			float[] p = new float[Math.Max(12, t.Length)];
-			for (int i = 0; i < t.Length; i++) p[i] = float.Parse(t[i], CultureInfo.InvariantCulture);
+			// a word that is no number counts as 0, as the numbers left out do
+			for (int i = 0; i < t.Length; i++) float.TryParse(t[i], NumberStyles.Float, CultureInfo.InvariantCulture, out p[i]);
 			int[] s = new int[40];
 			string name = names[index_box.SelectedIndex];
 			string result = "";
