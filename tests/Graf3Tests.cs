@@ -344,6 +344,15 @@ namespace Tests
             ip.un_distort(bmp, All(bmp), null, new float[] { 0.01f, 0, 0, 0.5f, 0.5f, 1 }, true, true, true, false);
             Assert.Equal(170, V(bmp, 9, 5));
             Assert.Equal(38, V(bmp, 1, 5));
+
+            // no offset: the centre (20, 15) is a pixel; at neutral nothing moves, K3 0.001 has (30,15) read
+            // (29,15), a hair short of it as K3 is a float: 173
+            bmp = Ramp(40, 30, 6);
+            ip.un_distort(bmp, All(bmp), null, new float[] { 0, 0, 0, 0, 0, 1 }, true, true, true, false);
+            for (int x = 0; x < 40; x++) Assert.Equal(6 * x, V(bmp, x, 15));
+            ip.un_distort(bmp, All(bmp), null, new float[] { 0.001f, 0, 0, 0, 0, 1 }, true, true, true, false);
+            Assert.Equal(120, V(bmp, 20, 15));
+            Assert.Equal(173, V(bmp, 30, 15));
         }
 
         [Fact]

@@ -255,11 +255,12 @@ namespace Tests
 
         // --- files: raw min/max, FAT32 volume ---
 
-        static string RawFile(int depth, params ushort[] data)
+        // data: `extra` header words, then the pixels
+        static string RawFile(int depth, int extra, params ushort[] data)
         {
             var words = new ushort[5 + data.Length];
-            int len = words.Length;
-            words[0] = (ushort)len; words[2] = (ushort)depth; words[3] = (ushort)(depth == 8 ? 2 * data.Length : data.Length); words[4] = 1;
+            int len = words.Length, pixels = data.Length - extra;
+            words[0] = (ushort)len; words[2] = (ushort)(depth | extra << 4); words[3] = (ushort)(depth == 8 ? 2 * pixels : pixels); words[4] = 1;
             data.CopyTo(words, 5);
             var b = new byte[words.Length * 2];
             Buffer.BlockCopy(words, 0, b, 0, b.Length);
@@ -274,7 +275,8 @@ namespace Tests
         public void GetMaxMinOfDeepFiles(int depth)
         {
             int max = -1, min = -1;
-            ip.Get_MaxMin(RawFile(depth, 100, 900, 5, 700), &max, &min);
+            // two extra header words; the largest value is the last pixel
+            ip.Get_MaxMin(RawFile(depth, 2, 1, 1, 100, 700, 5, 900), &max, &min);
             Assert.Equal(900, max);
             Assert.Equal(5, min);
         }
@@ -283,7 +285,7 @@ namespace Tests
         public void GetMaxMinOfEightBitFile()
         {
             int max = -1, min = -1;
-            ip.Get_MaxMin(RawFile(8, 100 | 200 << 8, 5 | 70 << 8), &max, &min);
+            ip.Get_MaxMin(RawFile(8, 2, 1, 1, 100 | 70 << 8, 5 | 200 << 8), &max, &min);
             Assert.Equal(200, max);
             Assert.Equal(5, min);
         }

@@ -393,8 +393,9 @@ namespace graf3
                         rateDistort = K3 * (r_ * r_ * r_) + K5 * (r_ * r_ * r_ * r_ * r_) + K7 * (r_ * r_ * r_ * r_ * r_ * r_ * r_);
                         rateDistort *= Zoom;
 
-                        x = cx - rX * rateDistort / r_;
-                        y = cy - rY * rateDistort / r_;
+                        // At the centre itself r_ is 0 and nothing moves.
+                        x = (r_ == 0) ? cx : cx - rX * rateDistort / r_;
+                        y = (r_ == 0) ? cy : cy - rY * rateDistort / r_;
 
                         // The source point is clamped to 0..Width and 0..Height. The +1 reads
                         // below then still land inside the padded copy.

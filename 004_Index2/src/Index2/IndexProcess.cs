@@ -3143,7 +3143,7 @@ namespace Index2
             // 8 bit load data
             if (depth == 8)
             {
-                long end = Math.Min(dataEnd / 2L, wordCount);
+                long end = Math.Min(fileWords, wordCount);
                 byte* output = bytes;
                 while (index < end && (output - bytes) + 2L <= capacity)
                 {
@@ -3177,7 +3177,7 @@ namespace Index2
             // 10 bit load data
             else if (depth == 10)
             {
-                long end = Math.Min(dataEnd / 2L, wordCount);
+                long end = Math.Min(fileWords, wordCount);
                 ushort* output = words;
                 while (index < end && (output - words) < capacity)
                 {
@@ -3199,7 +3199,7 @@ namespace Index2
             // 12 bit load data
             else if (depth == 12)
             {
-                long end = Math.Min(dataEnd / 2L, wordCount);
+                long end = Math.Min(fileWords, wordCount);
                 ushort* output = words;
                 while (index < end && (output - words) < capacity)
                 {
