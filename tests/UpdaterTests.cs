@@ -117,6 +117,9 @@ namespace Tests
             Start("0");
             Assert.Equal(new[] { "Camera 0   V100" }, List);
             Assert.True(Get<Button>("binBtn").Enabled);
+            // got_cam holds the ADC unit alone, which MCA files would index past.
+            Get<RadioButton>("mcaBtn").PerformClick();
+            Assert.False(Get<Button>("binBtn").Enabled);
         }
 
         [Fact]

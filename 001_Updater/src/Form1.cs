@@ -65,8 +65,12 @@ public partial class Form1 : Form
         /// </summary>
         private void adcBtn_Click(object sender, EventArgs e)
         {
+            int last_type = cam_type;
             if (adcBtn.Checked == true) { cam_type = 0; }
             if (mcaBtn.Checked == true) { cam_type = 2; }
+            // Status found the units of the type it ran for (got_cam is sized for it), so another
+            // type must run Status again before a load.
+            if (cam_type != last_type) { binBtn.Enabled = false; }
         }
 
         private void statBtn_Click(object sender, EventArgs e)
@@ -423,6 +427,7 @@ public partial class Form1 : Form
                 listBox1.Update();
                 return_val = 1;
             }
+            Marshal.FreeHGlobal(bin_strings);
             return return_val;
         }
 
@@ -482,6 +487,7 @@ public partial class Form1 : Form
 
                 return_val = 1;
             }
+            Marshal.FreeHGlobal(bin_strings);
             return return_val;
         }
     }
