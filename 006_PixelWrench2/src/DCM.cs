@@ -63,6 +63,7 @@ public class DCM
                 bits += 2;
             }
         }
+        Module1.delete(uPhi);
     }
 
 

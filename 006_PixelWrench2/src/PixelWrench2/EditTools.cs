@@ -883,6 +883,7 @@ namespace PixelWrench2
 			{
 				g.DrawImage(tempmap,select,0,0,tempmap.Width,tempmap.Height,GraphicsUnit.Pixel,ia);
 			}
+			ia.Dispose() ;
 			pictureBox1.ResumeLayout();
 		}
 
@@ -927,7 +928,7 @@ namespace PixelWrench2
 			centx = ((float)tempmap.Width/(float)pictureBox1.Width)*(pictureBox1.Width/2.0) ;
 			centy = ((float)tempmap.Height/(float)pictureBox1.Height)*(pictureBox1.Height/2.0) ;
 
-			this.SuspendLayout() ;
+			this.ResumeLayout() ;
 
 			pictureBox1.Invalidate() ;
 			// Stays false until the Ok button is pressed.

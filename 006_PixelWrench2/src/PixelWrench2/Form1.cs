@@ -1260,6 +1260,8 @@ namespace PixelWrench2
 				System.Drawing.Bitmap out_bit;
 				//always make it 24bpp	
 				out_bit=my_bit.Clone(rect,System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+				my_bit.Dispose();
+				is_img.Dispose();
 			
 				System.Drawing.Imaging.PropertyItem [] pix_props=out_bit.PropertyItems;
 
@@ -1655,6 +1657,7 @@ namespace PixelWrench2
                 if (my_camtype == 0) PixelWrench2.Module1.CloseCameraPort_0();
                 if (my_camtype == 1) PixelWrench2.Module1.CloseCameraPort_1();
                 if (my_camtype == 2) PixelWrench2.Module1.CloseCameraPort_2();
+                if (my_camtype == 3) PixelWrench2.Module1.CloseCameraPort_3();
 			}
 
 		}
