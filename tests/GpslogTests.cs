@@ -330,7 +330,7 @@ namespace Tests
         [Fact]
         public void DistillTurnsRawGpsLogsIntoGpsAndKmlFiles()
         {
-            Distill("TTC00001.LOG", "CAMERA LOG\r\n STATUS,OK\r\n GPS,TTC00001.RAW,37.3874,-121.9726,102.5\r\n GPS,TTC00002.RAW,37.3875,-121.9727,103\r\n");
+            Distill("TTC00001.LOG", "CAMERA LOG\r\nSTATUS,OK\r\nGPS,TTC00001.RAW,37.3874,-121.9726,102.5\r\nGPS,TTC00002.RAW,37.3875,-121.9727,103\r\n");
             Assert.Equal(new[] { "TTC00001.RAW,37.3874,-121.9726,102.5", "TTC00002.RAW,37.3875,-121.9727,103" },
                 File.ReadAllLines(Path.Combine(tmp, "TTC00001.GPS")));
             Assert.Contains("<coordinates>-121.9726,37.3874,102.5</coordinates>", File.ReadAllText(Path.Combine(tmp, "TTC00001.KML")));
@@ -339,18 +339,26 @@ namespace Tests
         [Fact]
         public void DistillGivesEachImageTagTheTelemetryBeforeIt()
         {
-            Distill("FLIGHT.LOG", "S_LINK\r\n IMG,TTC00001.RAW\r\n $RBT,1,37.1,-122.1,50\r\n IMG,TTC00002.RAW\r\n $MAV,2,37.2,-122.2,55\r\n IMG,TTC00003.RAW\r\n");
+            Distill("FLIGHT.LOG", "S_LINK\r\nIMG,TTC00001.RAW\r\n$RBT,1,37.1,-122.1,50\r\nIMG,TTC00002.RAW\r\n$MAV,2,37.2,-122.2,55\r\nIMG,TTC00003.RAW\r\n");
             Assert.Equal(new[] { "TTC00002.RAW,37.1,-122.1,50", "TTC00003.RAW,37.2,-122.2,55" },
                 File.ReadAllLines(Path.Combine(tmp, "S_LINK.GPS")));
             Assert.Contains("1 image tags came before any telemetry and were left out", Listed());
         }
 
         [Fact]
+        public void DistillReadsEachRecordWholeAfterABlankLine()
+        {
+            Distill("FLIGHT.LOG", "S_LINK\n$RBT,1,37.1,-122.1,50\n\nIMG,TTC00001.RAW\r\n\r\nIMG,TTC00002.RAW\n");
+            Assert.Equal(new[] { "TTC00001.RAW,37.1,-122.1,50", "TTC00002.RAW,37.1,-122.1,50" },
+                File.ReadAllLines(Path.Combine(tmp, "S_LINK.GPS")));
+        }
+
+        [Fact]
         public void DistillReadsTheLogsInNameOrder()
         {
             // ext4 lists B.LOG before A.LOG; B's first image takes the last telemetry of A.
-            File.WriteAllText(Path.Combine(tmp, "B.LOG"), "S_LINK\r\n IMG,TTC00002.RAW\r\n $RBT,2,37.2,-122.2,55\r\n IMG,TTC00003.RAW\r\n");
-            Distill("A.LOG", "S_LINK\r\n $RBT,1,37.1,-122.1,50\r\n IMG,TTC00001.RAW\r\n");
+            File.WriteAllText(Path.Combine(tmp, "B.LOG"), "S_LINK\r\nIMG,TTC00002.RAW\r\n$RBT,2,37.2,-122.2,55\r\nIMG,TTC00003.RAW\r\n");
+            Distill("A.LOG", "S_LINK\r\n$RBT,1,37.1,-122.1,50\r\nIMG,TTC00001.RAW\r\n");
             Assert.Equal(new[] { "TTC00001.RAW,37.1,-122.1,50", "TTC00002.RAW,37.1,-122.1,50", "TTC00003.RAW,37.2,-122.2,55" },
                 File.ReadAllLines(Path.Combine(tmp, "S_LINK.GPS")));
         }
@@ -366,7 +374,7 @@ namespace Tests
         public void EscStopsDistill()
         {
             Set("getout", true);
-            Distill("TTC00001.LOG", "CAMERA LOG\r\n GPS,TTC00001.RAW,1,2,3\r\n");
+            Distill("TTC00001.LOG", "CAMERA LOG\r\nGPS,TTC00001.RAW,1,2,3\r\n");
             Assert.Equal("Process Terminated", Get<Label>("label1").Text);
             Assert.False(File.Exists(Path.Combine(tmp, "TTC00001.GPS")));
         }

@@ -1676,11 +1676,11 @@ namespace GPSLOG
                 {
                     global::System.IO.StreamReader reader = new global::System.IO.StreamReader(logFiles[fileIndex].FullName);
                     reader.ReadLine();
-                    sbyte next = (sbyte)reader.Read();
+                    sbyte next = (sbyte)reader.Peek();
                     if (next == 10 || next == 13)
                     {
                         next = (sbyte)reader.Read();
-                        if (next == 13 || next == 10)
+                        if (next == 13 && reader.Peek() == 10)
                         {
                             reader.Read();
                         }
@@ -1693,11 +1693,11 @@ namespace GPSLOG
                             reader.Close();
                             break;
                         }
-                        next = (sbyte)reader.Read();
+                        next = (sbyte)reader.Peek();
                         if (next == 10 || next == 13)
                         {
                             next = (sbyte)reader.Read();
-                            if (next == 13 || next == 10)
+                            if (next == 13 && reader.Peek() == 10)
                             {
                                 reader.Read();
                             }
@@ -1810,11 +1810,11 @@ namespace GPSLOG
                     do
                     {
                         string line = reader.ReadLine();
-                        sbyte next = (sbyte)reader.Read();
+                        sbyte next = (sbyte)reader.Peek();
                         if (next == 10 || next == 13)
                         {
                             next = (sbyte)reader.Read();
-                            if (next == 13 || next == 10)
+                            if (next == 13 && reader.Peek() == 10)
                             {
                                 reader.Read();
                             }
@@ -1841,11 +1841,11 @@ namespace GPSLOG
                         do
                         {
                             string line = reader.ReadLine();
-                            sbyte next = (sbyte)reader.Read();
+                            sbyte next = (sbyte)reader.Peek();
                             if (next == 10 || next == 13)
                             {
                                 next = (sbyte)reader.Read();
-                                if (next == 13 || next == 10)
+                                if (next == 13 && reader.Peek() == 10)
                                 {
                                     reader.Read();
                                 }

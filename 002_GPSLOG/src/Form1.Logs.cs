@@ -9,8 +9,7 @@ namespace GPSLOG
 
     public partial class Form1
     {
-        // Raw GPS logs: a header line, then one record per line, each line after a line end starting with the
-        // camera's one separator character (read past by ReadLine-then-Read). A position record is
+        // Raw GPS logs: a header line, then one record per line. A position record is
         // "GPS,<image file>,<latitude>,<longitude>,<altitude>"; other records are dropped. Each log becomes
         // <log name>.GPS in the target folder: one "<image file>,<latitude>,<longitude>,<altitude>" line per image.
         private void ShowLogs(global::System.String[] gps_logs)
@@ -26,11 +25,11 @@ namespace GPSLOG
                 string[] positions = new String[0];
                 global::System.IO.StreamReader reader = new global::System.IO.StreamReader(gps_logs[logIndex]);
                 reader.ReadLine();
-                sbyte next = (sbyte)reader.Read();
+                sbyte next = (sbyte)reader.Peek();
                 if (next == 10 || next == 13)
                 {
                     next = (sbyte)reader.Read();
-                    if (next == 13 || next == 10)
+                    if (next == 13 && reader.Peek() == 10)
                     {
                         reader.Read();
                     }
@@ -38,11 +37,11 @@ namespace GPSLOG
                 while (reader.EndOfStream == false)
                 {
                     string line = reader.ReadLine();
-                    next = (sbyte)reader.Read();
+                    next = (sbyte)reader.Peek();
                     if (next == 10 || next == 13)
                     {
                         next = (sbyte)reader.Read();
-                        if (next == 13 || next == 10)
+                        if (next == 13 && reader.Peek() == 10)
                         {
                             reader.Read();
                         }
