@@ -380,7 +380,7 @@ namespace Tests
         }
 
         // Time Sort with these folders chosen in its two folder dialogs: while each runs, a timer sets
-        // its path and presses its OK button, as a user would.
+        // its path and presses its OK button, as a user would (Cancel for a null folder).
         void TimeSort(string source, string target)
         {
             var dlg = Get<FolderBrowserDialog>("folderBrowserDialog1");
@@ -391,8 +391,9 @@ namespace Tests
             {
                 if (!((Form)typeof(CommonDialog).GetField("form", any).GetValue(dlg)).Visible || dlg.Description == done) return;
                 done = dlg.Description;
-                dlg.SelectedPath = done.Contains("Source") ? source : target;
-                ((Button)typeof(FolderBrowserDialog).GetField("okButton", any).GetValue(dlg)).PerformClick();
+                string path = done.Contains("Source") ? source : target;
+                dlg.SelectedPath = path;
+                ((Button)typeof(FolderBrowserDialog).GetField(path == null ? "cancelButton" : "okButton", any).GetValue(dlg)).PerformClick();
             };
             timer.Start();
             try { Click("convertSnap_Click", "convertSnap"); }
@@ -426,6 +427,13 @@ namespace Tests
         {
             Assert.Equal(new[] { "TTC000003.RAW" }, FileSet(2));
             Assert.Contains("Process Complete. Copied 0 matching slave images", Listed());
+        }
+
+        [Fact]
+        public void TimeSortWithoutASourceFolderDoesNothing()
+        {
+            TimeSort(null, tmp);
+            Assert.Empty(Listed());
         }
 
         [Fact]

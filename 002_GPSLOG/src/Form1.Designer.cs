@@ -3260,7 +3260,7 @@ namespace GPSLOG
             }
             this.folderBrowserDialog1.ShowNewFolderButton = true;
             this.folderBrowserDialog1.Description = "Select or Create Target Folder";
-            if (this.folderBrowserDialog1.ShowDialog() == global::System.Windows.Forms.DialogResult.OK)
+            if (sourceFolder != null && this.folderBrowserDialog1.ShowDialog() == global::System.Windows.Forms.DialogResult.OK)
             {
                 global::Index2.IndexProcess indexProcess = new global::Index2.IndexProcess();
                 this.listBox1.Items.Clear();
