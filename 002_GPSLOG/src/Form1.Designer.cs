@@ -1621,6 +1621,7 @@ namespace GPSLOG
                 synthesizer.Rate = 0;
                 synthesizer.SelectVoiceByHints(global::System.Speech.Synthesis.VoiceGender.Female, global::System.Speech.Synthesis.VoiceAge.Teen);
                 synthesizer.Speak(mess);
+                synthesizer.Dispose();
             }
         }
 
@@ -1706,12 +1707,14 @@ namespace GPSLOG
                         {
                             autoCount = autoCount + 1;
                             autoLogs[autoCount] = logFiles[fileIndex].FullName;
+                            reader.Close();
                             break;
                         }
                         if (line.Contains("GPS"))
                         {
                             gpsCount = gpsCount + 1;
                             gpsLogs[gpsCount] = logFiles[fileIndex].FullName;
+                            reader.Close();
                             break;
                         }
                         if (reader.EndOfStream)
@@ -3012,16 +3015,16 @@ namespace GPSLOG
             {
                 afile = parts[1];
             }
-            bool noRemovableDrive = true;
+            bool noCamera = true;
             for (int driveIndex = 0; driveIndex < drives.Length; driveIndex++)
             {
                 global::System.IO.DriveInfo drive = drives[driveIndex];
                 if (drive.DriveType.ToString() == "Removable" && drive.IsReady == true)
                 {
-                    noRemovableDrive = false;
                     global::System.IO.Directory.SetCurrentDirectory(drive.Name);
                     if (global::System.IO.Directory.Exists(drive.Name) && drive.Name.Contains(cameraName))
                     {
+                        noCamera = false;
                         string destination = String.Concat(drive.Name, "\\", afile);
                         afile = String.Concat(this.last_target, "\\", afile);
                         if (global::System.IO.File.Exists(afile))
@@ -3039,7 +3042,7 @@ namespace GPSLOG
                     }
                 }
             }
-            if (noRemovableDrive)
+            if (noCamera)
             {
                 this.error = String.Concat("Can't find a camera called ", cameraName, " to copy ", afile, " to.");
             }

@@ -12,7 +12,7 @@ namespace System.Speech.Synthesis
         Teen
     }
 
-    public sealed class SpeechSynthesizer
+    public sealed class SpeechSynthesizer : IDisposable
     {
         public int Volume { get; set; } = 100;
 
@@ -36,6 +36,11 @@ namespace System.Speech.Synthesis
         public void SpeakAsync(string textToSpeak)
         {
             this.Speak(textToSpeak);
+        }
+
+        // Standard output is all it holds, and that stays open.
+        public void Dispose()
+        {
         }
     }
 }
