@@ -1621,6 +1621,7 @@ namespace GPSLOG
                 synthesizer.Rate = 0;
                 synthesizer.SelectVoiceByHints(global::System.Speech.Synthesis.VoiceGender.Female, global::System.Speech.Synthesis.VoiceAge.Teen);
                 synthesizer.Speak(mess);
+                synthesizer.Dispose();
             }
         }
 
@@ -1676,11 +1677,11 @@ namespace GPSLOG
                 {
                     global::System.IO.StreamReader reader = new global::System.IO.StreamReader(logFiles[fileIndex].FullName);
                     reader.ReadLine();
-                    sbyte next = (sbyte)reader.Read();
+                    sbyte next = (sbyte)reader.Peek();
                     if (next == 10 || next == 13)
                     {
                         next = (sbyte)reader.Read();
-                        if (next == 13 || next == 10)
+                        if (next == 13 && reader.Peek() == 10)
                         {
                             reader.Read();
                         }
@@ -1693,11 +1694,11 @@ namespace GPSLOG
                             reader.Close();
                             break;
                         }
-                        next = (sbyte)reader.Read();
+                        next = (sbyte)reader.Peek();
                         if (next == 10 || next == 13)
                         {
                             next = (sbyte)reader.Read();
-                            if (next == 13 || next == 10)
+                            if (next == 13 && reader.Peek() == 10)
                             {
                                 reader.Read();
                             }
@@ -1706,12 +1707,14 @@ namespace GPSLOG
                         {
                             autoCount = autoCount + 1;
                             autoLogs[autoCount] = logFiles[fileIndex].FullName;
+                            reader.Close();
                             break;
                         }
                         if (line.Contains("GPS"))
                         {
                             gpsCount = gpsCount + 1;
                             gpsLogs[gpsCount] = logFiles[fileIndex].FullName;
+                            reader.Close();
                             break;
                         }
                         if (reader.EndOfStream)
@@ -1810,11 +1813,11 @@ namespace GPSLOG
                     do
                     {
                         string line = reader.ReadLine();
-                        sbyte next = (sbyte)reader.Read();
+                        sbyte next = (sbyte)reader.Peek();
                         if (next == 10 || next == 13)
                         {
                             next = (sbyte)reader.Read();
-                            if (next == 13 || next == 10)
+                            if (next == 13 && reader.Peek() == 10)
                             {
                                 reader.Read();
                             }
@@ -1841,11 +1844,11 @@ namespace GPSLOG
                         do
                         {
                             string line = reader.ReadLine();
-                            sbyte next = (sbyte)reader.Read();
+                            sbyte next = (sbyte)reader.Peek();
                             if (next == 10 || next == 13)
                             {
                                 next = (sbyte)reader.Read();
-                                if (next == 13 || next == 10)
+                                if (next == 13 && reader.Peek() == 10)
                                 {
                                     reader.Read();
                                 }
@@ -3012,16 +3015,16 @@ namespace GPSLOG
             {
                 afile = parts[1];
             }
-            bool noRemovableDrive = true;
+            bool noCamera = true;
             for (int driveIndex = 0; driveIndex < drives.Length; driveIndex++)
             {
                 global::System.IO.DriveInfo drive = drives[driveIndex];
                 if (drive.DriveType.ToString() == "Removable" && drive.IsReady == true)
                 {
-                    noRemovableDrive = false;
                     global::System.IO.Directory.SetCurrentDirectory(drive.Name);
                     if (global::System.IO.Directory.Exists(drive.Name) && drive.Name.Contains(cameraName))
                     {
+                        noCamera = false;
                         string destination = String.Concat(drive.Name, "\\", afile);
                         afile = String.Concat(this.last_target, "\\", afile);
                         if (global::System.IO.File.Exists(afile))
@@ -3039,7 +3042,7 @@ namespace GPSLOG
                     }
                 }
             }
-            if (noRemovableDrive)
+            if (noCamera)
             {
                 this.error = String.Concat("Can't find a camera called ", cameraName, " to copy ", afile, " to.");
             }
@@ -3260,7 +3263,7 @@ namespace GPSLOG
             }
             this.folderBrowserDialog1.ShowNewFolderButton = true;
             this.folderBrowserDialog1.Description = "Select or Create Target Folder";
-            if (this.folderBrowserDialog1.ShowDialog() == global::System.Windows.Forms.DialogResult.OK)
+            if (sourceFolder != null && this.folderBrowserDialog1.ShowDialog() == global::System.Windows.Forms.DialogResult.OK)
             {
                 global::Index2.IndexProcess indexProcess = new global::Index2.IndexProcess();
                 this.listBox1.Items.Clear();
