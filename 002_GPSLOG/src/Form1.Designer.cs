@@ -3015,7 +3015,7 @@ namespace GPSLOG
             {
                 afile = parts[1];
             }
-            bool noCamera = true;
+            bool noRemovableDrive = true;
             for (int driveIndex = 0; driveIndex < drives.Length; driveIndex++)
             {
                 global::System.IO.DriveInfo drive = drives[driveIndex];
@@ -3024,7 +3024,7 @@ namespace GPSLOG
                     global::System.IO.Directory.SetCurrentDirectory(drive.Name);
                     if (global::System.IO.Directory.Exists(drive.Name) && drive.Name.Contains(cameraName))
                     {
-                        noCamera = false;
+                        noRemovableDrive = false;
                         string destination = String.Concat(drive.Name, "\\", afile);
                         afile = String.Concat(this.last_target, "\\", afile);
                         if (global::System.IO.File.Exists(afile))
@@ -3042,7 +3042,7 @@ namespace GPSLOG
                     }
                 }
             }
-            if (noCamera)
+            if (noRemovableDrive)
             {
                 this.error = String.Concat("Can't find a camera called ", cameraName, " to copy ", afile, " to.");
             }
