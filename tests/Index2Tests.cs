@@ -290,6 +290,26 @@ namespace Tests
             Assert.Equal(5, min);
         }
 
+        [StructLayout(LayoutKind.Sequential)]
+        struct MallInfo2 { public UIntPtr arena, ordblks, smblks, hblks, hblkhd, usmblks, fsmblks, uordblks, fordblks, keepcost; }
+        [DllImport("libc")] static extern MallInfo2 mallinfo2();
+        static long Heap() { var m = mallinfo2(); return (long)m.uordblks + (long)m.hblkhd; }
+
+        [Fact]
+        public void GetMaxMinFreesTheFileWhoseHeaderDoesNotMatch()
+        {
+            // 4 MB of a 12-bit file whose length word is not 5 + width x height
+            var b = new byte[4 << 20];
+            b[0] = 7; b[4] = 12; b[6] = 1; b[8] = 1;
+            string path = Temp("wrong.raw");
+            File.WriteAllBytes(path, b);
+            int max = -1, min = 0;
+            ip.Get_MaxMin(path, &max, &min);
+            long before = Heap();
+            ip.Get_MaxMin(path, &max, &min);
+            Assert.True(Heap() - before < 1 << 20);
+        }
+
         [Fact]
         public void FormatVolumeWritesFat32()
         {

@@ -3111,6 +3111,7 @@ namespace Index2
             {
                 if (dataEnd != (long)(ulong)(expected + 5u))
                 {
+                    Module1.delete((void*)buffer);
                     return;
                 }
 
@@ -3121,6 +3122,7 @@ namespace Index2
             {
                 if (fileWords != expected)
                 {
+                    Module1.delete((void*)buffer);
                     return;
                 }
 
