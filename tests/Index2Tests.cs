@@ -132,6 +132,23 @@ namespace Tests
             Assert.Equal(new[] { 50, 80, 100 }, new[] { s[0], s[1], s[2] });
         }
 
+        [Fact]
+        public void MakeCpfKeepsFractionalLevelsAndLeavesATinyMask()
+        {
+            // A 3, B 4, C alternately 2 and 1: its level is 1.5, not 1
+            var bmp = new Bitmap(9, 9, PixelFormat.Format24bppRgb);
+            for (int y = 0; y < 9; y++)
+                for (int x = 0; x < 9; x++)
+                    bmp.SetPixel(x, y, Color.FromArgb(0, 0, (x & 1) == (y & 1) ? 4 : (y & 1) == 0 ? 3 : x % 4 == 2 ? 2 : 1));
+            var s = new int[20];
+            ip.make_cpf(bmp, new Rectangle(0, 0, 9, 9), null, s);
+            Assert.Equal(new[] { 50, 37, 100 }, new[] { s[0], s[1], s[2] });
+            // a mask of one pixel: no levels, the settings stay as they were
+            s = new int[20];
+            ip.make_cpf(bmp, new Rectangle(0, 0, 9, 9), new Region(new Rectangle(3, 3, 1, 1)), s);
+            Assert.Equal(new int[20], s);
+        }
+
         static int[] Palette()
         {
             var s = new int[37];

@@ -2889,11 +2889,17 @@ namespace Index2
 
             bitmap.UnlockBits(data);
 
+            // fewer than four pixels give no level for each phase
+            if (count < 4)
+            {
+                return;
+            }
+
             // grab values
             int quarter = count >> 2;
-            float levelA = sumA / quarter;
-            float levelB = sumB / (count >> 1);
-            float levelC = sumC / quarter;
+            float levelA = (float)sumA / quarter;
+            float levelB = (float)sumB / (count >> 1);
+            float levelC = (float)sumC / quarter;
 
             float pair = Math.Min(levelB, levelC);
             float low = Math.Min(pair, levelA);
