@@ -44,6 +44,14 @@ namespace Tests
         }
 
         [Fact]
+        public void NdviOfAnAreaAllBackgroundStoresMeanZero()
+        {
+            var bmp = Flat(4, 4, Color.FromArgb(50, 0, 100));
+            ip.ndvi(bmp, new Rectangle(0, 0, 4, 4), null, 1f, 0f, 0f, false, false, false, false);
+            Assert.Equal(127, bmp.GetPixel(0, 0).B);
+        }
+
+        [Fact]
         public void NdviBandOrderMaskAndWater()
         {
             // order 2: NIR in R, red in B

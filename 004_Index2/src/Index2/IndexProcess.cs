@@ -142,7 +142,7 @@ namespace Index2
             bitmap.UnlockBits(data);
 
             // store the mean index in the first pixel
-            sum = (float)(((double)sum / (double)count + 1d) * 127.5);
+            sum = (float)(((double)sum / (double)Math.Max(count, 1f) + 1d) * 127.5);
             int mean = (int)(double)sum;
             Color meanColor = Color.FromArgb(0, mean, mean, mean);
             bitmap.SetPixel(0, 0, meanColor);
@@ -286,7 +286,7 @@ namespace Index2
             bitmap.UnlockBits(data);
 
             // store the mean index in the first pixel
-            sum = (float)(((double)sum / (double)count + 1d) * 127.5);
+            sum = (float)(((double)sum / (double)Math.Max(count, 1f) + 1d) * 127.5);
             int mean = (int)(double)sum;
             Color meanColor = Color.FromArgb(0, mean, mean, mean);
             bitmap.SetPixel(0, 0, meanColor);
@@ -423,7 +423,7 @@ namespace Index2
             bitmap.UnlockBits(data);
 
             // store the mean index in the first pixel
-            sum = (float)(((double)sum / (double)count + 1d) * 127.5);
+            sum = (float)(((double)sum / (double)Math.Max(count, 1f) + 1d) * 127.5);
             int mean = (int)(double)sum;
             Color meanColor = Color.FromArgb(0, mean, mean, mean);
             bitmap.SetPixel(0, 0, meanColor);
@@ -565,7 +565,7 @@ namespace Index2
             bitmap.UnlockBits(data);
 
             // store the mean index in the first pixel
-            sum = (float)(((double)sum / (double)count + 1d) * 127.5);
+            sum = (float)(((double)sum / (double)Math.Max(count, 1f) + 1d) * 127.5);
             int mean = (int)(double)sum;
             Color meanColor = Color.FromArgb(0, mean, mean, mean);
             bitmap.SetPixel(0, 0, meanColor);
@@ -695,7 +695,7 @@ namespace Index2
             bitmap.UnlockBits(data);
 
             // store the mean ratio in the first pixel
-            sum = (float)((double)sum / (double)count * 255d);
+            sum = (float)((double)sum / (double)Math.Max(count, 1f) * 255d);
             int mean = (int)(double)sum;
             Color meanColor = Color.FromArgb(0, mean, mean, mean);
             bitmap.SetPixel(0, 0, meanColor);
