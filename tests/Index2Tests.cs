@@ -603,6 +603,19 @@ namespace Tests
         }
 
         [Fact]
+        public void StretchOfAPlaneWithNoRangeStaysDark()
+        {
+            // every value 2 or below: no grey above the floor to stretch from
+            var p8 = new byte[] { 1, 2, 0 };
+            int lo, hi;
+            fixed (byte* b = p8) Module1.DoStretchGamma(b, null, 1f, 3, 1, &lo, &hi);
+            Assert.Equal(new byte[3], p8);
+            var p16 = new ushort[] { 1, 2, 0 };
+            fixed (ushort* b = p16) Module1.DoStretchGamma(null, b, 1f, 3, 1, &lo, &hi);
+            Assert.Equal(new ushort[3], p16);
+        }
+
+        [Fact]
         public void TrsBitplaneTranslates()
         {
             var p8 = new byte[8 * 8];

@@ -23,7 +23,7 @@ unsafe partial class Module1 {
             }
 
             // Precompute scale factor so division isn't applied to every pixel
-            ratio = (float)((double)256 / (max - min));
+            ratio = (float)((double)256 / Math.Max(max - min, 1));
 
             // Make a LUT for our lighting pleasure
             lut = new float[256];
@@ -58,7 +58,7 @@ unsafe partial class Module1 {
             @out_min[0] = min;
             @out_max[0] = max;
 
-            ratio = (float)((double)65535 / (max - min));
+            ratio = (float)((double)65535 / Math.Max(max - min, 1));
             // Make a LUT for our lighting pleasure
             lut16 = new float[65536];
             for (i = 0; i < 65536; ++i)
