@@ -1364,6 +1364,7 @@ internal partial class Module1
         short* ptr2 = (short*)@new(num9);
         if (ptr2 == null)
         {
+            delete(ptr);
             return null;
         }
 
@@ -1382,6 +1383,7 @@ internal partial class Module1
         if (ptr3 == null)
         {
             delete(ptr2);
+            delete(ptr);
             return null;
         }
 
