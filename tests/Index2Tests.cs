@@ -409,7 +409,7 @@ namespace Tests
             Module1.an = 0; Module1.ao = 0; Module1.ap = 100; Module1.am = Module1.al = Module1.ak = 100;
             short r = 500, g = 500, b = 500;
             Module1.xformPix(&r, &g, &b, null, 100);
-            Assert.Equal(new short[] { 514, 514, 500 }, new[] { r, g, b });
+            Assert.Equal(new short[] { 512, 512, 500 }, new[] { r, g, b });
         }
 
         [Fact]

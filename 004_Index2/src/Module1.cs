@@ -660,11 +660,11 @@ internal partial class Module1
         *red = num19;
         short num20 = *green;
         short num21 = *blue;
-        // These are BT.601 colour-difference weights scaled by 256, with +512 for rounding and a
-        // re-centre on 512. For example, R=G=B=500 gives (500*0+512>>8)+512 = 514 for both
+        // These are BT.601 colour-difference weights scaled by 256, with +128 for rounding and a
+        // re-centre on 512. For example, R=G=B=500 gives (500*0+128>>8)+512 = 512 for both
         // outputs.
-        int num18 = (num21 * 112 - num19 * 38 - num20 * 74 + 512 >> 8) + 512;
-        int num22 = (num19 * 112 - num21 * 18 - num20 * 94 + 512 >> 8) + 512;
+        int num18 = (num21 * 112 - num19 * 38 - num20 * 74 + 128 >> 8) + 512;
+        int num22 = (num19 * 112 - num21 * 18 - num20 * 94 + 128 >> 8) + 512;
         *blue = (short)num5;
         *green = (short)num18;
         *red = (short)num22;
