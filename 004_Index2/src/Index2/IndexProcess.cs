@@ -1396,6 +1396,8 @@ namespace Index2
                         }
 
                         points[(int)result] = (int)Math.Round((double)sum / (double)samples);
+                        region.Dispose();
+                        path.Dispose();
                     }
 
                     uint next = result + 1u;
