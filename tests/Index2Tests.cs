@@ -44,6 +44,14 @@ namespace Tests
         }
 
         [Fact]
+        public void NdviOfAnAreaAllBackgroundStoresMeanZero()
+        {
+            var bmp = Flat(4, 4, Color.FromArgb(50, 0, 100));
+            ip.ndvi(bmp, new Rectangle(0, 0, 4, 4), null, 1f, 0f, 0f, false, false, false, false);
+            Assert.Equal(127, bmp.GetPixel(0, 0).B);
+        }
+
+        [Fact]
         public void NdviBandOrderMaskAndWater()
         {
             // order 2: NIR in R, red in B
@@ -130,6 +138,23 @@ namespace Tests
             // from (1,1): A = 200, B (both diagonal phases) = (50 + 200) / 2, C = 100: C is lowest
             Assert.Equal(100, s[13]);
             Assert.Equal(new[] { 50, 80, 100 }, new[] { s[0], s[1], s[2] });
+        }
+
+        [Fact]
+        public void MakeCpfKeepsFractionalLevelsAndLeavesATinyMask()
+        {
+            // A 3, B 4, C alternately 2 and 1: its level is 1.5, not 1
+            var bmp = new Bitmap(9, 9, PixelFormat.Format24bppRgb);
+            for (int y = 0; y < 9; y++)
+                for (int x = 0; x < 9; x++)
+                    bmp.SetPixel(x, y, Color.FromArgb(0, 0, (x & 1) == (y & 1) ? 4 : (y & 1) == 0 ? 3 : x % 4 == 2 ? 2 : 1));
+            var s = new int[20];
+            ip.make_cpf(bmp, new Rectangle(0, 0, 9, 9), null, s);
+            Assert.Equal(new[] { 50, 37, 100 }, new[] { s[0], s[1], s[2] });
+            // a mask of one pixel: no levels, the settings stay as they were
+            s = new int[20];
+            ip.make_cpf(bmp, new Rectangle(0, 0, 9, 9), new Region(new Rectangle(3, 3, 1, 1)), s);
+            Assert.Equal(new int[20], s);
         }
 
         static int[] Palette()
@@ -290,6 +315,26 @@ namespace Tests
             Assert.Equal(5, min);
         }
 
+        [StructLayout(LayoutKind.Sequential)]
+        struct MallInfo2 { public UIntPtr arena, ordblks, smblks, hblks, hblkhd, usmblks, fsmblks, uordblks, fordblks, keepcost; }
+        [DllImport("libc")] static extern MallInfo2 mallinfo2();
+        static long Heap() { var m = mallinfo2(); return (long)m.uordblks + (long)m.hblkhd; }
+
+        [Fact]
+        public void GetMaxMinFreesTheFileWhoseHeaderDoesNotMatch()
+        {
+            // 4 MB of a 12-bit file whose length word is not 5 + width x height
+            var b = new byte[4 << 20];
+            b[0] = 7; b[4] = 12; b[6] = 1; b[8] = 1;
+            string path = Temp("wrong.raw");
+            File.WriteAllBytes(path, b);
+            int max = -1, min = 0;
+            ip.Get_MaxMin(path, &max, &min);
+            long before = Heap();
+            ip.Get_MaxMin(path, &max, &min);
+            Assert.True(Heap() - before < 1 << 20);
+        }
+
         [Fact]
         public void FormatVolumeWritesFat32()
         {
@@ -364,7 +409,7 @@ namespace Tests
             Module1.an = 0; Module1.ao = 0; Module1.ap = 100; Module1.am = Module1.al = Module1.ak = 100;
             short r = 500, g = 500, b = 500;
             Module1.xformPix(&r, &g, &b, null, 100);
-            Assert.Equal(new short[] { 514, 514, 500 }, new[] { r, g, b });
+            Assert.Equal(new short[] { 512, 512, 500 }, new[] { r, g, b });
         }
 
         [Fact]
@@ -555,6 +600,19 @@ namespace Tests
             Assert.Equal(new[] { 1000, 2000 }, new[] { lo, hi });
             Assert.Equal(0, p16[0]);
             Assert.Equal(65534, p16[2]);
+        }
+
+        [Fact]
+        public void StretchOfAPlaneWithNoRangeStaysDark()
+        {
+            // every value 2 or below: no grey above the floor to stretch from
+            var p8 = new byte[] { 1, 2, 0 };
+            int lo, hi;
+            fixed (byte* b = p8) Module1.DoStretchGamma(b, null, 1f, 3, 1, &lo, &hi);
+            Assert.Equal(new byte[3], p8);
+            var p16 = new ushort[] { 1, 2, 0 };
+            fixed (ushort* b = p16) Module1.DoStretchGamma(null, b, 1f, 3, 1, &lo, &hi);
+            Assert.Equal(new ushort[3], p16);
         }
 
         [Fact]

@@ -142,7 +142,7 @@ namespace Index2
             bitmap.UnlockBits(data);
 
             // store the mean index in the first pixel
-            sum = (float)(((double)sum / (double)count + 1d) * 127.5);
+            sum = (float)(((double)sum / (double)Math.Max(count, 1f) + 1d) * 127.5);
             int mean = (int)(double)sum;
             Color meanColor = Color.FromArgb(0, mean, mean, mean);
             bitmap.SetPixel(0, 0, meanColor);
@@ -286,7 +286,7 @@ namespace Index2
             bitmap.UnlockBits(data);
 
             // store the mean index in the first pixel
-            sum = (float)(((double)sum / (double)count + 1d) * 127.5);
+            sum = (float)(((double)sum / (double)Math.Max(count, 1f) + 1d) * 127.5);
             int mean = (int)(double)sum;
             Color meanColor = Color.FromArgb(0, mean, mean, mean);
             bitmap.SetPixel(0, 0, meanColor);
@@ -423,7 +423,7 @@ namespace Index2
             bitmap.UnlockBits(data);
 
             // store the mean index in the first pixel
-            sum = (float)(((double)sum / (double)count + 1d) * 127.5);
+            sum = (float)(((double)sum / (double)Math.Max(count, 1f) + 1d) * 127.5);
             int mean = (int)(double)sum;
             Color meanColor = Color.FromArgb(0, mean, mean, mean);
             bitmap.SetPixel(0, 0, meanColor);
@@ -565,7 +565,7 @@ namespace Index2
             bitmap.UnlockBits(data);
 
             // store the mean index in the first pixel
-            sum = (float)(((double)sum / (double)count + 1d) * 127.5);
+            sum = (float)(((double)sum / (double)Math.Max(count, 1f) + 1d) * 127.5);
             int mean = (int)(double)sum;
             Color meanColor = Color.FromArgb(0, mean, mean, mean);
             bitmap.SetPixel(0, 0, meanColor);
@@ -695,7 +695,7 @@ namespace Index2
             bitmap.UnlockBits(data);
 
             // store the mean ratio in the first pixel
-            sum = (float)((double)sum / (double)count * 255d);
+            sum = (float)((double)sum / (double)Math.Max(count, 1f) * 255d);
             int mean = (int)(double)sum;
             Color meanColor = Color.FromArgb(0, mean, mean, mean);
             bitmap.SetPixel(0, 0, meanColor);
@@ -1396,6 +1396,8 @@ namespace Index2
                         }
 
                         points[(int)result] = (int)Math.Round((double)sum / (double)samples);
+                        region.Dispose();
+                        path.Dispose();
                     }
 
                     uint next = result + 1u;
@@ -2889,11 +2891,17 @@ namespace Index2
 
             bitmap.UnlockBits(data);
 
+            // fewer than four pixels give no level for each phase
+            if (count < 4)
+            {
+                return;
+            }
+
             // grab values
             int quarter = count >> 2;
-            float levelA = sumA / quarter;
-            float levelB = sumB / (count >> 1);
-            float levelC = sumC / quarter;
+            float levelA = (float)sumA / quarter;
+            float levelB = (float)sumB / (count >> 1);
+            float levelC = (float)sumC / quarter;
 
             float pair = Math.Min(levelB, levelC);
             float low = Math.Min(pair, levelA);
@@ -3111,6 +3119,7 @@ namespace Index2
             {
                 if (dataEnd != (long)(ulong)(expected + 5u))
                 {
+                    Module1.delete((void*)buffer);
                     return;
                 }
 
@@ -3121,6 +3130,7 @@ namespace Index2
             {
                 if (fileWords != expected)
                 {
+                    Module1.delete((void*)buffer);
                     return;
                 }
 
