@@ -429,5 +429,27 @@ namespace Tests
             ip.unsharp_mask(bmp, All(bmp), null, 50, 0, true, true, true, false);
             Assert.Equal(Color.FromArgb(255, 137, 137, 137), bmp.GetPixel(4, 4));
         }
+
+        [Fact]
+        public void Rgb32AndPArgb32StepFourBytes()
+        {
+            foreach (var f in new[] { PixelFormat.Format32bppRgb, PixelFormat.Format32bppPArgb })
+            {
+                var bmp = Flat(7, 5, 100, 60, 30, f);
+                ip.lite_dark(bmp, All(bmp), null, 110, 0, true, true, true, false);
+                Assert.Equal((110, 70, 40), Px(bmp, 6, 4));
+            }
+        }
+
+        [Fact]
+        public void IndexedBitmapIsRefusedUntouched()
+        {
+            // its bytes are palette indices, not blue, green and red
+            var bmp = new Bitmap(8, 8, PixelFormat.Format8bppIndexed);
+            var before = bmp.GetPixel(3, 3);
+            Assert.Throws<ArgumentException>(() => ip.lite_dark(bmp, All(bmp), null, 110, 0, true, true, true, false));
+            Assert.Throws<ArgumentException>(() => ip.efs(bmp, All(bmp), null, 10, 0, true, true, true, false));
+            Assert.Equal(before, bmp.GetPixel(3, 3));
+        }
     }
 }

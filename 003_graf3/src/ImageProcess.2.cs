@@ -24,7 +24,9 @@ namespace graf3
 			int divisor = default(int);
 			uint col;
 			uint row;
-			PixelFormat pixelFormat = t.PixelFormat;
+			// A 24bpp bitmap is locked as it is and any other as 32bppArgb, so bytes 0-2 of every pixel
+			// are blue, green and red (libgdiplus refuses an indexed bitmap here).
+			PixelFormat pixelFormat = (t.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb;
 			float tolerance = default(float);
 			Rectangle bounds = default(Rectangle);
 			bounds = new Rectangle(0, 0, t.Width, t.Height);

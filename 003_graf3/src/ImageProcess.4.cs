@@ -11,8 +11,8 @@ namespace graf3
 
         /// <summary>
         /// Subtracts the matching pixel of three from t, per enabled channel, inside area and, when
-        /// touch is set, only where touch covers the pixel. Both bitmaps are locked with t's pixel
-        /// format, so three is read as if laid out like t.
+        /// touch is set, only where touch covers the pixel. Both bitmaps are locked in the format
+        /// chosen for t, so three is read as if laid out like t.
         /// </summary>
         public unsafe void subtract(Bitmap t, Bitmap three, Rectangle area, Region touch, [MarshalAs(UnmanagedType.U1)] bool red, [MarshalAs(UnmanagedType.U1)] bool green, [MarshalAs(UnmanagedType.U1)] bool blue)
         {
@@ -27,7 +27,7 @@ namespace graf3
 
             up = null;
 
-            PixelFormat format = t.PixelFormat;
+            PixelFormat format = (t.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb;
 
             // The whole bitmap is locked, so area offsets below are taken from Scan0 of the full
             // image.
@@ -39,8 +39,8 @@ namespace graf3
             up = three.LockBits(three_area, ImageLockMode.ReadWrite, format);
             
 
-            // Any other format leaves bytesPerPixel at 0, and the pointers then never move along a
-            // row.
+            // format is 24bpp for a 24bpp t and 32bppArgb for any other, so bytes 0-2 of every pixel
+            // are blue, green and red (libgdiplus refuses an indexed bitmap in the lock above).
             if (format == PixelFormat.Format8bppIndexed) bytesPerPixel = 1;
             if (format == PixelFormat.Format24bppRgb) bytesPerPixel = 3;
             if (format == PixelFormat.Format32bppArgb) bytesPerPixel = 4;
@@ -176,7 +176,7 @@ namespace graf3
 
             BitmapData dstData = null;
 
-            PixelFormat format = t.PixelFormat;
+            PixelFormat format = (t.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb;
             
             Rectangle t_area = new Rectangle(0, 0, t.Width, t.Height);
             dstData = t.LockBits(t_area, ImageLockMode.ReadWrite, format);
@@ -476,7 +476,7 @@ namespace graf3
 
             int bytesPerPixel = 0;
             
-            PixelFormat format = t.PixelFormat;
+            PixelFormat format = (t.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb;
             BitmapData dstData = null;
             
             double xfinal;

@@ -11,12 +11,12 @@ namespace graf3
 			int pixelSize=0;
 			Rectangle TheImageSize = new Rectangle(0, 0, t.Width, t.Height);
 			BitmapData imgData = null;
-			imgData = t.LockBits(TheImageSize, ImageLockMode.ReadWrite,t.PixelFormat);
-			// Only these three formats set pixelSize; ptr[1] and ptr[2] are read for every pixel,
-			// which assumes at least 3 bytes per pixel.
-			if(t.PixelFormat==PixelFormat.Format8bppIndexed) pixelSize=1;
-			if(t.PixelFormat==PixelFormat.Format24bppRgb) pixelSize=3;
-			if(t.PixelFormat==PixelFormat.Format32bppArgb) pixelSize=4;
+			imgData = t.LockBits(TheImageSize, ImageLockMode.ReadWrite,(t.PixelFormat==PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb);
+			// A 24bpp bitmap is locked as it is and any other as 32bppArgb, so ptr[0], ptr[1] and
+			// ptr[2] are blue, green and red (libgdiplus refuses an indexed bitmap in the lock).
+			if(imgData.PixelFormat==PixelFormat.Format8bppIndexed) pixelSize=1;
+			if(imgData.PixelFormat==PixelFormat.Format24bppRgb) pixelSize=3;
+			if(imgData.PixelFormat==PixelFormat.Format32bppArgb) pixelSize=4;
 			// Arrays are sized from the whole bitmap, so rs must fit within it for the copy to
 			// stay in bounds.
 			byte[,] data_oR = new byte[t.Width+5,t.Height+5];
@@ -145,10 +145,10 @@ namespace graf3
 			int pixelSize=0;
 			Rectangle TheImageSize = new Rectangle(0, 0, t.Width, t.Height);
 			BitmapData imgData = null;
-			imgData = t.LockBits(TheImageSize, ImageLockMode.ReadWrite,t.PixelFormat);
-			if(t.PixelFormat==PixelFormat.Format8bppIndexed) pixelSize=1;
-			if(t.PixelFormat==PixelFormat.Format24bppRgb) pixelSize=3;
-			if(t.PixelFormat==PixelFormat.Format32bppArgb) pixelSize=4;
+			imgData = t.LockBits(TheImageSize, ImageLockMode.ReadWrite,(t.PixelFormat==PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb);
+			if(imgData.PixelFormat==PixelFormat.Format8bppIndexed) pixelSize=1;
+			if(imgData.PixelFormat==PixelFormat.Format24bppRgb) pixelSize=3;
+			if(imgData.PixelFormat==PixelFormat.Format32bppArgb) pixelSize=4;
 
 			byte[,] data_oR = new byte[t.Width+5,t.Height+5];
 			byte[,] data_oG = new byte[t.Width+5,t.Height+5];

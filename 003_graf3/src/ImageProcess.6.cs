@@ -35,14 +35,16 @@ namespace graf3
             //output(get pixels)=>input(filter one)=>filtering=>output(set pixels)
 
             //set pixel data
-            bmpDat = t.LockBits(rect1, System.Drawing.Imaging.ImageLockMode.ReadWrite, t.PixelFormat);
+            // A 24bpp bitmap is locked as it is and any other as 32bppArgb, so bytes 0-2 of every
+            // pixel are blue, green and red (libgdiplus refuses an indexed bitmap here).
+            bmpDat = t.LockBits(rect1, System.Drawing.Imaging.ImageLockMode.ReadWrite, (t.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb);
 
 
-            if (t.PixelFormat == PixelFormat.Format8bppIndexed) psize = 1; //8bpp
+            if (bmpDat.PixelFormat == PixelFormat.Format8bppIndexed) psize = 1; //8bpp
 
-            if (t.PixelFormat == PixelFormat.Format24bppRgb) psize = 3; //24rgb
+            if (bmpDat.PixelFormat == PixelFormat.Format24bppRgb) psize = 3; //24rgb
 
-            if (t.PixelFormat == PixelFormat.Format32bppArgb) psize = 4; //32rgba
+            if (bmpDat.PixelFormat == PixelFormat.Format32bppArgb) psize = 4; //32rgba
 
             //map rgb
             tmpr = new byte[t.Width + 5, t.Height + 5];
@@ -277,14 +279,14 @@ namespace graf3
             //output(get pixels)=>input(filter one)=>filtering=>output(set pixels)
 
             //set pixel data
-            bmpDat = t.LockBits(rect1, System.Drawing.Imaging.ImageLockMode.ReadWrite, t.PixelFormat);
+            bmpDat = t.LockBits(rect1, System.Drawing.Imaging.ImageLockMode.ReadWrite, (t.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb);
 
 
-            if (t.PixelFormat == PixelFormat.Format8bppIndexed) psize = 1; //8bpp
+            if (bmpDat.PixelFormat == PixelFormat.Format8bppIndexed) psize = 1; //8bpp
 
-            if (t.PixelFormat == PixelFormat.Format24bppRgb) psize = 3; //24rgb
+            if (bmpDat.PixelFormat == PixelFormat.Format24bppRgb) psize = 3; //24rgb
 
-            if (t.PixelFormat == PixelFormat.Format32bppArgb) psize = 4; //32rgba
+            if (bmpDat.PixelFormat == PixelFormat.Format32bppArgb) psize = 4; //32rgba
 
             //map rgb
             tmpr = new byte[t.Width+5, t.Height+5];
@@ -707,13 +709,13 @@ namespace graf3
             
             Rectangle tr = new Rectangle(0,0,t.Width,t.Height);
 
-            bmpDat = t.LockBits(tr, System.Drawing.Imaging.ImageLockMode.ReadWrite, t.PixelFormat);
+            bmpDat = t.LockBits(tr, System.Drawing.Imaging.ImageLockMode.ReadWrite, (t.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb);
 
-            if (t.PixelFormat == PixelFormat.Format8bppIndexed) psize = 1; //8bpp
+            if (bmpDat.PixelFormat == PixelFormat.Format8bppIndexed) psize = 1; //8bpp
 
-            if (t.PixelFormat == PixelFormat.Format24bppRgb) psize = 3; //24rgb
+            if (bmpDat.PixelFormat == PixelFormat.Format24bppRgb) psize = 3; //24rgb
 
-            if (t.PixelFormat == PixelFormat.Format32bppArgb) psize = 4; //32rgba
+            if (bmpDat.PixelFormat == PixelFormat.Format32bppArgb) psize = 4; //32rgba
 
             scan0 = (byte*)bmpDat.Scan0 + bmpDat.Stride * m.Y + m.X * psize;
 
@@ -835,24 +837,24 @@ namespace graf3
             
             // Both bitmaps are locked together and unlocked only after the loop. Passing the same
             // Bitmap twice would try to lock it a second time.
-            bmpDat1 = from.LockBits(tr1, System.Drawing.Imaging.ImageLockMode.ReadWrite, from.PixelFormat);
-            bmpDat2 = to.LockBits(tr2, System.Drawing.Imaging.ImageLockMode.ReadWrite, to.PixelFormat);
+            bmpDat1 = from.LockBits(tr1, System.Drawing.Imaging.ImageLockMode.ReadWrite, (from.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb);
+            bmpDat2 = to.LockBits(tr2, System.Drawing.Imaging.ImageLockMode.ReadWrite, (to.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb);
             
             
             // Pixel sizes are found for each bitmap separately. The two pointers step by their own
             // sizes and strides, so the formats may differ.
-            if (from.PixelFormat == PixelFormat.Format8bppIndexed) psize_from = 1; //8bpp
+            if (bmpDat1.PixelFormat == PixelFormat.Format8bppIndexed) psize_from = 1; //8bpp
 
-            if (from.PixelFormat == PixelFormat.Format24bppRgb) psize_from = 3; //24rgb
+            if (bmpDat1.PixelFormat == PixelFormat.Format24bppRgb) psize_from = 3; //24rgb
 
-            if (from.PixelFormat == PixelFormat.Format32bppArgb) psize_from = 4; //32rgba
+            if (bmpDat1.PixelFormat == PixelFormat.Format32bppArgb) psize_from = 4; //32rgba
 
 
-            if (to.PixelFormat == PixelFormat.Format8bppIndexed) pszize_to = 1; //8bpp
+            if (bmpDat2.PixelFormat == PixelFormat.Format8bppIndexed) pszize_to = 1; //8bpp
 
-            if (to.PixelFormat == PixelFormat.Format24bppRgb) pszize_to = 3; //24rgb
+            if (bmpDat2.PixelFormat == PixelFormat.Format24bppRgb) pszize_to = 3; //24rgb
 
-            if (to.PixelFormat == PixelFormat.Format32bppArgb) pszize_to = 4; //32rgba
+            if (bmpDat2.PixelFormat == PixelFormat.Format32bppArgb) pszize_to = 4; //32rgba
 
 
 
@@ -924,22 +926,22 @@ namespace graf3
 
 
             
-            bmpDat1 = from.LockBits(tr1, System.Drawing.Imaging.ImageLockMode.ReadWrite, from.PixelFormat);
-            bmpDat2 = to.LockBits(tr2, System.Drawing.Imaging.ImageLockMode.ReadWrite, to.PixelFormat);
+            bmpDat1 = from.LockBits(tr1, System.Drawing.Imaging.ImageLockMode.ReadWrite, (from.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb);
+            bmpDat2 = to.LockBits(tr2, System.Drawing.Imaging.ImageLockMode.ReadWrite, (to.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb);
             
             
-            if (from.PixelFormat == PixelFormat.Format8bppIndexed) psize1 = 1; //8bpp
+            if (bmpDat1.PixelFormat == PixelFormat.Format8bppIndexed) psize1 = 1; //8bpp
 
-            if (from.PixelFormat == PixelFormat.Format24bppRgb) psize1 = 3; //24rgb
+            if (bmpDat1.PixelFormat == PixelFormat.Format24bppRgb) psize1 = 3; //24rgb
 
-            if (from.PixelFormat == PixelFormat.Format32bppArgb) psize1 = 4; //32rgba
+            if (bmpDat1.PixelFormat == PixelFormat.Format32bppArgb) psize1 = 4; //32rgba
 
 
-            if (to.PixelFormat == PixelFormat.Format8bppIndexed) psize2 = 1; //8bpp
+            if (bmpDat2.PixelFormat == PixelFormat.Format8bppIndexed) psize2 = 1; //8bpp
 
-            if (to.PixelFormat == PixelFormat.Format24bppRgb) psize2 = 3; //24rgb
+            if (bmpDat2.PixelFormat == PixelFormat.Format24bppRgb) psize2 = 3; //24rgb
 
-            if (to.PixelFormat == PixelFormat.Format32bppArgb) psize2 = 4; //32rgba
+            if (bmpDat2.PixelFormat == PixelFormat.Format32bppArgb) psize2 = 4; //32rgba
 
 
             // Both start pointers use the same m, so m must lie inside both bitmaps.

@@ -24,18 +24,18 @@ namespace graf3
 			double alfa;
 			int T_PIXEL;
 			
-			// Only 8bpp indexed, 24bpp and 32bpp ARGB set bytesPerPixel; any other format leaves
-			// it at 0, so the pointer never advances and only the first pixel of r is rewritten.
-			T_PIXEL = (int)t.PixelFormat;
+			// A 24bpp t is locked as it is and any other as 32bppArgb, so bytes 0-2 of every pixel
+			// are blue, green and red (libgdiplus refuses an indexed bitmap in the lock).
+			T_PIXEL = (t.PixelFormat == PixelFormat.Format24bppRgb) ? (int)PixelFormat.Format24bppRgb : (int)PixelFormat.Format32bppArgb;
 			
 			objecta = t.LockBits(new Rectangle(0, 0, t.Width, t.Height),
 				ImageLockMode.ReadWrite,
-				t.PixelFormat);
-			// instr is locked with t's pixel format, so GDI+ converts it to match t; both buffers
+				(PixelFormat)T_PIXEL);
+			// instr is locked in the same format as t, so GDI+ converts it to match; both buffers
 			// then share the same byte offsets per pixel.
 			instra = instr.LockBits(new Rectangle(0, 0, instr.Width, instr.Height),
 				ImageLockMode.ReadWrite,
-				t.PixelFormat);
+				(PixelFormat)T_PIXEL);
 			if (T_PIXEL == (int)PixelFormat.Format8bppIndexed) bytesPerPixel = 1;
 			else if (T_PIXEL == (int)PixelFormat.Format24bppRgb) bytesPerPixel = 3;
 			else if (T_PIXEL == (int)PixelFormat.Format32bppArgb) bytesPerPixel = 4;
@@ -138,11 +138,11 @@ namespace graf3
 			int i1;
 			int T_PIXEL;
 			
-			T_PIXEL = (int)t.PixelFormat;
+			T_PIXEL = (t.PixelFormat == PixelFormat.Format24bppRgb) ? (int)PixelFormat.Format24bppRgb : (int)PixelFormat.Format32bppArgb;
 			
 			objecta = t.LockBits(new Rectangle(0, 0, t.Width, t.Height),
 				ImageLockMode.ReadWrite,
-				t.PixelFormat);
+				(PixelFormat)T_PIXEL);
 			if (T_PIXEL == (int)PixelFormat.Format8bppIndexed) bytesPerPixel = 1;
 			else if (T_PIXEL == (int)PixelFormat.Format24bppRgb) bytesPerPixel = 3;
 			else if (T_PIXEL == (int)PixelFormat.Format32bppArgb) bytesPerPixel = 4;
@@ -397,12 +397,12 @@ namespace graf3
             int i1;
             int T_PIXEL;
 
-            T_PIXEL = (int)t.PixelFormat;
+            T_PIXEL = (t.PixelFormat == PixelFormat.Format24bppRgb) ? (int)PixelFormat.Format24bppRgb : (int)PixelFormat.Format32bppArgb;
 
 
             objecta = t.LockBits(new Rectangle(0, 0, t.Width, t.Height),
                     ImageLockMode.ReadWrite,
-                    t.PixelFormat);
+                    (PixelFormat)T_PIXEL);
             if (T_PIXEL == (int)PixelFormat.Format8bppIndexed) bytesPerPixel = 1;
             else if (T_PIXEL == (int)PixelFormat.Format24bppRgb) bytesPerPixel = 3;
             else if (T_PIXEL == (int)PixelFormat.Format32bppArgb) bytesPerPixel = 4;
@@ -592,12 +592,12 @@ namespace graf3
             float a;
             int T_PIXEL;
 
-            T_PIXEL = (int)t.PixelFormat;
+            T_PIXEL = (t.PixelFormat == PixelFormat.Format24bppRgb) ? (int)PixelFormat.Format24bppRgb : (int)PixelFormat.Format32bppArgb;
 
 
             objecta = t.LockBits(new Rectangle(0, 0, t.Width, t.Height),
                     ImageLockMode.ReadWrite,
-                    t.PixelFormat);
+                    (PixelFormat)T_PIXEL);
             if (T_PIXEL == (int)PixelFormat.Format8bppIndexed) bytesPerPixel = 1;
             else if (T_PIXEL == (int)PixelFormat.Format24bppRgb) bytesPerPixel = 3;
             else if (T_PIXEL == (int)PixelFormat.Format32bppArgb) bytesPerPixel = 4;

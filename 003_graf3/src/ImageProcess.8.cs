@@ -23,14 +23,15 @@ namespace graf3
             float temp;
 
             BitmapData temputility = null;
-            // The raw PixelFormat value picks the byte step per pixel. For any format not listed,
-            // pixelSize stays 0 and the pointer does not advance.
-            int z = (int)t.PixelFormat;
+            // The raw PixelFormat value picks the byte step per pixel. A 24bpp bitmap is locked as
+            // it is and any other as 32bppArgb, so bytes 0-2 of every pixel are blue, green and red
+            // (libgdiplus refuses an indexed bitmap in the lock).
+            int z = (t.PixelFormat == PixelFormat.Format24bppRgb) ? 137224 : 2498570;
             Rectangle rect = new Rectangle(0, 0, t.Width, t.Height);
 
             // The whole image is locked, so uti must be offset to the top-left of ret before the
             // loops.
-            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, t.PixelFormat);
+            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, (PixelFormat)z);
 
             if (z == 198659) pixelSize = 1;
             if (z == 137224) pixelSize = 3;
@@ -152,11 +153,11 @@ namespace graf3
             byte[,] sharpen1 = null;
             byte[,] sharpen2 = null;
 
-            int z = (int)t.PixelFormat;
+            int z = (t.PixelFormat == PixelFormat.Format24bppRgb) ? 137224 : 2498570;
 
             Rectangle rect = new Rectangle(0, 0, t.Width, t.Height);
 
-            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, t.PixelFormat);
+            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, (PixelFormat)z);
 
             if (z == 198659) pixelSize = 1;
             if (z == 137224) pixelSize = 3;
@@ -325,11 +326,11 @@ namespace graf3
             byte[,] sharpen2 = null;
 
             int pixelSize = 0;
-            int z = (int)t.PixelFormat;
+            int z = (t.PixelFormat == PixelFormat.Format24bppRgb) ? 137224 : 2498570;
 
             Rectangle rect = new Rectangle(0, 0, t.Width, t.Height);
 
-            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, t.PixelFormat);
+            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, (PixelFormat)z);
 
             if (z == 198659) pixelSize = 1;
             if (z == 137224) pixelSize = 3;

@@ -21,11 +21,11 @@ public unsafe void lite_dark(Bitmap b,Rectangle rr,
 			byte* ptr;
 			float tm;
 			BitmapData bData=null;
-			int pixelformat=(int)b.PixelFormat;
+			int pixelformat=(b.PixelFormat==PixelFormat.Format24bppRgb) ? 137224 : 2498570;
 			Rectangle r = new Rectangle(0, 0, b.Width, b.Height);
 			
-			// The whole bitmap is locked in its own pixel format, so bytes are read and written in
-			// that layout with no conversion.
+			// The whole bitmap is locked, as 24bpp if it is one and as 32bppArgb otherwise, so bytes
+			// 0-2 of every pixel are blue, green and red (libgdiplus refuses an indexed bitmap here).
 			bData =b.LockBits(r,ImageLockMode.ReadWrite,(PixelFormat)pixelformat);
 			
 			
@@ -198,7 +198,7 @@ public unsafe void contrast(Bitmap b,Rectangle rr,
 			byte* ptr;
 			float tm,c,d,k2;
 			BitmapData bData=null;
-			int pixelformat=(int)b.PixelFormat;
+			int pixelformat=(b.PixelFormat==PixelFormat.Format24bppRgb) ? 137224 : 2498570;
 			Rectangle r = new Rectangle(0, 0, b.Width, b.Height);
 			
 			bData =b.LockBits(r,ImageLockMode.ReadWrite,(PixelFormat)pixelformat);
@@ -383,7 +383,7 @@ public unsafe void saturation(Bitmap b,Rectangle rr,
 			float tm,k2;
 			byte* ptr;
 			BitmapData bData=null;
-			int pixelformat=(int)b.PixelFormat;
+			int pixelformat=(b.PixelFormat==PixelFormat.Format24bppRgb) ? 137224 : 2498570;
 			int d;
 			Rectangle r = new Rectangle(0, 0, b.Width, b.Height);
 			

@@ -18,11 +18,13 @@ namespace graf3
 			byte[,] blurR, blurG, blurB;
 
 			Rectangle imgrect = new Rectangle(0, 0, im.Width, im.Height);
-			imgData = im.LockBits(imgrect, ImageLockMode.ReadWrite, im.PixelFormat);
+			// A 24bpp bitmap is locked as it is and any other as 32bppArgb, so bytes 0-2 of every
+			// pixel are blue, green and red (libgdiplus refuses an indexed bitmap here).
+			imgData = im.LockBits(imgrect, ImageLockMode.ReadWrite, (im.PixelFormat==PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb);
 
-			if(im.PixelFormat==PixelFormat.Format8bppIndexed) bpp=1;
-			if(im.PixelFormat==PixelFormat.Format24bppRgb) bpp=3;
-			if(im.PixelFormat==PixelFormat.Format32bppArgb) bpp=4;
+			if(imgData.PixelFormat==PixelFormat.Format8bppIndexed) bpp=1;
+			if(imgData.PixelFormat==PixelFormat.Format24bppRgb) bpp=3;
+			if(imgData.PixelFormat==PixelFormat.Format32bppArgb) bpp=4;
 
 			// Five spare rows and columns beyond the image size. Only the rect area is filled,
 			// starting at index 0, so the 5x5 window indexes relative to the rect.
@@ -213,11 +215,11 @@ namespace graf3
 			double rm;
 			float kf;
 			Rectangle imgrect = new Rectangle(0, 0, im.Width, im.Height);
-			imgData = im.LockBits(imgrect, ImageLockMode.ReadWrite, im.PixelFormat);
+			imgData = im.LockBits(imgrect, ImageLockMode.ReadWrite, (im.PixelFormat==PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb);
 
-			if(im.PixelFormat==PixelFormat.Format8bppIndexed) bpp=1;
-			if(im.PixelFormat==PixelFormat.Format24bppRgb) bpp=3;
-			if(im.PixelFormat==PixelFormat.Format32bppArgb) bpp=4;
+			if(imgData.PixelFormat==PixelFormat.Format8bppIndexed) bpp=1;
+			if(imgData.PixelFormat==PixelFormat.Format24bppRgb) bpp=3;
+			if(imgData.PixelFormat==PixelFormat.Format32bppArgb) bpp=4;
 
 			// The passed rect and border are ignored: the whole image is always processed.
 			rect.X=0; rect.Y=0; rect.Width=im.Width; rect.Height=im.Height;
@@ -348,11 +350,11 @@ namespace graf3
 			if((schet == 0)||(schet == 3)) return;
 
 			Rectangle imgrect = new Rectangle(0, 0, im.Width, im.Height);
-			imgData = im.LockBits(imgrect, ImageLockMode.ReadWrite, im.PixelFormat);
+			imgData = im.LockBits(imgrect, ImageLockMode.ReadWrite, (im.PixelFormat==PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb);
 
-			if(im.PixelFormat==PixelFormat.Format8bppIndexed) bpp=1;
-			if(im.PixelFormat==PixelFormat.Format24bppRgb) bpp=3;
-			if(im.PixelFormat==PixelFormat.Format32bppArgb) bpp=4;
+			if(imgData.PixelFormat==PixelFormat.Format8bppIndexed) bpp=1;
+			if(imgData.PixelFormat==PixelFormat.Format24bppRgb) bpp=3;
+			if(imgData.PixelFormat==PixelFormat.Format32bppArgb) bpp=4;
 
 			p = (byte*)imgData.Scan0 + imgData.Stride*rect.Y + rect.X*bpp;
 
@@ -471,19 +473,19 @@ namespace graf3
 			BitmapData imgData2;
 
 			Rectangle imgrect = new Rectangle(0, 0, image.Width, image.Height);
-			imgData = image.LockBits(imgrect, ImageLockMode.ReadWrite, image.PixelFormat);
+			imgData = image.LockBits(imgrect, ImageLockMode.ReadWrite, (image.PixelFormat==PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb);
 
             Rectangle imgrect2 = new Rectangle(0, 0, image2.Width, image2.Height);
-            // The second image is locked with the first image's pixel format, so both step the
+            // The second image is locked in the format the first was locked in, so both step the
             // same bpp per pixel.
-            imgData2 = image2.LockBits(imgrect2, ImageLockMode.ReadWrite, image.PixelFormat);
+            imgData2 = image2.LockBits(imgrect2, ImageLockMode.ReadWrite, imgData.PixelFormat);
 
 			// operate only where both images have pixels
 			rect = Rectangle.Intersect(rect, imgrect);
 			// Clipping to both image bounds keeps both pointers inside their locked buffers.
 			rect = Rectangle.Intersect(rect, imgrect2);
 
-			PixelFormat pixel = image.PixelFormat;
+			PixelFormat pixel = imgData.PixelFormat;
 
 			if(pixel==PixelFormat.Format8bppIndexed) bpp=1;
 			if(pixel==PixelFormat.Format24bppRgb) bpp=3;
