@@ -125,6 +125,19 @@ namespace Tests
         }
 
         [Fact]
+        public void TopomapTakesShortImagesAndSmBelowTen()
+        {
+            // under 255 rows all rows land on row 128; 227 moves 100 up (sm 10: rm 1)
+            var bmp = Gray(4, 100, 227);
+            ip.topomap(bmp, All(bmp), null, 0, 10, true, true, true, false);
+            Assert.Equal(227, V(bmp, 0, 28));
+            // sm 0 is taken as 10
+            bmp = Gray(4, 300, 27);
+            ip.topomap(bmp, All(bmp), null, 0, 0, true, true, true, false);
+            Assert.Equal(27, V(bmp, 0, 250));
+        }
+
+        [Fact]
         public void SwapZeroesTheOthersOrExchangesTwo()
         {
             var bmp = Flat(8, 8, 10, 20, 30);

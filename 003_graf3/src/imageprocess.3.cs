@@ -243,13 +243,15 @@ namespace graf3
 			}
 
 			// The divisor rm scales the vertical shift, so a larger sm gives a flatter relief.
-			// sm=100 sets rm to 1000, which makes the shift almost nil.
-			rm = sm/10.0;  if(rm==10.0) rm=1000.0;
+			// sm=100 sets rm to 1000, which makes the shift almost nil. Below sm=10 the shift
+			// would pass the 255 spare rows, so rm is at least 1.
+			rm = sm/10.0;  if(rm==10.0) rm=1000.0;  if(rm<1.0) rm=1.0;
 
 			// kf squeezes the rows so that rα runs from 128 to about Height-127. For example, with
 			// Height=1000, kf=0.745 and the last row maps to 872+128=1000. Adding the largest
-			// shift of +127 (value 0, rm=1) gives 1127, which still fits in the 1255 rows.
-			kf = (float)((Convert.ToSingle(im.Height) - 255.0)/im.Height);
+			// shift of +127 (value 0, rm=1) gives 1127, which still fits in the 1255 rows. An image
+			// under 255 rows has no rows to spread, so all of them land on row 128.
+			kf = (float)((Convert.ToSingle(im.Height) - 255.0)/im.Height);  if(kf<0) kf=0;
 
 			for(gy=0; gy<rect.Height; gy++)
 			{
