@@ -200,6 +200,19 @@ namespace Tests
         }
 
         [Fact]
+        public void DistortsSampleTheEdgeForPointsPastIt()
+        {
+            // k 130 has (10,5) read x = 11.2, past the last column 10
+            var bmp = Gray(11, 11, 100);
+            ip.distort(bmp, All(bmp), null, 130, 5, 5, true, true, true, true);
+            Assert.Equal(100, V(bmp, 10, 5));
+            // K3 -0.01 has (10,5) read x = 10.7, past it too; 99 as the weights are floats
+            bmp = Gray(11, 11, 100);
+            ip.un_distort(bmp, All(bmp), null, new float[] { -0.01f, 0, 0, 0.5f, 0.5f, 1 }, true, true, true, false);
+            Assert.Equal(99, V(bmp, 10, 5));
+        }
+
+        [Fact]
         public void GaussSmoothOnlyWhereGreenIsQuiet()
         {
             // _smooth 20: centre 1/2, four nearest 1/16, other eight 1/32; green std-dev here is 22

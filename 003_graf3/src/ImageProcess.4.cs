@@ -499,7 +499,7 @@ namespace graf3
             if (format == PixelFormat.Format32bppArgb) bytesPerPixel = 4;
 
             // The copies are 5 larger in each direction, so the bilinear reads at xfinal + 1 and
-            // yfinal + 1 stay in bounds even after xfinal is clamped to Width.
+            // yfinal + 1 stay in bounds even after xfinal is clamped to Width - 1.
             reds= new byte[t.Width + 5, t.Height+5];
             greens =  new byte[t.Width + 5, t.Height+5];
             blues = new byte[t.Width + 5, t.Height+5];
@@ -558,12 +558,12 @@ namespace graf3
                         xfinal = (double)column + (Math.Cos(angle) * (-dr));
                         yfinal = (double)row + (Math.Sin((double)angle) * (dr));
 
-                        // Source coordinates are clamped to 0..Width and 0..Height, so points
+                        // Source coordinates are clamped to 0..Width-1 and 0..Height-1, so points
                         // mapped outside the image sample its edge.
-                        if (xfinal >= t.Width)
-                            xfinal = (double)t.Width;
-                        if (yfinal >= t.Height)
-                            yfinal = (double)t.Height;
+                        if (xfinal >= t.Width - 1)
+                            xfinal = (double)(t.Width - 1);
+                        if (yfinal >= t.Height - 1)
+                            yfinal = (double)(t.Height - 1);
                         if (xfinal <= 0)
                             xfinal = 0;
                         if (yfinal <= 0)

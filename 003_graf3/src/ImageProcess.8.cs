@@ -398,10 +398,11 @@ namespace graf3
                         x = (r_ == 0) ? cx : cx - rX * rateDistort / r_;
                         y = (r_ == 0) ? cy : cy - rY * rateDistort / r_;
 
-                        // The source point is clamped to 0..Width and 0..Height. The +1 reads
-                        // below then still land inside the padded copy.
-                        if (x >= t.Width) x = t.Width;
-                        if (y >= t.Height) y = t.Height;
+                        // The source point is clamped to 0..Width-1 and 0..Height-1, so points
+                        // outside the image sample its edge. The +1 reads below then still land
+                        // inside the padded copy.
+                        if (x >= t.Width - 1) x = t.Width - 1;
+                        if (y >= t.Height - 1) y = t.Height - 1;
                         if (x <= 0) x = 0;
                         if (y <= 0) y = 0;
 
