@@ -68,14 +68,14 @@ namespace Tests
         [Fact]
         public void SaturationMovesChannelsTowardOrAwayFromGrey()
         {
-            // grey (200*12 + 100*64 + 50*32)/12/9 = 96; level 50 goes halfway to it
+            // grey (200*32 + 100*64 + 50*12)/12/9 = 124; level 50 goes halfway to it
             var bmp = Flat(8, 8, 200, 100, 50);
             ip.saturation(bmp, All(bmp), null, 50, 0, true, true, true, false);
-            Assert.Equal((148, 98, 73), Px(bmp, 4, 4));
-            // above 100 the divisor is 40: level 140 gives c*2 - 96
+            Assert.Equal((162, 112, 87), Px(bmp, 4, 4));
+            // above 100 the divisor is 40: level 140 gives c*2 - 124
             bmp = Flat(8, 8, 200, 100, 50);
             ip.saturation(bmp, All(bmp), null, 140, 0, true, true, true, false);
-            Assert.Equal((255, 104, 4), Px(bmp, 4, 4));
+            Assert.Equal((255, 76, 0), Px(bmp, 4, 4));
         }
 
         [Fact]
@@ -267,10 +267,10 @@ namespace Tests
             var bmp = Flat(8, 8, 250, 150, 20);
             for (int y = 0; y < 8; y++)
                 for (int x = 0; x < 4; x++) bmp.SetPixel(x, y, Color.FromArgb(200, 100, 50));
-            // grey of the left half 96: shifts -104, -4, +46
+            // grey of the left half 124: shifts -76, +24, +74
             ip.whitebalance(bmp, new Rectangle(0, 0, 4, 8), null, 0, 0, true, true, true, false);
-            Assert.Equal((96, 96, 96), Px(bmp, 1, 1));
-            Assert.Equal((146, 146, 66), Px(bmp, 6, 6));
+            Assert.Equal((124, 124, 124), Px(bmp, 1, 1));
+            Assert.Equal((174, 174, 94), Px(bmp, 6, 6));
         }
 
         [Fact]
@@ -285,8 +285,9 @@ namespace Tests
         public void ColorToGrayWritesTheSecondsGreyIntoByteZero()
         {
             var bmp = Flat(8, 8, 10, 20, 30);
+            // (200*32 + 100*64 + 50*12)/108: red weighs 32, blue 12
             ip.color_to_gray(bmp, Flat(8, 8, 200, 100, 50), All(bmp), null, true, true, true);
-            Assert.Equal((10, 20, 96), Px(bmp, 4, 4));
+            Assert.Equal((10, 20, 124), Px(bmp, 4, 4));
         }
 
         [Fact]

@@ -736,10 +736,10 @@ namespace graf3
                         g_sr += *(scan0 + 1);
                         r_sr += *(scan0 + 2);
 
-                        // Grey is weighted 12:64:32 for R:G:B. The weights sum to 108, so white
-                        // maps to 255: (3060 + 16320 + 8160) / 108 = 255. Each pixel's grey value
+                        // Grey is weighted 32:64:12 for R:G:B. The weights sum to 108, so white
+                        // maps to 255: (8160 + 16320 + 3060) / 108 = 255. Each pixel's grey value
                         // is truncated before it is added.
-                        gray_sr += ((*(scan0 + 2) * 12) + (*(scan0 + 1) << 6) + (*(scan0) << 5)) / 108;
+                        gray_sr += ((*(scan0 + 2) << 5) + (*(scan0 + 1) << 6) + (*(scan0) * 12)) / 108;
 
 
                         c_sr++;
@@ -751,7 +751,7 @@ namespace graf3
                         g_sr += *(scan0 + 1);
                         r_sr += *(scan0 + 2);
 
-                        gray_sr += ((*(scan0 + 2) * 12) + (*(scan0 + 1) << 6) + (*(scan0) << 5)) / 108;
+                        gray_sr += ((*(scan0 + 2) << 5) + (*(scan0 + 1) << 6) + (*(scan0) * 12)) / 108;
                         
                         c_sr++;
                     }
@@ -959,14 +959,14 @@ namespace graf3
                         x + m.Left,
                         y + m.Top))
                     {
-                        * (scan01) = (byte)(((*(scan02 + 2) * 12) + (*(scan02 + 1) << 6) + (*(scan02) << 5)) / 108);
+                        * (scan01) = (byte)(((*(scan02 + 2) << 5) + (*(scan02 + 1) << 6) + (*(scan02) * 12)) / 108);
 
                     }
                     
 
                     if (s == null)
                     {
-                        *(scan01) = (byte)(((*(scan02 + 2) * 12) + (*(scan02 + 1) << 6) + (*(scan02) << 5)) / 108);
+                        *(scan01) = (byte)(((*(scan02 + 2) << 5) + (*(scan02 + 1) << 6) + (*(scan02) * 12)) / 108);
 
                     }
                     

@@ -483,9 +483,9 @@ namespace graf3
                         }
                     }
 
-                    // Weighted brightness, (12*c2 + 64*c1 + 32*c0) / 108 in integer division; for
+                    // Weighted brightness, (32*c2 + 64*c1 + 12*c0) / 108 in integer division; for
                     // 100,100,100 it gives 100.
-                    low = (*(scan + 2) * 12 + (*(scan + 1) << 6) + (*(scan) << 5)) / 108;
+                    low = ((*(scan + 2) << 5) + (*(scan + 1) << 6) + *(scan) * 12) / 108;
 
                     // Each channel's shift is scaled by brightness over that channel's value, so
                     // channels darker than the average move more; a zero channel yields infinity

@@ -432,10 +432,10 @@ public unsafe void saturation(Bitmap b,Rectangle rr,
 						}
 						
 					}
-					// Grey reference is a weighted mean with weights 12 for byte 2, 64 for byte 1
-					// and 32 for byte 0, divided by 108 (12*9) in integer arithmetic. For example,
-					// all three bytes at 108 give (1296+6912+3456)/108 = 108.
-					d=(int)(*(ptr+2)*12+(*(ptr+1)<<6)+(*(ptr)<<5))/12/9;
+					// Grey reference is a weighted mean with weights 32 for byte 2 (red), 64 for
+					// byte 1 and 12 for byte 0 (blue), divided by 108 (12*9) in integer arithmetic.
+					// For example, all three bytes at 108 give (3456+6912+1296)/108 = 108.
+					d=(int)((*(ptr+2)<<5)+(*(ptr+1)<<6)+*(ptr)*12)/12/9;
 					if (areas!=null)
 					{if (areas.IsVisible(j+rr.Left,i+rr.Top))
 					 {
