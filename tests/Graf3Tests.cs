@@ -274,6 +274,16 @@ namespace Tests
         }
 
         [Fact]
+        public void WhitebalanceSumsAPhotoOfNineMillionPixels()
+        {
+            // 250 * 9,000,000 passes an int; grey (250*32 + 240*64 + 230*12)/108 = 241
+            var bmp = new Bitmap(3000, 3000, PixelFormat.Format24bppRgb);
+            using (var g = Graphics.FromImage(bmp)) g.Clear(Color.FromArgb(250, 240, 230));
+            ip.whitebalance(bmp, All(bmp), null, 0, 0, true, true, true, false);
+            Assert.Equal((241, 241, 241), Px(bmp, 5, 5));
+        }
+
+        [Fact]
         public void BuildplanesCopiesTheChosenChannelsFromTheSecond()
         {
             var bmp = Flat(8, 8, 10, 20, 30);

@@ -687,9 +687,8 @@ namespace graf3
 		{
             int psize;
             
-            // The sums are ints, so m must be small enough that 255 times its pixel count fits in
-            // an int.
-            int r_sr=0, g_sr=0, b_sr=0, gray_sr=0, c_sr=0;
+            // The sums are longs, since 255 times the pixel count of a photo passes an int.
+            long r_sr=0, g_sr=0, b_sr=0, gray_sr=0, c_sr=0;
            
             BitmapData bmpDat = null;
 
