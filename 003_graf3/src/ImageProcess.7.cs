@@ -64,7 +64,7 @@ namespace graf3
 					// A narrower r gets a two-dimensional bump, the product of vertical and
 					// horizontal sines, so all four edges fade; at the centre alfa is 1, at j =
 					// r.Width/4 and i in the middle about 0.707.
-					if (r.Top >= 3 && r.Width < (t.Width - 4))
+					if (r.Top >= 3 && r.Width < (t.Width - 3))
 					{
 						alfa = System.Math.Sin(3.14159 * (float)i / r.Height) *
 							System.Math.Sin(3.14159 * (float)j / r.Width);
