@@ -68,14 +68,14 @@ namespace Tests
         [Fact]
         public void SaturationMovesChannelsTowardOrAwayFromGrey()
         {
-            // grey (200*12 + 100*64 + 50*32)/12/9 = 96; level 50 goes halfway to it
+            // grey (200*32 + 100*64 + 50*12)/12/9 = 124; level 50 goes halfway to it
             var bmp = Flat(8, 8, 200, 100, 50);
             ip.saturation(bmp, All(bmp), null, 50, 0, true, true, true, false);
-            Assert.Equal((148, 98, 73), Px(bmp, 4, 4));
-            // above 100 the divisor is 40: level 140 gives c*2 - 96
+            Assert.Equal((162, 112, 87), Px(bmp, 4, 4));
+            // above 100 the divisor is 40: level 140 gives c*2 - 124
             bmp = Flat(8, 8, 200, 100, 50);
             ip.saturation(bmp, All(bmp), null, 140, 0, true, true, true, false);
-            Assert.Equal((255, 104, 4), Px(bmp, 4, 4));
+            Assert.Equal((255, 76, 0), Px(bmp, 4, 4));
         }
 
         [Fact]
@@ -122,6 +122,19 @@ namespace Tests
             Assert.Equal(13, V(bmp, 0, 227));    // gap filled: (0 + 0 + 27 + 27) >> 2
             Assert.Equal(27, V(bmp, 0, 250));
             Assert.Equal(0, V(bmp, 0, 297));     // the last written row
+        }
+
+        [Fact]
+        public void TopomapTakesShortImagesAndSmBelowTen()
+        {
+            // under 255 rows all rows land on row 128; 227 moves 100 up (sm 10: rm 1)
+            var bmp = Gray(4, 100, 227);
+            ip.topomap(bmp, All(bmp), null, 0, 10, true, true, true, false);
+            Assert.Equal(227, V(bmp, 0, 28));
+            // sm 0 is taken as 10
+            bmp = Gray(4, 300, 27);
+            ip.topomap(bmp, All(bmp), null, 0, 0, true, true, true, false);
+            Assert.Equal(27, V(bmp, 0, 250));
         }
 
         [Fact]
@@ -187,6 +200,19 @@ namespace Tests
         }
 
         [Fact]
+        public void DistortsSampleTheEdgeForPointsPastIt()
+        {
+            // k 130 has (10,5) read x = 11.2, past the last column 10
+            var bmp = Gray(11, 11, 100);
+            ip.distort(bmp, All(bmp), null, 130, 5, 5, true, true, true, true);
+            Assert.Equal(100, V(bmp, 10, 5));
+            // K3 -0.01 has (10,5) read x = 10.7, past it too; 99 as the weights are floats
+            bmp = Gray(11, 11, 100);
+            ip.un_distort(bmp, All(bmp), null, new float[] { -0.01f, 0, 0, 0.5f, 0.5f, 1 }, true, true, true, false);
+            Assert.Equal(99, V(bmp, 10, 5));
+        }
+
+        [Fact]
         public void GaussSmoothOnlyWhereGreenIsQuiet()
         {
             // _smooth 20: centre 1/2, four nearest 1/16, other eight 1/32; green std-dev here is 22
@@ -241,10 +267,20 @@ namespace Tests
             var bmp = Flat(8, 8, 250, 150, 20);
             for (int y = 0; y < 8; y++)
                 for (int x = 0; x < 4; x++) bmp.SetPixel(x, y, Color.FromArgb(200, 100, 50));
-            // grey of the left half 96: shifts -104, -4, +46
+            // grey of the left half 124: shifts -76, +24, +74
             ip.whitebalance(bmp, new Rectangle(0, 0, 4, 8), null, 0, 0, true, true, true, false);
-            Assert.Equal((96, 96, 96), Px(bmp, 1, 1));
-            Assert.Equal((146, 146, 66), Px(bmp, 6, 6));
+            Assert.Equal((124, 124, 124), Px(bmp, 1, 1));
+            Assert.Equal((174, 174, 94), Px(bmp, 6, 6));
+        }
+
+        [Fact]
+        public void WhitebalanceSumsAPhotoOfNineMillionPixels()
+        {
+            // 250 * 9,000,000 passes an int; grey (250*32 + 240*64 + 230*12)/108 = 241
+            var bmp = new Bitmap(3000, 3000, PixelFormat.Format24bppRgb);
+            using (var g = Graphics.FromImage(bmp)) g.Clear(Color.FromArgb(250, 240, 230));
+            ip.whitebalance(bmp, All(bmp), null, 0, 0, true, true, true, false);
+            Assert.Equal((241, 241, 241), Px(bmp, 5, 5));
         }
 
         [Fact]
@@ -259,8 +295,9 @@ namespace Tests
         public void ColorToGrayWritesTheSecondsGreyIntoByteZero()
         {
             var bmp = Flat(8, 8, 10, 20, 30);
+            // (200*32 + 100*64 + 50*12)/108: red weighs 32, blue 12
             ip.color_to_gray(bmp, Flat(8, 8, 200, 100, 50), All(bmp), null, true, true, true);
-            Assert.Equal((10, 20, 96), Px(bmp, 4, 4));
+            Assert.Equal((10, 20, 124), Px(bmp, 4, 4));
         }
 
         [Fact]
@@ -428,6 +465,28 @@ namespace Tests
             bmp = Spot(90, 100, PixelFormat.Format32bppArgb);
             ip.unsharp_mask(bmp, All(bmp), null, 50, 0, true, true, true, false);
             Assert.Equal(Color.FromArgb(255, 137, 137, 137), bmp.GetPixel(4, 4));
+        }
+
+        [Fact]
+        public void Rgb32AndPArgb32StepFourBytes()
+        {
+            foreach (var f in new[] { PixelFormat.Format32bppRgb, PixelFormat.Format32bppPArgb })
+            {
+                var bmp = Flat(7, 5, 100, 60, 30, f);
+                ip.lite_dark(bmp, All(bmp), null, 110, 0, true, true, true, false);
+                Assert.Equal((110, 70, 40), Px(bmp, 6, 4));
+            }
+        }
+
+        [Fact]
+        public void IndexedBitmapIsRefusedUntouched()
+        {
+            // its bytes are palette indices, not blue, green and red
+            var bmp = new Bitmap(8, 8, PixelFormat.Format8bppIndexed);
+            var before = bmp.GetPixel(3, 3);
+            Assert.Throws<ArgumentException>(() => ip.lite_dark(bmp, All(bmp), null, 110, 0, true, true, true, false));
+            Assert.Throws<ArgumentException>(() => ip.efs(bmp, All(bmp), null, 10, 0, true, true, true, false));
+            Assert.Equal(before, bmp.GetPixel(3, 3));
         }
     }
 }

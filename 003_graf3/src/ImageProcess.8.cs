@@ -23,14 +23,15 @@ namespace graf3
             float temp;
 
             BitmapData temputility = null;
-            // The raw PixelFormat value picks the byte step per pixel. For any format not listed,
-            // pixelSize stays 0 and the pointer does not advance.
-            int z = (int)t.PixelFormat;
+            // The raw PixelFormat value picks the byte step per pixel. A 24bpp bitmap is locked as
+            // it is and any other as 32bppArgb, so bytes 0-2 of every pixel are blue, green and red
+            // (libgdiplus refuses an indexed bitmap in the lock).
+            int z = (t.PixelFormat == PixelFormat.Format24bppRgb) ? 137224 : 2498570;
             Rectangle rect = new Rectangle(0, 0, t.Width, t.Height);
 
             // The whole image is locked, so uti must be offset to the top-left of ret before the
             // loops.
-            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, t.PixelFormat);
+            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, (PixelFormat)z);
 
             if (z == 198659) pixelSize = 1;
             if (z == 137224) pixelSize = 3;
@@ -152,11 +153,11 @@ namespace graf3
             byte[,] sharpen1 = null;
             byte[,] sharpen2 = null;
 
-            int z = (int)t.PixelFormat;
+            int z = (t.PixelFormat == PixelFormat.Format24bppRgb) ? 137224 : 2498570;
 
             Rectangle rect = new Rectangle(0, 0, t.Width, t.Height);
 
-            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, t.PixelFormat);
+            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, (PixelFormat)z);
 
             if (z == 198659) pixelSize = 1;
             if (z == 137224) pixelSize = 3;
@@ -325,11 +326,11 @@ namespace graf3
             byte[,] sharpen2 = null;
 
             int pixelSize = 0;
-            int z = (int)t.PixelFormat;
+            int z = (t.PixelFormat == PixelFormat.Format24bppRgb) ? 137224 : 2498570;
 
             Rectangle rect = new Rectangle(0, 0, t.Width, t.Height);
 
-            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, t.PixelFormat);
+            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, (PixelFormat)z);
 
             if (z == 198659) pixelSize = 1;
             if (z == 137224) pixelSize = 3;
@@ -397,10 +398,11 @@ namespace graf3
                         x = (r_ == 0) ? cx : cx - rX * rateDistort / r_;
                         y = (r_ == 0) ? cy : cy - rY * rateDistort / r_;
 
-                        // The source point is clamped to 0..Width and 0..Height. The +1 reads
-                        // below then still land inside the padded copy.
-                        if (x >= t.Width) x = t.Width;
-                        if (y >= t.Height) y = t.Height;
+                        // The source point is clamped to 0..Width-1 and 0..Height-1, so points
+                        // outside the image sample its edge. The +1 reads below then still land
+                        // inside the padded copy.
+                        if (x >= t.Width - 1) x = t.Width - 1;
+                        if (y >= t.Height - 1) y = t.Height - 1;
                         if (x <= 0) x = 0;
                         if (y <= 0) y = 0;
 
