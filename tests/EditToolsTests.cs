@@ -176,7 +176,7 @@ namespace Tests
             Assert.Equal(50, h.red_ary[200]);
             Assert.Equal(50, h.red_ary[0]);
             Assert.Equal(50, h.blu_ary[50]);
-            Assert.Equal(50, h.lum_ary[(12 * 200) / 108]);
+            Assert.Equal(50, h.lum_ary[(32 * 200) / 108]);
             h.SendToHisto(b, new Rectangle(0, 0, 10, 10), new Region(new Rectangle(0, 0, 5, 10)));
             Assert.Equal(50, h.red_ary[200]);
             Assert.Equal(0, h.red_ary[0]);

@@ -492,7 +492,7 @@ namespace PixelWrench2
                         {
                             continue;
                         }
-                        int lum = ((12 * p[2]) + (64 * p[1]) + (32 * p[0])) / 108;
+                        int lum = ((32 * p[2]) + (64 * p[1]) + (12 * p[0])) / 108;
                         // Bayer samples: red sits on even rows and columns, blue on odd ones, green
                         // on the rest; each channel counts only its own sites.
                         bool bayer = this.bayerBox.Checked;
@@ -585,7 +585,7 @@ namespace PixelWrench2
                 {
                     Color col = this.LinePixel(k);
                     int px = (n > 1) ? ((k * 255) / (n - 1)) : 0;
-                    trace[0][k] = new Point(px, 255 - (((12 * col.R) + (64 * col.G) + (32 * col.B)) / 108));
+                    trace[0][k] = new Point(px, 255 - (((32 * col.R) + (64 * col.G) + (12 * col.B)) / 108));
                     trace[1][k] = new Point(px, 255 - col.R);
                     trace[2][k] = new Point(px, 255 - col.G);
                     trace[3][k] = new Point(px, 255 - col.B);
@@ -654,7 +654,7 @@ namespace PixelWrench2
                 for (int k = 0; k < n; k++)
                 {
                     Color col = this.LinePixel(k);
-                    w.WriteLine(k + "\t" + col.R + "\t" + col.G + "\t" + col.B + "\t" + (((12 * col.R) + (64 * col.G) + (32 * col.B)) / 108));
+                    w.WriteLine(k + "\t" + col.R + "\t" + col.G + "\t" + col.B + "\t" + (((32 * col.R) + (64 * col.G) + (12 * col.B)) / 108));
                 }
             }
         }
