@@ -1,6 +1,6 @@
 /* Stand-in for the camera driver library (camplug), which is not to be had on Linux.
  *
- * It exports what the firmware updater (001_Updater) and the main program (006_PixelWrench2)
+ * It exports what the firmware updater (Updater) and the main program (PixelWrench2)
  * call: ProgrammerPlug_N (send a request block), CloseCameraPort_N, OptionDialog_N
  * (N = camera type 0..3) and MeasureExposure_0, and keeps a small camera of its own:
  *   CAMERA_UNITS  comma list of the unit numbers that answer, e.g. "8,3" (unit 0 is the ADC

@@ -1,5 +1,5 @@
 // Stand-in for System.Speech (Windows speech synthesis), which Mono on Linux lacks: only the members the
-// card tool (002_GPSLOG) calls. "Speaking" writes the text on standard output.
+// card tool (GPSLOG) calls. "Speaking" writes the text on standard output.
 namespace System.Speech.Synthesis
 {
     public enum VoiceGender
