@@ -24,10 +24,10 @@ namespace Updater
     {
         // The camera driver library; N is the camera type (0 = ADC, 2 = MCA).
         [DllImport("camplug")]
-        public static extern void ProgrammerPlug_0(PixRequest* p0);
+        public static extern void ProgrammerPlug_0(PixRequest* request);
 
         [DllImport("camplug")]
-        public static extern void ProgrammerPlug_2(PixRequest* p0);
+        public static extern void ProgrammerPlug_2(PixRequest* request);
 
         [DllImport("camplug")]
         public static extern void CloseCameraPort_0();
@@ -38,17 +38,17 @@ namespace Updater
         [DllImport("msvcr90.dll", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
         [MethodImpl(MethodImplOptions.Unmanaged)]
         [SuppressUnmanagedCodeSecurity]
-        public static extern void* @new(uint p0);
+        public static extern void* @new(uint size);
 
         [DllImport("msvcr90.dll", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
         [MethodImpl(MethodImplOptions.Unmanaged)]
         [SuppressUnmanagedCodeSecurity]
-        public static extern void delete(void* p0);
+        public static extern void delete(void* block);
 
         // kernel32's Sleep has no counterpart in milliseconds in libc.
-        public static void Sleep(uint p0)
+        public static void Sleep(uint milliseconds)
         {
-            System.Threading.Thread.Sleep((int)p0);
+            System.Threading.Thread.Sleep((int)milliseconds);
         }
     }
 }
