@@ -118,14 +118,14 @@ public partial class Form1 : Form
 
         unsafe private int GetStat(int the_camtype, int camera)
         {
-            sbyte* name;
+            sbyte* reply;
             PixRequest* pix;
             string rstr = null;
             int return_val;
             // Both buffers come from Module1.@new and must be returned with Module1.delete once
             // the reply string has been read. The request block takes the size of PixRequest (28
             // bytes on 32-bit, more on 64-bit, where its pointers are wider).
-            name = (sbyte*)Module1.@new(400);
+            reply = (sbyte*)Module1.@new(400);
             pix = (PixRequest*)Module1.@new((uint)sizeof(PixRequest));
             (*pix).command = 8;
             (*pix).trigger = 1;
@@ -133,7 +133,7 @@ public partial class Form1 : Form
             (*pix).rows = (sbyte*)0;
             (*pix).columns = 0;
             (*pix).depth = 0;
-            (*pix).image_ptr = name;
+            (*pix).image_ptr = reply;
             if (the_camtype == 0)
             {
                 Module1.ProgrammerPlug_0(pix);
@@ -142,7 +142,7 @@ public partial class Form1 : Form
             {
                 Module1.ProgrammerPlug_2(pix);
             }
-            rstr = Marshal.PtrToStringAnsi(new IntPtr(name));
+            rstr = Marshal.PtrToStringAnsi(new IntPtr(reply));
             return_val = 0;
             if (rstr != "")
             {
@@ -151,8 +151,8 @@ public partial class Form1 : Form
                 // decimal. For example, "V0012" shows as V18. A reply with no "V", or fewer than 4
                 // characters after it, makes Substring throw.
                 rstr = rstr.Substring(rstr.IndexOf("V"), 5);
-                int accum = ParseHextoInt(rstr.Substring(1), 4); ;
-                rstr = accum.ToString();
+                int version = ParseHextoInt(rstr.Substring(1), 4);
+                rstr = version.ToString();
                 listBox1.Items.Add("Camera " + camera + "   V" + rstr);
                 listBox1.Update();
                 if (the_camtype == 0) { got_cam[0] = 1; }
@@ -170,7 +170,7 @@ public partial class Form1 : Form
                 if (the_camtype == 2) { got_cam[camera - 1] = 0; }
             }
             Module1.delete((void*)pix);
-            Module1.delete((void*)name);
+            Module1.delete((void*)reply);
             return return_val;
         }
 
