@@ -77,13 +77,13 @@ public partial class Form1 : Form
         {
             listBox1.Items.Clear();
             listBox1.Update();
-            int accum = 0;
+            int found = 0;
             if (cam_type == 0)
             {
                 got_cam = new int[1];
                 Module1.CloseCameraPort_0();
                 HookUp(0, 0);
-                accum = GetStat(0, 0);
+                found = GetStat(0, 0);
                 Module1.CloseCameraPort_0();
             }
             if (cam_type == 2)
@@ -92,7 +92,7 @@ public partial class Form1 : Form
                 got_cam = new int[13];
                 Module1.CloseCameraPort_2();
                 HookUp(2, 8);
-                accum = GetStat(2, 8);
+                found = GetStat(2, 8);
                 Module1.CloseCameraPort_2();
                 for (int camera = 1; camera < 13; camera++)
                 {
@@ -107,7 +107,7 @@ public partial class Form1 : Form
             }
             // Only the result for unit 8 (or the single ADC unit) enables file loading. Other
             // units answering does not.
-            if (accum != 0)
+            if (found != 0)
             {
                 label1.Text = ("Search complete, camera ready");
                 label1.Update();
