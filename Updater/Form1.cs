@@ -188,7 +188,7 @@ public partial class Form1 : Form
             sbyte* status;
             int return_val;
             string rstr = null;
-            string array_num = null;
+            string image_count = null;
             if (the_camtype == 0) { Module1.CloseCameraPort_0(); }
             if (the_camtype == 2) { Module1.CloseCameraPort_2(); }
             status = (sbyte*)Module1.@new(400);
@@ -217,8 +217,8 @@ public partial class Form1 : Form
             // field, which the device writes back.
             if (rstr.Length > 0)
             {
-                array_num = (*pix).image.ToString();
-                label1.Text = "Hooked to camera: " + camera + ",  Imagecount: " + array_num;
+                image_count = (*pix).image.ToString();
+                label1.Text = "Hooked to camera: " + camera + ",  Imagecount: " + image_count;
                 label1.Update();
                 // The return value is -1 when nothing answered. The load routines test for a value
                 // below zero.
