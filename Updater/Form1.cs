@@ -244,9 +244,9 @@ public partial class Form1 : Form
             string[] bin_files = null;
             string suffix = null;
             int[] bin_bins = null;
-            int numbers;
-            string array_num = null;
-            string fullPath = null;
+            int buildnum;
+            string filename = null;
+            string prefix = null;
             listBox1.Items.Clear();
             // One file is allowed for ADC and several for MCA. A file name starting with "A" marks
             // an ADC file, and one starting with "MC" marks an MCA file.
@@ -257,8 +257,8 @@ public partial class Form1 : Form
                 Application.DoEvents();
                 if (cam_type == 0) //ADC 
                 {
-                    fullPath = Path.GetFileName(openFileDialog1.FileName).Substring(0, 1);
-                    if (fullPath.Equals("A") == false)
+                    prefix = Path.GetFileName(openFileDialog1.FileName).Substring(0, 1);
+                    if (prefix.Equals("A") == false)
                     {
                         label1.Text = "Terminating. The file selected is not an ADC bin file";
                         label1.Update();
@@ -277,21 +277,21 @@ public partial class Form1 : Form
                     bin_bins = new int[11];
                     for (sub_camera = 0; sub_camera < openFileDialog1.FileNames.Length; sub_camera++)
                     {
-                        fullPath = Path.GetFileName(openFileDialog1.FileNames[sub_camera]).Substring(0, 2);
-                        if (fullPath.Equals("MC") == false)
+                        prefix = Path.GetFileName(openFileDialog1.FileNames[sub_camera]).Substring(0, 2);
+                        if (prefix.Equals("MC") == false)
                         {
                             label1.Text = "Terminating. One of the files selected is not an MCA bin file";
                             label1.Update();
                             return;
                         }
-                        array_num = Path.GetFileName(openFileDialog1.FileNames[sub_camera]);
+                        filename = Path.GetFileName(openFileDialog1.FileNames[sub_camera]);
                         // The four characters just before the last four (for example, ".bin") are
                         // read as the build number, so every name needs at least 8 characters and
                         // those four must be digits. Otherwise Convert.ToInt16 throws. The first
                         // file sets the build number, and every later file must match it.
-                        numbers = Convert.ToInt16(array_num.Substring(array_num.Length - 8, 4));
-                        if (sub_camera == 0) { rootbuildnum = numbers; }
-                        if (numbers != rootbuildnum)
+                        buildnum = Convert.ToInt16(filename.Substring(filename.Length - 8, 4));
+                        if (sub_camera == 0) { rootbuildnum = buildnum; }
+                        if (buildnum != rootbuildnum)
                         {
                             label1.Text = "Terminating. Versions of selected files do not match";
                             label1.Update();
