@@ -379,12 +379,12 @@ public partial class Form1 : Form
 
         unsafe private short load_adc(string thefile)
         {
-            sbyte* bin_files;
+            sbyte* ansi_path;
             PixRequest* pix;
             int time_thru;
             short return_val;
-            IntPtr bin_strings = Marshal.StringToHGlobalAnsi(thefile);
-            bin_files = (sbyte*)bin_strings.ToPointer();
+            IntPtr hglobal = Marshal.StringToHGlobalAnsi(thefile);
+            ansi_path = (sbyte*)hglobal.ToPointer();
             Module1.CloseCameraPort_0();
             if (HookUp(0, 0) < 0)
             {
@@ -403,7 +403,7 @@ public partial class Form1 : Form
                 (*pix).command = 11;
                 (*pix).trigger = 1;
                 (*pix).image = 0;
-                (*pix).rows = bin_files;
+                (*pix).rows = ansi_path;
                 (*pix).columns = 0;
                 (*pix).depth = 0;
                 (*pix).image_ptr = (sbyte*)0;
@@ -427,20 +427,20 @@ public partial class Form1 : Form
                 listBox1.Update();
                 return_val = 1;
             }
-            Marshal.FreeHGlobal(bin_strings);
+            Marshal.FreeHGlobal(hglobal);
             return return_val;
         }
 
         unsafe private short load_mca(string thefile, int camera)
         {
-            sbyte* bin_files;
+            sbyte* ansi_path;
             PixRequest* pix;
             string[] tmpstr = new string[5];
             string rstr = null;
             short return_val;
 
-            IntPtr bin_strings = Marshal.StringToHGlobalAnsi(thefile);
-            bin_files = (sbyte*)bin_strings.ToPointer();
+            IntPtr hglobal = Marshal.StringToHGlobalAnsi(thefile);
+            ansi_path = (sbyte*)hglobal.ToPointer();
             if (camera == 0) { camera = 8; }
             Module1.CloseCameraPort_2();
             if (HookUp(2, camera) < 0)
@@ -463,7 +463,7 @@ public partial class Form1 : Form
                 (*pix).command = 11;
                 (*pix).trigger = 1;
                 (*pix).image = 0;
-                (*pix).rows = bin_files;
+                (*pix).rows = ansi_path;
                 (*pix).columns = 0;
                 (*pix).depth = 0;
                 (*pix).image_ptr = (sbyte*)0;
@@ -487,7 +487,7 @@ public partial class Form1 : Form
 
                 return_val = 1;
             }
-            Marshal.FreeHGlobal(bin_strings);
+            Marshal.FreeHGlobal(hglobal);
             return return_val;
         }
     }
