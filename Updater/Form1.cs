@@ -415,8 +415,7 @@ public partial class Form1 : Form
                 for (time_thru = 0; time_thru < 35; time_thru++)
                 {
                     Module1.Sleep(1000);
-                    int t = (34 - time_thru);
-                    label1.Text = ("Update finishing in " + t + " seconds");
+                    label1.Text = ("Update finishing in " + (34 - time_thru) + " seconds");
                     label1.Update();
                 }
                 label1.Text = "Update Complete";
@@ -435,7 +434,6 @@ public partial class Form1 : Form
         {
             sbyte* ansi_path;
             PixRequest* pix;
-            string[] tmpstr = new string[5];
             string rstr = null;
             short return_val;
 
@@ -452,12 +450,7 @@ public partial class Form1 : Form
             else
             {
                 Module1.Sleep(3500);
-                tmpstr[0] = "Sending and storing ";
-                tmpstr[1] = Path.GetFileName(thefile);
-                tmpstr[2] = " to unit ";
-                tmpstr[3] = camera.ToString();
-                tmpstr[4] = ".......";
-                label1.Text = (tmpstr[0] + tmpstr[1] + tmpstr[2] + tmpstr[3] + tmpstr[4]);
+                label1.Text = ("Sending and storing " + Path.GetFileName(thefile) + " to unit " + camera + ".......");
                 label1.Update();
                 pix = (PixRequest*)Module1.@new((uint)sizeof(PixRequest));
                 (*pix).command = 11;
