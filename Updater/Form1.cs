@@ -1,7 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Updater;
-using System.IO.Ports;
 using System.IO;
 using System.Runtime.InteropServices;
 
@@ -14,7 +12,7 @@ public partial class Form1 : Form
                 this_dir = Directory.GetCurrentDirectory();
                 // Only the first argument is used, in Form1_Load, as the camera type. A
                 // non-numeric value makes Convert.ToInt32 throw there.
-                if (args.GetLength(0) >= 1)
+                if (args.Length >= 1)
                 {
                     this_args = args;
                 }
