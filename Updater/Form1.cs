@@ -167,8 +167,8 @@ public partial class Form1 : Form
                 if (the_camtype == 0) { got_cam[0] = 0; }
                 if (the_camtype == 2) { got_cam[camera - 1] = 0; }
             }
-            Module1.delete((void*)pix);
-            Module1.delete((void*)reply);
+            Module1.delete(pix);
+            Module1.delete(reply);
             return return_val;
         }
 
@@ -227,8 +227,8 @@ public partial class Form1 : Form
                 label1.Text = "Camera " + camera + " Not Found";
                 label1.Update();
             }
-            Module1.delete((void*)pix);
-            Module1.delete((void*)status);
+            Module1.delete(pix);
+            Module1.delete(status);
             return return_val;
         }
 
@@ -406,7 +406,7 @@ public partial class Form1 : Form
                 (*pix).depth = 0;
                 (*pix).image_ptr = (sbyte*)0;
                 Module1.ProgrammerPlug_0(pix);
-                Module1.delete((void*)pix);
+                Module1.delete(pix);
                 Module1.CloseCameraPort_0();
                 // This holds the UI for 35 seconds while the ADC unit stores the firmware. The
                 // label counts down from 34 to 0.
@@ -459,7 +459,7 @@ public partial class Form1 : Form
                 (*pix).depth = 0;
                 (*pix).image_ptr = (sbyte*)0;
                 Module1.ProgrammerPlug_2(pix);
-                Module1.delete((void*)pix);
+                Module1.delete(pix);
                 Module1.CloseCameraPort_2();
                 rstr = ("Camera " + camera + " Update Complete");
                 // Unit 8 is reported as the master, and only it gets the reconnect prompt.
