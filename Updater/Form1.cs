@@ -241,7 +241,7 @@ public partial class Form1 : Form
             int sub_camera;
             string[] bin_files = null;
             string suffix = null;
-            int[] bin_bins = null;
+            int[] bin_units = null;
             int buildnum;
             string filename = null;
             string prefix = null;
@@ -272,7 +272,7 @@ public partial class Form1 : Form
                     {
                         bin_files[sub_camera] = null;
                     }
-                    bin_bins = new int[11];
+                    bin_units = new int[11];
                     for (sub_camera = 0; sub_camera < openFileDialog1.FileNames.Length; sub_camera++)
                     {
                         prefix = Path.GetFileName(openFileDialog1.FileNames[sub_camera]).Substring(0, 2);
@@ -303,37 +303,37 @@ public partial class Form1 : Form
                         if (suffix == "1")
                         {
                             bin_files[0] = openFileDialog1.FileNames[sub_camera];
-                            bin_bins[0] = 1;
+                            bin_units[0] = 1;
                         }
                         if (suffix == "2")
                         {
                             bin_files[1] = openFileDialog1.FileNames[sub_camera];
-                            bin_bins[1] = 2;
+                            bin_units[1] = 2;
                         }
                         if (suffix == "3")
                         {
                             bin_files[2] = openFileDialog1.FileNames[sub_camera];
-                            bin_bins[2] = 3;
+                            bin_units[2] = 3;
                         }
                         if (suffix == "4")
                         {
                             bin_files[3] = openFileDialog1.FileNames[sub_camera];
-                            bin_bins[3] = 4;
+                            bin_units[3] = 4;
                         }
                         if (suffix == "5")
                         {
                             bin_files[4] = openFileDialog1.FileNames[sub_camera];
-                            bin_bins[4] = 5;
+                            bin_units[4] = 5;
                         }
                         if (suffix == "6")
                         {
                             bin_files[5] = openFileDialog1.FileNames[sub_camera];
-                            bin_bins[5] = 6;
+                            bin_units[5] = 6;
                         }
                         if (suffix == "7")
                         {
                             bin_files[6] = openFileDialog1.FileNames[sub_camera];
-                            bin_bins[6] = 7;
+                            bin_units[6] = 7;
                         }
                         if (suffix == "8")
                         {
@@ -342,27 +342,27 @@ public partial class Form1 : Form
                             // (rootfile) instead. For example, a file named MCx8...bin goes to
                             // slot 7 and unit 9.
                             bin_files[7] = openFileDialog1.FileNames[sub_camera];
-                            bin_bins[7] = 9;
+                            bin_units[7] = 9;
                         }
                         if (suffix == "9")
                         {
                             bin_files[8] = openFileDialog1.FileNames[sub_camera];
-                            bin_bins[8] = 10;
+                            bin_units[8] = 10;
                         }
                         if (suffix == "A")
                         {
                             bin_files[9] = openFileDialog1.FileNames[sub_camera];
-                            bin_bins[9] = 11;
+                            bin_units[9] = 11;
                         }
                         if (suffix == "B")
                         {
                             bin_files[10] = openFileDialog1.FileNames[sub_camera];
-                            bin_bins[10] = 12;
+                            bin_units[10] = 12;
                         }
                     }
                     for (sub_camera = 0; sub_camera < 11; sub_camera++)
                     {
-                        if ((bin_files[sub_camera] != null) && (got_cam[bin_bins[sub_camera] - 1] == 1)) { load_mca(bin_files[sub_camera], bin_bins[sub_camera]); }
+                        if ((bin_files[sub_camera] != null) && (got_cam[bin_units[sub_camera] - 1] == 1)) { load_mca(bin_files[sub_camera], bin_units[sub_camera]); }
                     }
                     // The suffix 0 file goes to unit 8 last, after every other unit. load_mca
                     // prints the reconnect prompt only for unit 8, so it belongs at the end of the
