@@ -211,7 +211,7 @@ public partial class Form1 : Form
             }
             return_val = -1;
             rstr = Marshal.PtrToStringAnsi(new IntPtr(status));
-            // Any non-empty reply counts as a hookup. The unit count returned comes from the image
+            // Any non-empty reply counts as a hookup. The image count returned comes from the image
             // field, which the device writes back.
             if (rstr.Length > 0)
             {
