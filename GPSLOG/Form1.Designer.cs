@@ -2458,8 +2458,7 @@ namespace GPSLOG
                     }
                     for (int index = 1; index < entries.Length; index++)
                     {
-                        int parity;
-                        global::System.Math.DivRem(index - 1, 2, out parity);
+                        int parity = (index - 1) % 2;
                         if (parity == 0)
                         {
                             if (entries[index - 1].Equals("257"))
@@ -2520,8 +2519,7 @@ namespace GPSLOG
                     {
                         if (String.IsNullOrEmpty(entries[index]) == false)
                         {
-                            int parity;
-                            global::System.Math.DivRem(index, 2, out parity);
+                            int parity = index % 2;
                             if (parity == 0)
                             {
                                 settingsLine = String.Concat(settingsLine, " ", entries[index]);
@@ -2631,8 +2629,7 @@ namespace GPSLOG
             {
                 if (String.IsNullOrEmpty(entries[key]) == false)
                 {
-                    int parity;
-                    global::System.Math.DivRem(key, 2, out parity);
+                    int parity = key % 2;
                     if (parity == 0)
                     {
                         if (entries[key].Contains("257"))
@@ -2792,8 +2789,7 @@ namespace GPSLOG
             {
                 if (String.IsNullOrEmpty(entries[index]) == false)
                 {
-                    int parity;
-                    global::System.Math.DivRem(index, 2, out parity);
+                    int parity = index % 2;
                     if (parity == 0)
                     {
                         settingsLine = String.Concat(settingsLine, " ", entries[index]);
@@ -2894,8 +2890,7 @@ namespace GPSLOG
             {
                 if (String.IsNullOrEmpty(entries[key]) == false)
                 {
-                    int parity;
-                    global::System.Math.DivRem(key, 2, out parity);
+                    int parity = key % 2;
                     if (parity == 0)
                     {
                         if (entries[key].Contains("256"))
@@ -2967,8 +2962,7 @@ namespace GPSLOG
             {
                 if (String.IsNullOrEmpty(entries[index]) == false)
                 {
-                    int parity;
-                    global::System.Math.DivRem(index, 2, out parity);
+                    int parity = index % 2;
                     if (parity == 0)
                     {
                         alarmLine = String.Concat(alarmLine, " ", entries[index]);
