@@ -3307,13 +3307,7 @@ namespace GPSLOG
                 }
                 global::System.Array.Resize<global::System.String>(ref slaveFileNames, slaveCount + 1);
                 this.listBox1.Items.Add("");
-                string[] messageParts = new String[5];
-                messageParts[0] = "Copied ";
-                messageParts[1] = masterFileNames.Length.ToString();
-                messageParts[2] = " masters to target. Sorting ";
-                messageParts[3] = slaveFileNames.Length.ToString();
-                messageParts[4] = " slaves.....please wait";
-                this.listBox1.Items.Add(String.Concat(messageParts));
+                this.listBox1.Items.Add(String.Concat("Copied ", masterFileNames.Length.ToString(), " masters to target. Sorting ", slaveFileNames.Length.ToString(), " slaves.....please wait"));
                 int masterTotal = masterFileNames.Length;
                 int matchedCount = 0;
                 int tolerance = global::System.Convert.ToInt32(this.tickBox.Text);
@@ -3353,13 +3347,7 @@ namespace GPSLOG
                             int slaveTicks = indexProcess.GetTicks(slavePath);
                             if (slaveTicks >= masterTicks - tolerance && slaveTicks <= masterTicks + tolerance)
                             {
-                                string[] targetParts = new String[5];
-                                targetParts[0] = targetFolder;
-                                targetParts[1] = prefix;
-                                targetParts[2] = cameraDigit;
-                                targetParts[3] = imageNumber;
-                                targetParts[4] = extension;
-                                string targetPath = String.Concat(targetParts);
+                                string targetPath = String.Concat(targetFolder, prefix, cameraDigit, imageNumber, extension);
                                 global::System.IO.File.Copy(slavePath, targetPath, true);
                                 global::System.Array.Clear(slaveFileNames, slaveIndex, 1);
                                 matchedCount = matchedCount + 1;
