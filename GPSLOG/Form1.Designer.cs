@@ -1590,11 +1590,9 @@ namespace GPSLOG
             global::Microsoft.Win32.RegistryKey softwareKey = global::Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software");
             global::Microsoft.Win32.RegistryKey vendorKey = softwareKey.CreateSubKey("Lanrolia");
             global::Microsoft.Win32.RegistryKey distillerKey = vendorKey.CreateSubKey("DISTILLER");
-            string leftText = this.Left.ToString();
-            string topText = this.Top.ToString();
             distillerKey.SetValue("LaunchCycle", this.cycle);
-            distillerKey.SetValue("DistLeft", leftText);
-            distillerKey.SetValue("DistTop", topText);
+            distillerKey.SetValue("DistLeft", this.Left.ToString());
+            distillerKey.SetValue("DistTop", this.Top.ToString());
             if (this.last_target != null)
             {
                 distillerKey.SetValue("LastTarget", this.last_target);
@@ -2268,22 +2266,20 @@ namespace GPSLOG
                 }
                 if (this.cam_count == 1)
                 {
-                    this.label1.Text = String.Concat("Done, found ", 1.ToString(), " camera");
+                    this.label1.Text = String.Concat("Done, found ", this.cam_count.ToString(), " camera");
                 }
-                int cameraCount = this.cam_count;
-                if (cameraCount != 1)
+                if (this.cam_count != 1)
                 {
-                    this.label1.Text = String.Concat("Done, found ", cameraCount.ToString(), " cameras");
+                    this.label1.Text = String.Concat("Done, found ", this.cam_count.ToString(), " cameras");
                 }
                 string cameraWord = "camera";
-                cameraCount = this.cam_count;
-                if (cameraCount != 1)
+                if (this.cam_count != 1)
                 {
                     cameraWord = "cameras";
                 }
                 if (sender != this.save_settings && this.voice == true)
                 {
-                    synthesizer.SpeakAsync(String.Concat("done, distiller found", cameraCount.ToString(), cameraWord));
+                    synthesizer.SpeakAsync(String.Concat("done, distiller found", this.cam_count.ToString(), cameraWord));
                     if (countsEqual != true)
                     {
                         synthesizer.SpeakAsync("Image counts are not equal!");
@@ -3200,9 +3196,8 @@ namespace GPSLOG
                 {
                     try
                     {
-                        int movedCount = this.moved + 1;
-                        this.moved = movedCount;
-                        this.progressBar1.Value = (int)((double)movedCount / (double)this.all_images * 100d);
+                        this.moved = this.moved + 1;
+                        this.progressBar1.Value = (int)((double)this.moved / (double)this.all_images * 100d);
                     }
                     catch (global::System.Exception writeException)
                     {
