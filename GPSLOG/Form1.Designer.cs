@@ -1625,8 +1625,6 @@ namespace GPSLOG
 
         private void button1_Click(object sender, global::System.EventArgs e)
         {
-            string[] gpsLogs = null;
-            string[] autoLogs = null;
             if (sender != this.button2 && this.batchstart != true)
             {
                 this.folderBrowserDialog1.Description = "Select folder containing *.LOG files for distillation to *.GPS";
@@ -1664,8 +1662,8 @@ namespace GPSLOG
             global::System.IO.FileInfo[] logFiles = targetInfo.GetFiles("*.LOG");
             // The readers carry telemetry from one log into the next, so they take the logs in name order, as Windows lists them.
             global::System.Array.Sort(logFiles, (first, second) => String.Compare(first.Name, second.Name, global::System.StringComparison.OrdinalIgnoreCase));
-            gpsLogs = new String[logFiles.Length];
-            autoLogs = new String[logFiles.Length];
+            string[] gpsLogs = new String[logFiles.Length];
+            string[] autoLogs = new String[logFiles.Length];
             int gpsCount = -1;
             int autoCount = -1;
             for (int fileIndex = 0; fileIndex < logFiles.Length; fileIndex++)
@@ -2402,7 +2400,6 @@ namespace GPSLOG
 
         private void write_all_baud(global::System.String m_baud, byte usb_state)
         {
-            string[] entries = null;
             string videoIndex = this.vidBox.SelectedIndex.ToString();
             if (this.vidBox.SelectedIndex == 6)
             {
@@ -2435,7 +2432,7 @@ namespace GPSLOG
                     global::System.Windows.Forms.Application.DoEvents();
                     Module1.Sleep(500u);
                     string[] parts = settingsText[0].Split(new char[] { ' ' });
-                    entries = new String[100];
+                    string[] entries = new String[100];
                     int entryCount = 0;
                     for (int partIndex = 0; partIndex < parts.Length; partIndex++)
                     {
@@ -2580,7 +2577,6 @@ namespace GPSLOG
 
         private void save_set_Click(object sender, global::System.EventArgs e)
         {
-            string[] entries = null;
             this.Cursor = global::System.Windows.Forms.Cursors.WaitCursor;
             bool isMasterOrSingle = false;
             if (this.listBox3.SelectedItem.ToString().Contains("TTCDISK8") || this.listBox3.SelectedItem.ToString().Contains("TTCDISKU") || this.listBox3.SelectedItem.ToString().Contains("TTCDISK0") || this.listBox3.SelectedItem.ToString().Contains("TTCDISKS") || this.listBox3.SelectedItem.ToString().Contains("TTCSNAP8"))
@@ -2602,7 +2598,7 @@ namespace GPSLOG
                 this.write_all_baud(baud, usbState);
             }
             string[] parts = this.settings[0].Split(new char[] { ' ' });
-            entries = new String[100];
+            string[] entries = new String[100];
             int entryCount = 0;
             for (int partIndex = 0; partIndex < parts.Length; partIndex++)
             {
@@ -2858,12 +2854,11 @@ namespace GPSLOG
 
         private void save_alarms_Click(object sender, global::System.EventArgs e)
         {
-            string[] entries = null;
             byte status1Value = (byte)(this.status1.Checked ? 1 : 0);
             byte status2Value = (byte)(this.status2.Checked ? 1 : 0);
             byte enabled2Value = (byte)(this.enabled2.Checked ? 1 : 0);
             string[] parts = this.alarm_settings.Split(new char[] { ' ' });
-            entries = new String[60];
+            string[] entries = new String[60];
             int entryCount = 0;
             for (int partIndex = 0; partIndex < parts.Length; partIndex++)
             {
@@ -3240,8 +3235,6 @@ namespace GPSLOG
 
         private void convertSnap_Click(object sender, global::System.EventArgs e)
         {
-            string[] masterFileNames = null;
-            string[] slaveFileNames = null;
             string sourceFolder = null;
             this.getout = false;
             this.folderBrowserDialog1.ShowNewFolderButton = false;
@@ -3272,8 +3265,8 @@ namespace GPSLOG
                     targetInfo.SetAccessControl(security);
                 }
                 global::System.IO.FileInfo[] imageFiles = new global::System.IO.DirectoryInfo(sourceFolder).GetFiles("*.R**");
-                masterFileNames = new String[imageFiles.Length];
-                slaveFileNames = new String[imageFiles.Length];
+                string[] masterFileNames = new String[imageFiles.Length];
+                string[] slaveFileNames = new String[imageFiles.Length];
                 this.progressBar1.Visible = true;
                 this.progressBar1.Value = 0;
                 int masterCount = -1;
