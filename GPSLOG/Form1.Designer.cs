@@ -15,7 +15,6 @@ namespace GPSLOG
     using global::System.Security.Principal;
     using global::Index2;
     using global::Microsoft.Win32;
-    using global::Microsoft.VisualC;
     using global::System.Text;
     using global::System.Windows.Forms;
     using global::System.Xml;
@@ -163,14 +162,13 @@ namespace GPSLOG
 
         private void DisposeComponents()
         {
-            IContainer container = this.components;
-            if (container != null)
+            if (this.components != null)
             {
-                container.Dispose();
+                this.components.Dispose();
             }
         }
 
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -1572,7 +1570,6 @@ namespace GPSLOG
 
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         private static bool IsAdministrator()
         {
             return new global::System.Security.Principal.WindowsPrincipal(global::System.Security.Principal.WindowsIdentity.GetCurrent()).IsInRole(global::System.Security.Principal.WindowsBuiltInRole.Administrator);
