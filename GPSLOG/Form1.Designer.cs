@@ -1607,7 +1607,7 @@ namespace GPSLOG
             }
         }
 
-        private void verbal_abuse(global::System.String mess)
+        private void SpeakAlert(global::System.String message)
         {
             if (this.voice)
             {
@@ -1615,7 +1615,7 @@ namespace GPSLOG
                 synthesizer.Volume = 100;
                 synthesizer.Rate = 0;
                 synthesizer.SelectVoiceByHints(global::System.Speech.Synthesis.VoiceGender.Female, global::System.Speech.Synthesis.VoiceAge.Teen);
-                synthesizer.Speak(mess);
+                synthesizer.Speak(message);
                 synthesizer.Dispose();
             }
         }

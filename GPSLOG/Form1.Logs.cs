@@ -68,7 +68,7 @@ namespace GPSLOG
             }
             this.label1.Text = String.Concat("Distilled ", written.ToString(), " GPS logs");
             this.Cursor = global::System.Windows.Forms.Cursors.Default;
-            this.verbal_abuse("distillation complete");
+            this.SpeakAlert("distillation complete");
         }
 
         // S_Link and Mavlink logs: telemetry records "$RBT,<time>,<latitude>,<longitude>,<altitude>" (or $MAV)
@@ -104,7 +104,7 @@ namespace GPSLOG
                 this.listBox1.Items.Add(String.Concat(unplaced.ToString(), " image tags came before any telemetry and were left out"));
             }
             this.label1.Text = "Distilled S_Link/Mavlink logs";
-            this.verbal_abuse("distillation complete");
+            this.SpeakAlert("distillation complete");
         }
 
         // The .GPS file, and beside it the .KML file of the same positions when "Write matching KML file" is checked.

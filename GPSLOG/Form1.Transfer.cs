@@ -105,7 +105,7 @@ namespace GPSLOG
             {
                 this.button1_Click(this.button2, global::System.EventArgs.Empty);
             }
-            this.verbal_abuse(String.Concat("transfer complete, ", this.moved.ToString(), " files"));
+            this.SpeakAlert(String.Concat("transfer complete, ", this.moved.ToString(), " files"));
         }
 
         private void button3_Click(object sender, global::System.EventArgs e)
