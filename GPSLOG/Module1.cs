@@ -2,7 +2,7 @@
 
 namespace GPSLOG
 {
-    // The card tool's own Module1: Index2's Module1 (004) is internal to that library.
+    // The card tool's own Module1: Index2's Module1 is internal to that library.
     internal static class Module1
     {
         // kernel32's Sleep: milliseconds.
