@@ -1967,7 +1967,7 @@ namespace GPSLOG
                             hasUsbDisk = false;
                             global::System.IO.DirectoryInfo rootInfo = new global::System.IO.DirectoryInfo(drive.Name);
                             global::System.IO.DirectoryInfo[] folders = rootInfo.GetDirectories();
-                            folderFiles = global::System.IO.Directory.GetFiles(rootInfo.FullName.ToString(), "*.*");
+                            folderFiles = global::System.IO.Directory.GetFiles(rootInfo.FullName, "*.*");
                             for (int fileIndex = 0; fileIndex < folderFiles.Length; fileIndex++)
                             {
                                 if (global::System.IO.Path.GetExtension(folderFiles[fileIndex]) == ".LOG")
@@ -2067,34 +2067,34 @@ namespace GPSLOG
                                         {
                                             global::System.IO.Directory.SetCurrentDirectory(folder.Name);
                                             folderFound = true;
-                                            this.image_folder = folder.FullName.ToString();
+                                            this.image_folder = folder.FullName;
                                         }
                                         try
                                         {
-                                            logCount = global::System.IO.Directory.GetFiles(folder.FullName.ToString(), "*.LOG").Length;
+                                            logCount = global::System.IO.Directory.GetFiles(folder.FullName, "*.LOG").Length;
                                             imageCount = 0;
                                             try
                                             {
-                                                folderFiles = global::System.IO.Directory.GetFiles(folder.FullName.ToString(), "*.*");
+                                                folderFiles = global::System.IO.Directory.GetFiles(folder.FullName, "*.*");
                                             }
                                             catch (global::System.Exception readException)
                                             {
-                                                this.listBox1.Items.Add(String.Concat("Error Reading ", folder.FullName.ToString(), " image folder."));
+                                                this.listBox1.Items.Add(String.Concat("Error Reading ", folder.FullName, " image folder."));
                                                 this.listBox1.Items.Add(readException.Message);
                                                 this.listBox1.Items.Add("*********************");
-                                                this.label8.Text = String.Concat("Error Reading ", folder.FullName.ToString(), " image folder.");
-                                                folderFiles = global::System.IO.Directory.GetFiles(folder.FullName.ToString(), "*.RWS");
+                                                this.label8.Text = String.Concat("Error Reading ", folder.FullName, " image folder.");
+                                                folderFiles = global::System.IO.Directory.GetFiles(folder.FullName, "*.RWS");
                                                 if (folderFiles.Length == 0)
                                                 {
-                                                    folderFiles = global::System.IO.Directory.GetFiles(folder.FullName.ToString(), "*.RAW");
+                                                    folderFiles = global::System.IO.Directory.GetFiles(folder.FullName, "*.RAW");
                                                 }
                                                 if (folderFiles.Length == 0)
                                                 {
-                                                    folderFiles = global::System.IO.Directory.GetFiles(folder.FullName.ToString(), "*.DCM");
+                                                    folderFiles = global::System.IO.Directory.GetFiles(folder.FullName, "*.DCM");
                                                 }
                                                 if (folderFiles.Length == 0)
                                                 {
-                                                    folderFiles = global::System.IO.Directory.GetFiles(folder.FullName.ToString(), "*.DCS");
+                                                    folderFiles = global::System.IO.Directory.GetFiles(folder.FullName, "*.DCS");
                                                 }
                                             }
                                             for (int fileIndex = 0; fileIndex < folderFiles.Length; fileIndex++)
@@ -2113,15 +2113,15 @@ namespace GPSLOG
                                             {
                                                 countsEqual = false;
                                             }
-                                            this.valid_drives[this.cam_count] = folder.FullName.ToString();
+                                            this.valid_drives[this.cam_count] = folder.FullName;
                                             this.cam_count = this.cam_count + 1;
                                         }
                                         catch (global::System.Exception folderException)
                                         {
-                                            this.listBox1.Items.Add(String.Concat("Error Reading ", folder.FullName.ToString(), " image folder."));
+                                            this.listBox1.Items.Add(String.Concat("Error Reading ", folder.FullName, " image folder."));
                                             this.listBox1.Items.Add(folderException.Message);
                                             this.listBox1.Items.Add("*********************");
-                                            this.label8.Text = String.Concat("Error Reading ", folder.FullName.ToString(), " image folder.");
+                                            this.label8.Text = String.Concat("Error Reading ", folder.FullName, " image folder.");
                                         }
                                     }
                                 }
@@ -3270,7 +3270,7 @@ namespace GPSLOG
                 for (int fileIndex = 0; fileIndex < imageFiles.Length; fileIndex++)
                 {
                     string upperName = imageFiles[fileIndex].Name.ToUpper();
-                    if (upperName.ToUpper().StartsWith("TC0") || upperName.ToUpper().StartsWith("TTC0"))
+                    if (upperName.StartsWith("TC0") || upperName.StartsWith("TTC0"))
                     {
                         masterCount = masterCount + 1;
                         masterFileNames[masterCount] = upperName;
@@ -3284,7 +3284,7 @@ namespace GPSLOG
                 for (int fileIndex = 0; fileIndex < imageFiles.Length; fileIndex++)
                 {
                     string upperName = imageFiles[fileIndex].Name.ToUpper();
-                    if (upperName.ToUpper().StartsWith("TC0") == false && upperName.ToUpper().StartsWith("TTC0") == false)
+                    if (upperName.StartsWith("TC0") == false && upperName.StartsWith("TTC0") == false)
                     {
                         slaveCount = slaveCount + 1;
                         slaveFileNames[slaveCount] = upperName;
