@@ -2555,11 +2555,7 @@ namespace GPSLOG
                     {
                         if (global::System.IO.File.Exists(cameraUsbPath) == false)
                         {
-                            global::System.IO.FileStream stream = global::System.IO.File.Create(tempUsbPath);
-                            if (stream != null)
-                            {
-                                stream.Dispose();
-                            }
+                            global::System.IO.File.Create(tempUsbPath).Dispose();
                             global::System.IO.File.Move(tempUsbPath, cameraUsbPath);
                         }
                     }
@@ -2831,11 +2827,7 @@ namespace GPSLOG
             {
                 if (global::System.IO.File.Exists(cameraUsbPath) == false)
                 {
-                    global::System.IO.FileStream stream = global::System.IO.File.Create(tempUsbPath);
-                    if (stream != null)
-                    {
-                        stream.Dispose();
-                    }
+                    global::System.IO.File.Create(tempUsbPath).Dispose();
                     global::System.IO.File.Move(tempUsbPath, cameraUsbPath);
                 }
             }
