@@ -15,7 +15,6 @@ namespace GPSLOG
     using global::System.Security.Principal;
     using global::Index2;
     using global::Microsoft.Win32;
-    using global::Microsoft.VisualC;
     using global::System.Text;
     using global::System.Windows.Forms;
     using global::System.Xml;
@@ -163,14 +162,13 @@ namespace GPSLOG
 
         private void DisposeComponents()
         {
-            IContainer container = this.components;
-            if (container != null)
+            if (this.components != null)
             {
-                container.Dispose();
+                this.components.Dispose();
             }
         }
 
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -1572,7 +1570,6 @@ namespace GPSLOG
 
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         private static bool IsAdministrator()
         {
             return new global::System.Security.Principal.WindowsPrincipal(global::System.Security.Principal.WindowsIdentity.GetCurrent()).IsInRole(global::System.Security.Principal.WindowsBuiltInRole.Administrator);
@@ -1590,11 +1587,9 @@ namespace GPSLOG
             global::Microsoft.Win32.RegistryKey softwareKey = global::Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software");
             global::Microsoft.Win32.RegistryKey vendorKey = softwareKey.CreateSubKey("Lanrolia");
             global::Microsoft.Win32.RegistryKey distillerKey = vendorKey.CreateSubKey("DISTILLER");
-            string leftText = this.Left.ToString();
-            string topText = this.Top.ToString();
             distillerKey.SetValue("LaunchCycle", this.cycle);
-            distillerKey.SetValue("DistLeft", leftText);
-            distillerKey.SetValue("DistTop", topText);
+            distillerKey.SetValue("DistLeft", this.Left.ToString());
+            distillerKey.SetValue("DistTop", this.Top.ToString());
             if (this.last_target != null)
             {
                 distillerKey.SetValue("LastTarget", this.last_target);
@@ -1612,7 +1607,7 @@ namespace GPSLOG
             }
         }
 
-        private void verbal_abuse(global::System.String mess)
+        private void SpeakAlert(global::System.String message)
         {
             if (this.voice)
             {
@@ -1620,15 +1615,13 @@ namespace GPSLOG
                 synthesizer.Volume = 100;
                 synthesizer.Rate = 0;
                 synthesizer.SelectVoiceByHints(global::System.Speech.Synthesis.VoiceGender.Female, global::System.Speech.Synthesis.VoiceAge.Teen);
-                synthesizer.Speak(mess);
+                synthesizer.Speak(message);
                 synthesizer.Dispose();
             }
         }
 
         private void button1_Click(object sender, global::System.EventArgs e)
         {
-            string[] gpsLogs = null;
-            string[] autoLogs = null;
             if (sender != this.button2 && this.batchstart != true)
             {
                 this.folderBrowserDialog1.Description = "Select folder containing *.LOG files for distillation to *.GPS";
@@ -1666,8 +1659,8 @@ namespace GPSLOG
             global::System.IO.FileInfo[] logFiles = targetInfo.GetFiles("*.LOG");
             // The readers carry telemetry from one log into the next, so they take the logs in name order, as Windows lists them.
             global::System.Array.Sort(logFiles, (first, second) => String.Compare(first.Name, second.Name, global::System.StringComparison.OrdinalIgnoreCase));
-            gpsLogs = new String[logFiles.Length];
-            autoLogs = new String[logFiles.Length];
+            string[] gpsLogs = new String[logFiles.Length];
+            string[] autoLogs = new String[logFiles.Length];
             int gpsCount = -1;
             int autoCount = -1;
             for (int fileIndex = 0; fileIndex < logFiles.Length; fileIndex++)
@@ -1974,7 +1967,7 @@ namespace GPSLOG
                             hasUsbDisk = false;
                             global::System.IO.DirectoryInfo rootInfo = new global::System.IO.DirectoryInfo(drive.Name);
                             global::System.IO.DirectoryInfo[] folders = rootInfo.GetDirectories();
-                            folderFiles = global::System.IO.Directory.GetFiles(rootInfo.FullName.ToString(), "*.*");
+                            folderFiles = global::System.IO.Directory.GetFiles(rootInfo.FullName, "*.*");
                             for (int fileIndex = 0; fileIndex < folderFiles.Length; fileIndex++)
                             {
                                 if (global::System.IO.Path.GetExtension(folderFiles[fileIndex]) == ".LOG")
@@ -2074,34 +2067,34 @@ namespace GPSLOG
                                         {
                                             global::System.IO.Directory.SetCurrentDirectory(folder.Name);
                                             folderFound = true;
-                                            this.image_folder = folder.FullName.ToString();
+                                            this.image_folder = folder.FullName;
                                         }
                                         try
                                         {
-                                            logCount = global::System.IO.Directory.GetFiles(folder.FullName.ToString(), "*.LOG").Length;
+                                            logCount = global::System.IO.Directory.GetFiles(folder.FullName, "*.LOG").Length;
                                             imageCount = 0;
                                             try
                                             {
-                                                folderFiles = global::System.IO.Directory.GetFiles(folder.FullName.ToString(), "*.*");
+                                                folderFiles = global::System.IO.Directory.GetFiles(folder.FullName, "*.*");
                                             }
                                             catch (global::System.Exception readException)
                                             {
-                                                this.listBox1.Items.Add(String.Concat("Error Reading ", folder.FullName.ToString(), " image folder."));
+                                                this.listBox1.Items.Add(String.Concat("Error Reading ", folder.FullName, " image folder."));
                                                 this.listBox1.Items.Add(readException.Message);
                                                 this.listBox1.Items.Add("*********************");
-                                                this.label8.Text = String.Concat("Error Reading ", folder.FullName.ToString(), " image folder.");
-                                                folderFiles = global::System.IO.Directory.GetFiles(folder.FullName.ToString(), "*.RWS");
+                                                this.label8.Text = String.Concat("Error Reading ", folder.FullName, " image folder.");
+                                                folderFiles = global::System.IO.Directory.GetFiles(folder.FullName, "*.RWS");
                                                 if (folderFiles.Length == 0)
                                                 {
-                                                    folderFiles = global::System.IO.Directory.GetFiles(folder.FullName.ToString(), "*.RAW");
+                                                    folderFiles = global::System.IO.Directory.GetFiles(folder.FullName, "*.RAW");
                                                 }
                                                 if (folderFiles.Length == 0)
                                                 {
-                                                    folderFiles = global::System.IO.Directory.GetFiles(folder.FullName.ToString(), "*.DCM");
+                                                    folderFiles = global::System.IO.Directory.GetFiles(folder.FullName, "*.DCM");
                                                 }
                                                 if (folderFiles.Length == 0)
                                                 {
-                                                    folderFiles = global::System.IO.Directory.GetFiles(folder.FullName.ToString(), "*.DCS");
+                                                    folderFiles = global::System.IO.Directory.GetFiles(folder.FullName, "*.DCS");
                                                 }
                                             }
                                             for (int fileIndex = 0; fileIndex < folderFiles.Length; fileIndex++)
@@ -2120,15 +2113,15 @@ namespace GPSLOG
                                             {
                                                 countsEqual = false;
                                             }
-                                            this.valid_drives[this.cam_count] = folder.FullName.ToString();
+                                            this.valid_drives[this.cam_count] = folder.FullName;
                                             this.cam_count = this.cam_count + 1;
                                         }
                                         catch (global::System.Exception folderException)
                                         {
-                                            this.listBox1.Items.Add(String.Concat("Error Reading ", folder.FullName.ToString(), " image folder."));
+                                            this.listBox1.Items.Add(String.Concat("Error Reading ", folder.FullName, " image folder."));
                                             this.listBox1.Items.Add(folderException.Message);
                                             this.listBox1.Items.Add("*********************");
-                                            this.label8.Text = String.Concat("Error Reading ", folder.FullName.ToString(), " image folder.");
+                                            this.label8.Text = String.Concat("Error Reading ", folder.FullName, " image folder.");
                                         }
                                     }
                                 }
@@ -2268,22 +2261,20 @@ namespace GPSLOG
                 }
                 if (this.cam_count == 1)
                 {
-                    this.label1.Text = String.Concat("Done, found ", 1.ToString(), " camera");
+                    this.label1.Text = String.Concat("Done, found ", this.cam_count.ToString(), " camera");
                 }
-                int cameraCount = this.cam_count;
-                if (cameraCount != 1)
+                if (this.cam_count != 1)
                 {
-                    this.label1.Text = String.Concat("Done, found ", cameraCount.ToString(), " cameras");
+                    this.label1.Text = String.Concat("Done, found ", this.cam_count.ToString(), " cameras");
                 }
                 string cameraWord = "camera";
-                cameraCount = this.cam_count;
-                if (cameraCount != 1)
+                if (this.cam_count != 1)
                 {
                     cameraWord = "cameras";
                 }
                 if (sender != this.save_settings && this.voice == true)
                 {
-                    synthesizer.SpeakAsync(String.Concat("done, distiller found", cameraCount.ToString(), cameraWord));
+                    synthesizer.SpeakAsync(String.Concat("done, distiller found", this.cam_count.ToString(), cameraWord));
                     if (countsEqual != true)
                     {
                         synthesizer.SpeakAsync("Image counts are not equal!");
@@ -2406,7 +2397,6 @@ namespace GPSLOG
 
         private void write_all_baud(global::System.String m_baud, byte usb_state)
         {
-            string[] entries = null;
             string videoIndex = this.vidBox.SelectedIndex.ToString();
             if (this.vidBox.SelectedIndex == 6)
             {
@@ -2439,7 +2429,7 @@ namespace GPSLOG
                     global::System.Windows.Forms.Application.DoEvents();
                     Module1.Sleep(500u);
                     string[] parts = settingsText[0].Split(new char[] { ' ' });
-                    entries = new String[100];
+                    string[] entries = new String[100];
                     int entryCount = 0;
                     for (int partIndex = 0; partIndex < parts.Length; partIndex++)
                     {
@@ -2458,8 +2448,7 @@ namespace GPSLOG
                     }
                     for (int index = 1; index < entries.Length; index++)
                     {
-                        int parity;
-                        global::System.Math.DivRem(index - 1, 2, out parity);
+                        int parity = (index - 1) % 2;
                         if (parity == 0)
                         {
                             if (entries[index - 1].Equals("257"))
@@ -2520,8 +2509,7 @@ namespace GPSLOG
                     {
                         if (String.IsNullOrEmpty(entries[index]) == false)
                         {
-                            int parity;
-                            global::System.Math.DivRem(index, 2, out parity);
+                            int parity = index % 2;
                             if (parity == 0)
                             {
                                 settingsLine = String.Concat(settingsLine, " ", entries[index]);
@@ -2567,11 +2555,7 @@ namespace GPSLOG
                     {
                         if (global::System.IO.File.Exists(cameraUsbPath) == false)
                         {
-                            global::System.IO.FileStream stream = global::System.IO.File.Create(tempUsbPath);
-                            if (stream != null)
-                            {
-                                stream.Dispose();
-                            }
+                            global::System.IO.File.Create(tempUsbPath).Dispose();
                             global::System.IO.File.Move(tempUsbPath, cameraUsbPath);
                         }
                     }
@@ -2586,7 +2570,6 @@ namespace GPSLOG
 
         private void save_set_Click(object sender, global::System.EventArgs e)
         {
-            string[] entries = null;
             this.Cursor = global::System.Windows.Forms.Cursors.WaitCursor;
             bool isMasterOrSingle = false;
             if (this.listBox3.SelectedItem.ToString().Contains("TTCDISK8") || this.listBox3.SelectedItem.ToString().Contains("TTCDISKU") || this.listBox3.SelectedItem.ToString().Contains("TTCDISK0") || this.listBox3.SelectedItem.ToString().Contains("TTCDISKS") || this.listBox3.SelectedItem.ToString().Contains("TTCSNAP8"))
@@ -2608,7 +2591,7 @@ namespace GPSLOG
                 this.write_all_baud(baud, usbState);
             }
             string[] parts = this.settings[0].Split(new char[] { ' ' });
-            entries = new String[100];
+            string[] entries = new String[100];
             int entryCount = 0;
             for (int partIndex = 0; partIndex < parts.Length; partIndex++)
             {
@@ -2631,8 +2614,7 @@ namespace GPSLOG
             {
                 if (String.IsNullOrEmpty(entries[key]) == false)
                 {
-                    int parity;
-                    global::System.Math.DivRem(key, 2, out parity);
+                    int parity = key % 2;
                     if (parity == 0)
                     {
                         if (entries[key].Contains("257"))
@@ -2792,8 +2774,7 @@ namespace GPSLOG
             {
                 if (String.IsNullOrEmpty(entries[index]) == false)
                 {
-                    int parity;
-                    global::System.Math.DivRem(index, 2, out parity);
+                    int parity = index % 2;
                     if (parity == 0)
                     {
                         settingsLine = String.Concat(settingsLine, " ", entries[index]);
@@ -2846,11 +2827,7 @@ namespace GPSLOG
             {
                 if (global::System.IO.File.Exists(cameraUsbPath) == false)
                 {
-                    global::System.IO.FileStream stream = global::System.IO.File.Create(tempUsbPath);
-                    if (stream != null)
-                    {
-                        stream.Dispose();
-                    }
+                    global::System.IO.File.Create(tempUsbPath).Dispose();
                     global::System.IO.File.Move(tempUsbPath, cameraUsbPath);
                 }
             }
@@ -2866,12 +2843,11 @@ namespace GPSLOG
 
         private void save_alarms_Click(object sender, global::System.EventArgs e)
         {
-            string[] entries = null;
             byte status1Value = (byte)(this.status1.Checked ? 1 : 0);
             byte status2Value = (byte)(this.status2.Checked ? 1 : 0);
             byte enabled2Value = (byte)(this.enabled2.Checked ? 1 : 0);
             string[] parts = this.alarm_settings.Split(new char[] { ' ' });
-            entries = new String[60];
+            string[] entries = new String[60];
             int entryCount = 0;
             for (int partIndex = 0; partIndex < parts.Length; partIndex++)
             {
@@ -2894,8 +2870,7 @@ namespace GPSLOG
             {
                 if (String.IsNullOrEmpty(entries[key]) == false)
                 {
-                    int parity;
-                    global::System.Math.DivRem(key, 2, out parity);
+                    int parity = key % 2;
                     if (parity == 0)
                     {
                         if (entries[key].Contains("256"))
@@ -2967,8 +2942,7 @@ namespace GPSLOG
             {
                 if (String.IsNullOrEmpty(entries[index]) == false)
                 {
-                    int parity;
-                    global::System.Math.DivRem(index, 2, out parity);
+                    int parity = index % 2;
                     if (parity == 0)
                     {
                         alarmLine = String.Concat(alarmLine, " ", entries[index]);
@@ -3206,9 +3180,8 @@ namespace GPSLOG
                 {
                     try
                     {
-                        int movedCount = this.moved + 1;
-                        this.moved = movedCount;
-                        this.progressBar1.Value = (int)((double)movedCount / (double)this.all_images * 100d);
+                        this.moved = this.moved + 1;
+                        this.progressBar1.Value = (int)((double)this.moved / (double)this.all_images * 100d);
                     }
                     catch (global::System.Exception writeException)
                     {
@@ -3251,8 +3224,6 @@ namespace GPSLOG
 
         private void convertSnap_Click(object sender, global::System.EventArgs e)
         {
-            string[] masterFileNames = null;
-            string[] slaveFileNames = null;
             string sourceFolder = null;
             this.getout = false;
             this.folderBrowserDialog1.ShowNewFolderButton = false;
@@ -3283,15 +3254,15 @@ namespace GPSLOG
                     targetInfo.SetAccessControl(security);
                 }
                 global::System.IO.FileInfo[] imageFiles = new global::System.IO.DirectoryInfo(sourceFolder).GetFiles("*.R**");
-                masterFileNames = new String[imageFiles.Length];
-                slaveFileNames = new String[imageFiles.Length];
+                string[] masterFileNames = new String[imageFiles.Length];
+                string[] slaveFileNames = new String[imageFiles.Length];
                 this.progressBar1.Visible = true;
                 this.progressBar1.Value = 0;
                 int masterCount = -1;
                 for (int fileIndex = 0; fileIndex < imageFiles.Length; fileIndex++)
                 {
                     string upperName = imageFiles[fileIndex].Name.ToUpper();
-                    if (upperName.ToUpper().StartsWith("TC0") || upperName.ToUpper().StartsWith("TTC0"))
+                    if (upperName.StartsWith("TC0") || upperName.StartsWith("TTC0"))
                     {
                         masterCount = masterCount + 1;
                         masterFileNames[masterCount] = upperName;
@@ -3305,7 +3276,7 @@ namespace GPSLOG
                 for (int fileIndex = 0; fileIndex < imageFiles.Length; fileIndex++)
                 {
                     string upperName = imageFiles[fileIndex].Name.ToUpper();
-                    if (upperName.ToUpper().StartsWith("TC0") == false && upperName.ToUpper().StartsWith("TTC0") == false)
+                    if (upperName.StartsWith("TC0") == false && upperName.StartsWith("TTC0") == false)
                     {
                         slaveCount = slaveCount + 1;
                         slaveFileNames[slaveCount] = upperName;
@@ -3313,13 +3284,7 @@ namespace GPSLOG
                 }
                 global::System.Array.Resize<global::System.String>(ref slaveFileNames, slaveCount + 1);
                 this.listBox1.Items.Add("");
-                string[] messageParts = new String[5];
-                messageParts[0] = "Copied ";
-                messageParts[1] = masterFileNames.Length.ToString();
-                messageParts[2] = " masters to target. Sorting ";
-                messageParts[3] = slaveFileNames.Length.ToString();
-                messageParts[4] = " slaves.....please wait";
-                this.listBox1.Items.Add(String.Concat(messageParts));
+                this.listBox1.Items.Add(String.Concat("Copied ", masterFileNames.Length.ToString(), " masters to target. Sorting ", slaveFileNames.Length.ToString(), " slaves.....please wait"));
                 int masterTotal = masterFileNames.Length;
                 int matchedCount = 0;
                 int tolerance = global::System.Convert.ToInt32(this.tickBox.Text);
@@ -3359,13 +3324,7 @@ namespace GPSLOG
                             int slaveTicks = indexProcess.GetTicks(slavePath);
                             if (slaveTicks >= masterTicks - tolerance && slaveTicks <= masterTicks + tolerance)
                             {
-                                string[] targetParts = new String[5];
-                                targetParts[0] = targetFolder;
-                                targetParts[1] = prefix;
-                                targetParts[2] = cameraDigit;
-                                targetParts[3] = imageNumber;
-                                targetParts[4] = extension;
-                                string targetPath = String.Concat(targetParts);
+                                string targetPath = String.Concat(targetFolder, prefix, cameraDigit, imageNumber, extension);
                                 global::System.IO.File.Copy(slavePath, targetPath, true);
                                 global::System.Array.Clear(slaveFileNames, slaveIndex, 1);
                                 matchedCount = matchedCount + 1;
