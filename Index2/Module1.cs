@@ -14,9 +14,9 @@ internal partial class Module1
     internal static int az;
     internal static ushort bf;
 
-    // xformPix: 3x3 colour matrix (au..ap) and channel gains (am, al, ak), all in percent.
-    internal static int au, av, aw, aq, ar, at, an, ao, ap;
-    internal static int am, al, ak;
+    // xformPix: 3x3 colour matrix and channel gains, all in percent.
+    internal static int redFromBlue, redFromGreen, redFromRed, greenFromBlue, greenFromGreen, greenFromRed, blueFromBlue, blueFromGreen, blueFromRed;
+    internal static int redGain, greenGain, blueGain;
 
     // idct_int32: butterfly temporaries, and ca, the centre of a clip table for -512..511.
     internal static long bo, bp, bq, br, bs, bt, bu, bv, bw, bz;
@@ -123,47 +123,47 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void YuvToRgb(ushort* rgbTriplet, int Y, int U, int V)
     {
-        nint num = (nint)((byte*)rgbTriplet + 4);
-        ushort* ptr = (ushort*)((byte*)rgbTriplet + 2);
+        ushort* redPtr = (ushort*)((byte*)rgbTriplet + 4);
+        ushort* greenPtr = (ushort*)((byte*)rgbTriplet + 2);
         // Y loses its black level of 64, and U and V lose their midpoint of 512, so that all three
         // are signed around zero before the matrix is applied.
-        int num2 = Y - 64;
-        int num3 = U - 512;
-        int num4 = V - 512;
+        int y = Y - 64;
+        int u = U - 512;
+        int v = V - 512;
         // The luma term is shared by all three channels, so it is computed once.
-        int num5 = num2 * 298;
-        int num6 = num5 + num4 * 409 + 128 >> 8;
+        int luma = y * 298;
+        int red = luma + v * 409 + 128 >> 8;
         // Each channel is clamped to 0..1023 because out-of-gamut YUV can overshoot either end of
         // the 10-bit range.
-        if (num6 > 1023)
+        if (red > 1023)
         {
-            num6 = 1023;
+            red = 1023;
         }
-        else if (num6 < 0)
+        else if (red < 0)
         {
-            num6 = 0;
+            red = 0;
         }
-        *(short*)num = (short)num6;
-        int num7 = num5 + (num3 * -100 - num4 * 208) + 128 >> 8;
-        if (num7 > 1023)
+        *(short*)redPtr = (short)red;
+        int green = luma + (u * -100 - v * 208) + 128 >> 8;
+        if (green > 1023)
         {
-            num7 = 1023;
+            green = 1023;
         }
-        else if (num7 < 0)
+        else if (green < 0)
         {
-            num7 = 0;
+            green = 0;
         }
-        *(short*)ptr = (short)num7;
-        int num8 = num5 + num3 * 516 + 128 >> 8;
-        if (num8 > 1023)
+        *(short*)greenPtr = (short)green;
+        int blue = luma + u * 516 + 128 >> 8;
+        if (blue > 1023)
         {
-            num8 = 1023;
+            blue = 1023;
         }
-        else if (num8 < 0)
+        else if (blue < 0)
         {
-            num8 = 0;
+            blue = 0;
         }
-        *(short*)rgbTriplet = (short)num8;
+        *(short*)rgbTriplet = (short)blue;
     }
 
     /// <summary>
@@ -177,13 +177,13 @@ internal partial class Module1
         {
             // (n-1)/3+1 is the rounded-up triplet count; for example, pixSize 6 gives 2 and
             // pixSize 7 gives 3.
-            uint num = (uint)(pixSize - 1) / 3u + 1u;
+            uint triplets = (uint)(pixSize - 1) / 3u + 1u;
             do
             {
                 YuvToRgb(data, *data, *(ushort*)((byte*)data + 2), *(ushort*)((byte*)data + 4));
                 data = (ushort*)((byte*)data + 6);
             }
-            while (--num > 0);
+            while (--triplets > 0);
         }
     }
 
@@ -195,19 +195,19 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void Expand24to10(ushort* procData, byte* rawData, int size)
     {
-        ushort* ptr = procData;
+        ushort* dst = procData;
         if (0 < size)
         {
-            byte* ptr2 = rawData + 1;
-            int num = size;
+            byte* src = rawData + 1;
+            int count = size;
             do
             {
-                byte b = *ptr2;
-                *(short*)ptr = (short)((int)b * 4 + ((b - *(byte*)(ptr2 - 1)) & 3));
-                ptr++;
-                ptr2 += 3;
+                byte middle = *src;
+                *(short*)dst = (short)(middle * 4 + ((middle - *(src - 1)) & 3));
+                dst++;
+                src += 3;
             }
-            while (--num > 0);
+            while (--count > 0);
         }
     }
 
@@ -217,18 +217,18 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void expand8to10(ushort* procData, byte* rawData, int size)
     {
-        byte* ptr = rawData;
-        ushort* ptr2 = procData;
+        byte* src = rawData;
+        ushort* dst = procData;
         if (0 < size)
         {
-            int num = size;
+            int count = size;
             do
             {
-                *(short*)ptr2 = (short)(*ptr << 2);
-                ptr2++;
-                ptr++;
+                *(short*)dst = (short)(*src << 2);
+                dst++;
+                src++;
             }
-            while (--num > 0);
+            while (--count > 0);
         }
     }
 
@@ -547,35 +547,34 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Applies a 3x3 colour matrix in percent (au..ap) and per-channel gains in percent (am, al,
-    /// ak), then clamps to 0..1023. It then rewrites the three shorts as a YUV-like triple: blue
+    /// Applies a 3x3 colour matrix in percent (redFromBlue..blueFromRed) and per-channel gains in
+    /// percent (redGain, greenGain, blueGain), then clamps to 0..1023. It then rewrites the three shorts as a YUV-like triple: blue
     /// receives the luma value and green and red receive colour differences offset by 512.
     /// </summary>
     internal unsafe static void xformPix(short* red, short* green, short* blue, int* ILS, int xFactor)
     {
-        int num = *red;
-        int num2 = *green;
-        int num3 = num2;
-        int num4 = *blue;
-        int num5;
+        int r = *red;
+        int g = *green;
+        int b = *blue;
+        int luma;
         // The luma output is the original green input, scaled by xFactor percent only when ILS is
         // non-null; for example, green 800 with xFactor 50 gives 400. The value is captured here,
         // before green is overwritten.
         if (ILS != null)
         {
-            num5 = num2 * xFactor / 100;
+            luma = g * xFactor / 100;
         }
         else
         {
-            num5 = num2;
+            luma = g;
         }
 
-        *red = (short)((au * num4 + av * num3 + aw * num) / 100);
-        *green = (short)((aq * num4 + ar * num3 + at * num) / 100);
-        *blue = (short)((an * num4 + ao * num3 + ap * num) / 100);
-        *red = (short)(*red * am / 100);
-        *green = (short)(*green * al / 100);
-        *blue = (short)(*blue * ak / 100);
+        *red = (short)((redFromBlue * b + redFromGreen * g + redFromRed * r) / 100);
+        *green = (short)((greenFromBlue * b + greenFromGreen * g + greenFromRed * r) / 100);
+        *blue = (short)((blueFromBlue * b + blueFromGreen * g + blueFromRed * r) / 100);
+        *red = (short)(*red * redGain / 100);
+        *green = (short)(*green * greenGain / 100);
+        *blue = (short)(*blue * blueGain / 100);
         if (ILS != null)
         {
             *red = (short)(*red * xFactor / 100);
@@ -665,7 +664,7 @@ internal partial class Module1
         // outputs.
         int num18 = (num21 * 112 - num19 * 38 - num20 * 74 + 128 >> 8) + 512;
         int num22 = (num19 * 112 - num21 * 18 - num20 * 94 + 128 >> 8) + 512;
-        *blue = (short)num5;
+        *blue = (short)luma;
         *green = (short)num18;
         *red = (short)num22;
     }
@@ -1212,27 +1211,27 @@ internal partial class Module1
         fc = *cPtr + fc;
         fd = (ushort*)((byte*)cPtr + 2);
         fb = 32;
-        ushort num2 = 0;
+        ushort i = 0;
         if (0u < width)
         {
             do
             {
                 *diffs = getNextValue();
                 diffs = (short*)((byte*)diffs + 2);
-                num2 = (ushort)(num2 + 1);
+                i = (ushort)(i + 1);
             }
-            while (num2 < width);
+            while (i < width);
         }
 
         // When 16 or more bits are still unread, the last word fetched was not needed for this
         // row. Adding 65535 subtracts one word in 16-bit arithmetic.
-        ushort num3 = (ushort)(int)((nint)((byte*)fd - (byte*)start) >> 1);
+        ushort words = (ushort)((nint)((byte*)fd - (byte*)start) >> 1);
         if (fb >= 16)
         {
-            num3 = (ushort)(num3 + 65535);
+            words = (ushort)(words + 65535);
         }
 
-        return num3;
+        return words;
     }
 
     /// <summary>
@@ -1245,36 +1244,36 @@ internal partial class Module1
     internal unsafe static void DPCMExpandBitmap(ushort* cData, ushort* bitmap)
     {
         ushort* ptr = (ushort*)((byte*)cData + 4);
-        ushort num = *ptr;
+        ushort depth = *ptr;
         ptr = (ushort*)((byte*)ptr + 2);
-        ushort num2 = (ushort)(((num & 0xF0) & 0xFFFF) >> 4);
-        num = (ushort)(num & 0xF);
-        ushort num3 = *ptr;
+        ushort headerWords = (ushort)((depth & 0xF0) >> 4);
+        depth = (ushort)(depth & 0xF);
+        ushort width = *ptr;
         ptr = (ushort*)((byte*)ptr + 2);
-        ushort num4 = *ptr;
+        ushort height = *ptr;
         // Skips the extra header words and then the height word, so ptr lands on the first coded
         // row.
-        ptr = (ushort*)((byte*)(num2 * sizeof(short) + (byte*)ptr) + 2);
-        short* ptr2 = (short*)@new((uint)(num3 * sizeof(short)));
+        ptr = (ushort*)((byte*)(headerWords * sizeof(short) + (byte*)ptr) + 2);
+        short* diffs = (short*)@new((uint)(width * sizeof(short)));
         fb = 31;
-        ushort num5 = 0;
-        if (0u < num4)
+        ushort row = 0;
+        if (0u < height)
         {
             // The first sample of each half-row is predicted as mid-scale; for example, 10-bit
             // data predicts 1<<9 = 512.
-            short num6 = (short)(1 << num - 1);
-            ushort num7 = (ushort)((uint)num3 >> 1);
+            short midScale = (short)(1 << depth - 1);
+            ushort halfWidth = (ushort)((uint)width >> 1);
             do
             {
                 // DecodeDiffRow reports the words it used, so the next run starts exactly where
                 // this one ended.
-                ptr = (ushort*)((byte*)ptr + (ushort)DecodeDiffRow(ptr, num7, ptr2) * sizeof(short));
+                ptr = (ushort*)((byte*)ptr + (ushort)DecodeDiffRow(ptr, halfWidth, diffs) * sizeof(short));
                 ushort num8 = 0;
-                short* ptr3 = ptr2;
-                short num9 = num6;
-                ushort* ptr4 = (ushort*)((byte*)bitmap + (nint)(num5 * num3 * sizeof(short)));
+                short* ptr3 = diffs;
+                short num9 = midScale;
+                ushort* ptr4 = (ushort*)((byte*)bitmap + (nint)(row * width * sizeof(short)));
                 ushort* ptr5 = ptr4;
-                ushort num10 = num7;
+                ushort num10 = halfWidth;
                 if (0u < num10)
                 {
                     do
@@ -1290,13 +1289,13 @@ internal partial class Module1
                     while (num8 < num10);
                 }
 
-                ptr = (ushort*)((byte*)ptr + (ushort)DecodeDiffRow(ptr, num7, ptr2) * sizeof(short));
+                ptr = (ushort*)((byte*)ptr + (ushort)DecodeDiffRow(ptr, halfWidth, diffs) * sizeof(short));
                 ushort num11 = 0;
-                short* ptr6 = ptr2;
-                short num12 = num6;
+                short* ptr6 = diffs;
+                short num12 = midScale;
                 // The odd-indexed samples start one pixel (2 bytes) after the even ones.
                 ushort* ptr7 = (ushort*)((byte*)ptr4 + 2);
-                ushort num13 = num7;
+                ushort num13 = halfWidth;
                 if (0u < num13)
                 {
                     do
@@ -1310,12 +1309,12 @@ internal partial class Module1
                     while (num11 < num13);
                 }
 
-                num5 = (ushort)(num5 + 1);
+                row = (ushort)(row + 1);
             }
-            while (num5 < num4);
+            while (row < height);
         }
 
-        delete(ptr2);
+        delete(diffs);
     }
 
     /// <summary>
@@ -1332,7 +1331,7 @@ internal partial class Module1
         // The byte count saturates at uint.MaxValue rather than wrapping.
         uint num2 = height * num3 * 4;
         uint num5;
-        if (num2 <= 2147483647u)
+        if (num2 <= int.MaxValue)
         {
             num5 = num2 * 2;
         }
@@ -1352,7 +1351,7 @@ internal partial class Module1
         uint num4 = num3 >> 1;
         uint num7 = num4;
         uint num9;
-        if (num7 <= 2147483647u)
+        if (num7 <= int.MaxValue)
         {
             num9 = num7 * 2;
         }
@@ -1370,7 +1369,7 @@ internal partial class Module1
 
         uint num6 = num4;
         uint num8;
-        if (num6 <= 2147483647u)
+        if (num6 <= int.MaxValue)
         {
             num8 = num6 * 2;
         }

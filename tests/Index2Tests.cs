@@ -405,8 +405,8 @@ namespace Tests
         [Fact]
         public void XformPixIdentityMatrix()
         {
-            Module1.au = 100; Module1.av = 0; Module1.aw = 0; Module1.aq = 0; Module1.ar = 100; Module1.at = 0;
-            Module1.an = 0; Module1.ao = 0; Module1.ap = 100; Module1.am = Module1.al = Module1.ak = 100;
+            Module1.redFromBlue = 100; Module1.redFromGreen = 0; Module1.redFromRed = 0; Module1.greenFromBlue = 0; Module1.greenFromGreen = 100; Module1.greenFromRed = 0;
+            Module1.blueFromBlue = 0; Module1.blueFromGreen = 0; Module1.blueFromRed = 100; Module1.redGain = Module1.greenGain = Module1.blueGain = 100;
             short r = 500, g = 500, b = 500;
             Module1.xformPix(&r, &g, &b, null, 100);
             Assert.Equal(new short[] { 512, 512, 500 }, new[] { r, g, b });
