@@ -39,7 +39,7 @@ namespace Index2
             }
 
             byte* pixel = (byte*)data.Scan0.ToPointer() + (data.Stride * area.Y + area.X * bytesPerPixel);
-            int order = (int)(double)bandOrder;
+            int order = (int)bandOrder;
 
             for (uint y = 0u; y < (uint)area.Height; y++)
             {
@@ -143,7 +143,7 @@ namespace Index2
 
             // store the mean index in the first pixel
             sum = (float)(((double)sum / (double)Math.Max(count, 1f) + 1d) * 127.5);
-            int mean = (int)(double)sum;
+            int mean = (int)sum;
             Color meanColor = Color.FromArgb(0, mean, mean, mean);
             bitmap.SetPixel(0, 0, meanColor);
         }
@@ -177,7 +177,7 @@ namespace Index2
             }
 
             byte* pixel = (byte*)data.Scan0.ToPointer() + (data.Stride * area.Y + area.X * bytesPerPixel);
-            int order = (int)(double)bandOrder;
+            int order = (int)bandOrder;
 
             for (uint y = 0u; y < (uint)area.Height; y++)
             {
@@ -287,7 +287,7 @@ namespace Index2
 
             // store the mean index in the first pixel
             sum = (float)(((double)sum / (double)Math.Max(count, 1f) + 1d) * 127.5);
-            int mean = (int)(double)sum;
+            int mean = (int)sum;
             Color meanColor = Color.FromArgb(0, mean, mean, mean);
             bitmap.SetPixel(0, 0, meanColor);
         }
@@ -320,7 +320,7 @@ namespace Index2
             }
 
             byte* pixel = (byte*)data.Scan0.ToPointer() + (data.Stride * area.Y + area.X * bytesPerPixel);
-            int order = (int)(double)bandOrder;
+            int order = (int)bandOrder;
 
             for (uint y = 0u; y < (uint)area.Height; y++)
             {
@@ -424,7 +424,7 @@ namespace Index2
 
             // store the mean index in the first pixel
             sum = (float)(((double)sum / (double)Math.Max(count, 1f) + 1d) * 127.5);
-            int mean = (int)(double)sum;
+            int mean = (int)sum;
             Color meanColor = Color.FromArgb(0, mean, mean, mean);
             bitmap.SetPixel(0, 0, meanColor);
         }
@@ -458,7 +458,7 @@ namespace Index2
             }
 
             byte* pixel = (byte*)data.Scan0.ToPointer() + (data.Stride * area.Y + area.X * bytesPerPixel);
-            int order = (int)(double)bandOrder;
+            int order = (int)bandOrder;
 
             for (uint y = 0u; y < (uint)area.Height; y++)
             {
@@ -566,7 +566,7 @@ namespace Index2
 
             // store the mean index in the first pixel
             sum = (float)(((double)sum / (double)Math.Max(count, 1f) + 1d) * 127.5);
-            int mean = (int)(double)sum;
+            int mean = (int)sum;
             Color meanColor = Color.FromArgb(0, mean, mean, mean);
             bitmap.SetPixel(0, 0, meanColor);
         }
@@ -599,7 +599,7 @@ namespace Index2
             }
 
             byte* pixel = (byte*)data.Scan0.ToPointer() + (data.Stride * area.Y + area.X * bytesPerPixel);
-            int order = (int)(double)bandOrder;
+            int order = (int)bandOrder;
 
             for (uint y = 0u; y < (uint)area.Height; y++)
             {
@@ -696,7 +696,7 @@ namespace Index2
 
             // store the mean ratio in the first pixel
             sum = (float)((double)sum / (double)Math.Max(count, 1f) * 255d);
-            int mean = (int)(double)sum;
+            int mean = (int)sum;
             Color meanColor = Color.FromArgb(0, mean, mean, mean);
             bitmap.SetPixel(0, 0, meanColor);
         }
@@ -728,8 +728,8 @@ namespace Index2
             }
 
             byte* pixel = (byte*)data.Scan0.ToPointer() + (data.Stride * area.Y + area.X * bytesPerPixel);
-            int plane = (int)(double)selection;
-            int order = (int)(double)bandOrder;
+            int plane = (int)selection;
+            int order = (int)bandOrder;
 
             for (uint y = 0u; y < (uint)area.Height; y++)
             {
@@ -1001,9 +1001,9 @@ namespace Index2
                         }
 
                         // commit colors to image
-                        pixel[0] = (byte)((uint)(double)blue & 255u);
-                        pixel[1] = (byte)((uint)(double)green & 255u);
-                        pixel[2] = (byte)((uint)(double)red & 255u);
+                        pixel[0] = (byte)((uint)blue & 255u);
+                        pixel[1] = (byte)((uint)green & 255u);
+                        pixel[2] = (byte)((uint)red & 255u);
 
                         pixel += bytesPerPixel;
                     }
@@ -1376,11 +1376,11 @@ namespace Index2
                         {
                             for (uint x = (uint)(points[index - 1] - 10); x < (uint)(points[index - 1] + 10); x++)
                             {
-                                if (region != null && region.IsVisible((float)(double)x, (float)(double)y))
+                                if (region != null && region.IsVisible((float)x, (float)y))
                                 {
                                     if (mode == 8)
                                     {
-                                        sum = (float)((double)(uint)pixel[1] + (double)sum);
+                                        sum = (float)((double)pixel[1] + (double)sum);
                                     }
                                     else if (mode == 9)
                                     {
@@ -2315,7 +2315,7 @@ namespace Index2
                                 shadow = true;
                             }
 
-                            if ((double)red > (double)(float)settings[0] && (double)nir < (double)red)
+                            if (red > settings[0] && nir < red)
                             {
                                 pixel[0] = overlay.B;
                                 pixel[1] = overlay.G;
@@ -2348,7 +2348,7 @@ namespace Index2
                             shadow = true;
                         }
 
-                        if ((double)red > (double)(float)settings[0] && (double)nir < (double)red)
+                        if (red > settings[0] && nir < red)
                         {
                             pixel[0] = overlay.B;
                             pixel[1] = overlay.G;
@@ -2485,7 +2485,7 @@ namespace Index2
                                     {
                                         ratio = (float)((double)first / (double)second);
                                     }
-                                    if ((double)result < (double)ratio)
+                                    if (result < ratio)
                                     {
                                         result = ratio;
                                     }
@@ -2526,7 +2526,7 @@ namespace Index2
                                 {
                                     ratio = (float)((double)first / (double)second);
                                 }
-                                if ((double)result < (double)ratio)
+                                if (result < ratio)
                                 {
                                     result = ratio;
                                 }
@@ -2913,17 +2913,17 @@ namespace Index2
             float spread = (float)(((double)high - (double)low) / 255d + 1d);
 
             // find middle
-            if ((double)levelA > (double)low && (double)levelA < (double)high)
+            if (levelA > low && levelA < high)
             {
                 middle = levelA;
             }
 
-            if ((double)levelB > (double)low && (double)levelB < (double)high)
+            if (levelB > low && levelB < high)
             {
                 middle = levelB;
             }
 
-            if ((double)levelC > (double)low && (double)levelC < (double)high)
+            if (levelC > low && levelC < high)
             {
                 middle = levelC;
             }
@@ -2939,21 +2939,21 @@ namespace Index2
                     settings[13] = 180;
                 }
 
-                if ((double)low == (double)levelA)
+                if (low == levelA)
                 {
                     settings[0] = settings[13];
                     settings[1] = (int)((float)settings[13] * ((double)levelA / (double)levelB));
                     settings[2] = (int)((float)settings[13] * ((double)levelA / (double)levelC));
                 }
 
-                if ((double)low == (double)levelC)
+                if (low == levelC)
                 {
                     settings[2] = settings[13];
                     settings[0] = (int)((float)settings[13] * ((double)levelC / (double)levelA));
                     settings[1] = (int)((float)settings[13] * ((double)levelC / (double)levelB));
                 }
 
-                if ((double)low == (double)levelB)
+                if (low == levelB)
                 {
                     settings[1] = settings[13];
                     settings[0] = (int)((float)settings[13] * ((double)levelB / (double)levelA));
@@ -2972,7 +2972,7 @@ namespace Index2
                 settings[3] = settings[4];
                 settings[5] = Math.Abs(settings[4] + settings[3]) + 100;
 
-                if ((double)levelA == (double)middle)
+                if (levelA == middle)
                 {
                     settings[8] = (int)(-(150d / upperSpread));
                     settings[7] = settings[8];
@@ -2985,7 +2985,7 @@ namespace Index2
 
                 settings[6] = Math.Abs(settings[8] + settings[7]) + clipFirst;
 
-                if ((double)levelB == (double)middle)
+                if (levelB == middle)
                 {
                     settings[11] = (int)(-(150d / upperSpread));
                     settings[9] = settings[11];
@@ -3078,7 +3078,7 @@ namespace Index2
             long wordCount = stream.Length / 2L;
             uint count = (uint)wordCount;
             uint size;
-            if (count <= 2147483647u)
+            if (count <= int.MaxValue)
             {
                 size = count << 1;
             }
@@ -3100,7 +3100,7 @@ namespace Index2
             // the header occupies the first five words
             if (wordCount < 5L)
             {
-                Module1.delete((void*)buffer);
+                Module1.delete(buffer);
                 return;
             }
 
@@ -3119,7 +3119,7 @@ namespace Index2
             {
                 if (dataEnd != (long)(ulong)(expected + 5u))
                 {
-                    Module1.delete((void*)buffer);
+                    Module1.delete(buffer);
                     return;
                 }
 
@@ -3130,13 +3130,13 @@ namespace Index2
             {
                 if (fileWords != expected)
                 {
-                    Module1.delete((void*)buffer);
+                    Module1.delete(buffer);
                     return;
                 }
 
                 uint pixels = (uint)buffer[4] * (uint)buffer[3];
                 uint pixelSize;
-                if (pixels <= 2147483647u)
+                if (pixels <= int.MaxValue)
                 {
                     pixelSize = pixels << 1;
                 }
@@ -3234,15 +3234,15 @@ namespace Index2
             *maximum = max;
             if (depth > 8)
             {
-                Module1.delete((void*)words);
+                Module1.delete(words);
             }
 
             if (depth == 8)
             {
-                Module1.delete((void*)bytes);
+                Module1.delete(bytes);
             }
 
-            Module1.delete((void*)buffer);
+            Module1.delete(buffer);
         }
 
         // get capture time: the seconds (since 1970) at which the camera wrote the image file, so
