@@ -1,7 +1,7 @@
 using System;
 
 unsafe partial class Module1 {
-    internal static void DoStretchGamma(byte* bitmap8, ushort* bitmap16, float gamma, int wide, int high, int* @out_min, int* @out_max) {
+    internal static void DoStretchGamma(byte* bitmap8, ushort* bitmap16, float gamma, int wide, int high, int* out_min, int* out_max) {
         int pixel, min, max, i;
         float ratio;
         float[] lut = null;
@@ -23,7 +23,7 @@ unsafe partial class Module1 {
             }
 
             // Precompute scale factor so division isn't applied to every pixel
-            ratio = (float)((double)256 / Math.Max(max - min, 1));
+            ratio = (float)(256d / Math.Max(max - min, 1));
 
             // Make a LUT for our lighting pleasure
             lut = new float[256];
@@ -55,10 +55,10 @@ unsafe partial class Module1 {
                 if (*(bitmap16 + pixel) > max)
                     max = *(bitmap16 + pixel);
             }
-            @out_min[0] = min;
-            @out_max[0] = max;
+            out_min[0] = min;
+            out_max[0] = max;
 
-            ratio = (float)((double)65535 / Math.Max(max - min, 1));
+            ratio = (float)(65535d / Math.Max(max - min, 1));
             // Make a LUT for our lighting pleasure
             lut16 = new float[65536];
             for (i = 0; i < 65536; ++i)

@@ -4,11 +4,11 @@ unsafe partial class Module1 {
 
         if (plane == 0) {
             // Read in the grayscale reflection logical map intensity table
-            int PaletteOffset = (int)tiff->startOfColorMap;
-            int length = (int)tiff->lengthOfColorMap;
+            int PaletteOffset = tiff->startOfColorMap;
+            int length = tiff->lengthOfColorMap;
             uint count = (uint)length < 768u ? 768u : (uint)length;
             int size;
-            if (count <= 2147483647u)
+            if (count <= int.MaxValue)
                 size = (int)(count * 2);
             else
                 size = -1;
@@ -21,11 +21,11 @@ unsafe partial class Module1 {
 
         if (plane > 0) {
             // Store plane 1 color table in palette[] array
-            int PaletteOffset = (int)index->startOfColorMap;
-            int length = (int)index->lengthOfColorMap;
+            int PaletteOffset = index->startOfColorMap;
+            int length = index->lengthOfColorMap;
             uint count = (uint)length < 768u ? 768u : (uint)length;
             int size;
-            if (count <= 2147483647u)
+            if (count <= int.MaxValue)
                 size = (int)(count * 2);
             else
                 size = -1;

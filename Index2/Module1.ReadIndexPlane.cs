@@ -8,9 +8,9 @@ unsafe partial class Module1 {
 
         if (plane == 0) {
             fseek(fd, tiff->startOfImageBytes, 0);
-            uint b = fread(bitmap, 1, (uint)tiff->lengthOfImageBytes, fd);
-            if ((int)b != tiff->lengthOfImageBytes) {
-                b = 0;
+            uint bytesRead = fread(bitmap, 1, (uint)tiff->lengthOfImageBytes, fd);
+            if ((int)bytesRead != tiff->lengthOfImageBytes) {
+                bytesRead = 0;
                 return false;
             }
             return true;
