@@ -10,12 +10,14 @@ using System.Threading;
 internal partial class Module1
 {
     // Row geometry and sample ceiling for InterpolateRows, DemosaicRow and CopyImageBorders.
-    internal static int ba;
-    internal static int az;
-    internal static ushort bf;
+    internal static int rowPixels;
+    internal static int rowCount;
+    internal static ushort sampleMax;
 
     // xformPix: 3x3 colour matrix and channel gains, all in percent.
-    internal static int redFromBlue, redFromGreen, redFromRed, greenFromBlue, greenFromGreen, greenFromRed, blueFromBlue, blueFromGreen, blueFromRed;
+    internal static int redFromBlue, redFromGreen, redFromRed;
+    internal static int greenFromBlue, greenFromGreen, greenFromRed;
+    internal static int blueFromBlue, blueFromGreen, blueFromRed;
     internal static int redGain, greenGain, blueGain;
 
     // idct_int32: butterfly temporaries, and ca, the centre of a clip table for -512..511.
@@ -236,18 +238,18 @@ internal partial class Module1
     /// Fills in the missing colour samples of outRow from the rows directly above and below, two
     /// pixels per loop step. Pixels are 3 ushorts (6 bytes), and bytesPerRow is in ushorts, because
     /// every row offset is bytesPerRow*2 bytes. The row before and the row after outRow must both
-    /// exist. ba bounds every loop.
+    /// exist. rowPixels bounds every loop.
     /// </summary>
     internal unsafe static void InterpolateRows(ushort* outRow, uint bytesPerRow, int rowNumber, int order)
     {
-        ushort num = 0;
-        ushort num2 = 2;
+        ushort channel = 0;
+        ushort otherChannel = 2;
         // order swaps which of channel 0 and channel 2 is filled on each kind of row, which lets
         // one routine handle both colour phases of the sensor pattern.
         if (order != 0)
         {
-            num = 2;
-            num2 = 0;
+            channel = 2;
+            otherChannel = 0;
         }
         // The parity of rowNumber XOR order chooses between the two layouts of the row pair, so
         // the same order gives alternating treatment on even and odd rows.
@@ -255,9 +257,9 @@ internal partial class Module1
         {
             ushort num3 = 0;
             ushort* ptr = (ushort*)((byte*)outRow - (nint)(bytesPerRow * 2));
-            if (0 < ba)
+            if (0 < rowPixels)
             {
-                int num4 = num * 2;
+                int num4 = channel * 2;
                 ushort* p = (ushort*)((byte*)ptr + 8);
                 ushort* ptr2 = (ushort*)((byte*)ptr + (nint)(bytesPerRow * 4) + 8);
                 ushort* p2 = (ushort*)((byte*)ptr + (nint)(bytesPerRow * 2) + 14);
@@ -277,7 +279,7 @@ internal partial class Module1
                     p2 = (ushort*)((byte*)p2 + 12);
                     num3 += 2;
                 }
-                while (num3 < ba);
+                while (num3 < rowPixels);
             }
             // This second pass fills the other channel of the same pixels, using only the vertical
             // average.
@@ -285,9 +287,9 @@ internal partial class Module1
             ushort num6 = 0;
             ushort* ptr4 = (ushort*)((byte*)ptr3 - (nint)(bytesPerRow * 2));
             ushort* ptr5 = (ushort*)((nint)(bytesPerRow * 2) + (byte*)ptr3);
-            if (0 < ba)
+            if (0 < rowPixels)
             {
-                int num7 = num * 2;
+                int num7 = channel * 2;
                 ushort* ptr6 = (ushort*)((nint)num7 + (byte*)ptr3);
                 ushort* ptr7 = (ushort*)((nint)num7 + (byte*)ptr4);
                 ushort* ptr8 = (ushort*)((nint)num7 + (byte*)ptr5);
@@ -299,18 +301,18 @@ internal partial class Module1
                     ptr8 = (ushort*)((byte*)ptr8 + 12);
                     num6 += 2;
                 }
-                while (num6 < ba);
+                while (num6 < rowPixels);
             }
         }
         else
         {
             // On rows of the other phase, the vertical average goes into the channel chosen by
-            // num2 rather than num.
+            // otherChannel rather than channel.
             ushort num9 = 0;
             ushort* ptr = (ushort*)((byte*)outRow - (nint)(bytesPerRow * 2));
-            if (0 < ba)
+            if (0 < rowPixels)
             {
-                int num10 = num2 * 2;
+                int num10 = otherChannel * 2;
                 ushort* ptr6 = (ushort*)((nint)num10 + (byte*)ptr);
                 ushort* ptr7 = (ushort*)((nint)num10 + (nint)(bytesPerRow * 2) + (byte*)ptr);
                 ushort* ptr9 = (ushort*)((nint)num10 + (nint)(bytesPerRow * 4) + (byte*)ptr);
@@ -322,18 +324,18 @@ internal partial class Module1
                     ptr7 = (ushort*)((byte*)ptr7 + 12);
                     num9 += 2;
                 }
-                while (num9 < ba);
+                while (num9 < rowPixels);
             }
             ushort* ptr3 = (ushort*)((byte*)outRow + 6);
             ushort num6 = 0;
             ushort* ptr4 = (ushort*)((byte*)ptr3 - (nint)(bytesPerRow * 2));
             ushort* ptr10 = (ushort*)((nint)(bytesPerRow * 2) + (byte*)ptr3);
-            if (0 < ba)
+            if (0 < rowPixels)
             {
                 ushort* ptr11 = (ushort*)((byte*)ptr4 - 4);
                 ushort* ptr12 = (ushort*)((byte*)ptr10 - 4);
                 ushort* ptr13 = (ushort*)((byte*)ptr3 + 2);
-                int num11 = num2 * 2;
+                int num11 = otherChannel * 2;
                 ushort* ptr14 = (ushort*)((nint)num11 + (byte*)ptr3);
                 ushort* ptr15 = (ushort*)((nint)num11 + (byte*)ptr4);
                 ushort* ptr16 = (ushort*)((nint)num11 + (byte*)ptr10);
@@ -354,7 +356,7 @@ internal partial class Module1
                     ptr12 = (ushort*)((byte*)ptr12 + 12);
                     num6 += 2;
                 }
-                while (num6 < ba);
+                while (num6 < rowPixels);
             }
         }
     }
@@ -362,8 +364,8 @@ internal partial class Module1
     /// <summary>
     /// Spreads one row of raw sensor samples into RGB triplets (6 bytes each). Each pair of input
     /// samples fills two pixels, and the gaps are filled by averaging horizontal neighbours. Every
-    /// written value is capped at bf. inputRow[-1] is read, so at least one readable sample must
-    /// sit before the row.
+    /// written value is capped at sampleMax. inputRow[-1] is read, so at least one readable sample
+    /// must sit before the row.
     /// </summary>
     internal unsafe static void DemosaicRow(ushort* outRow, ushort* inputRow, int rowNumber, int order)
     {
@@ -393,7 +395,7 @@ internal partial class Module1
         if ((rowNumber & 1 ^ order) == 0)
         {
             ushort num5 = 0;
-            if (0 < ba)
+            if (0 < rowPixels)
             {
                 ushort* ptr = (ushort*)((byte*)outRow + 2);
                 ushort* ptr2 = (ushort*)((nint)(num * 2) + (byte*)outRow);
@@ -404,9 +406,9 @@ internal partial class Module1
                     ushort num7 = *(ushort*)((byte*)inputRow + 4);
                     ushort num9 = *(ushort*)((byte*)inputRow + 2);
                     ushort num10 = *(ushort*)((byte*)inputRow - 2);
-                    if (num6 > bf)
+                    if (num6 > sampleMax)
                     {
-                        num8 = bf;
+                        num8 = sampleMax;
                     }
                     else
                     {
@@ -415,9 +417,9 @@ internal partial class Module1
 
                     *ptr2 = num8;
                     ushort num11;
-                    if (num9 > bf)
+                    if (num9 > sampleMax)
                     {
-                        num11 = bf;
+                        num11 = sampleMax;
                     }
                     else
                     {
@@ -428,15 +430,15 @@ internal partial class Module1
                     num5 += 2;
                     // The forward average uses the next pair's first sample. It is skipped on the
                     // last pair so that no sample past the row end is used.
-                    if (num5 < ba)
+                    if (num5 < rowPixels)
                     {
                         // The sum is taken in uint before the shift, so two 10-bit values cannot
                         // wrap; for example, 1023+1021 >> 1 = 1022.
                         ushort num13 = (ushort)((uint)num7 + (uint)num6 >> 1);
                         ushort num12;
-                        if (num13 > bf)
+                        if (num13 > sampleMax)
                         {
-                            num12 = bf;
+                            num12 = sampleMax;
                         }
                         else
                         {
@@ -450,9 +452,9 @@ internal partial class Module1
                     {
                         ushort num15 = (ushort)((uint)num10 + (uint)num9 >> 1);
                         ushort num14;
-                        if (num15 > bf)
+                        if (num15 > sampleMax)
                         {
-                            num14 = bf;
+                            num14 = sampleMax;
                         }
                         else
                         {
@@ -466,13 +468,13 @@ internal partial class Module1
                     ptr2 = (ushort*)((byte*)ptr2 + 12);
                     ptr = (ushort*)((byte*)ptr + 12);
                 }
-                while (num5 < ba);
+                while (num5 < rowPixels);
             }
         }
         else
         {
             ushort num16 = 0;
-            if (0 < ba)
+            if (0 < rowPixels)
             {
                 ushort* ptr3 = (ushort*)((byte*)outRow + 8);
                 ushort* ptr4 = (ushort*)((nint)(num3 * 2) + (byte*)outRow);
@@ -483,9 +485,9 @@ internal partial class Module1
                     ushort num18 = *(ushort*)((byte*)inputRow + 4);
                     ushort num20 = *(ushort*)((byte*)inputRow + 2);
                     ushort num21 = *(ushort*)((byte*)inputRow - 2);
-                    if (num17 > bf)
+                    if (num17 > sampleMax)
                     {
-                        num19 = bf;
+                        num19 = sampleMax;
                     }
                     else
                     {
@@ -494,9 +496,9 @@ internal partial class Module1
 
                     *(ushort*)((byte*)ptr3 - 6) = num19;
                     ushort num22;
-                    if (num20 > bf)
+                    if (num20 > sampleMax)
                     {
-                        num22 = bf;
+                        num22 = sampleMax;
                     }
                     else
                     {
@@ -505,13 +507,13 @@ internal partial class Module1
 
                     *ptr4 = num22;
                     num16 += 2;
-                    if (num16 < ba)
+                    if (num16 < rowPixels)
                     {
                         ushort num24 = (ushort)((uint)num18 + (uint)num17 >> 1);
                         ushort num23;
-                        if (num24 > bf)
+                        if (num24 > sampleMax)
                         {
-                            num23 = bf;
+                            num23 = sampleMax;
                         }
                         else
                         {
@@ -525,9 +527,9 @@ internal partial class Module1
                     {
                         ushort num26 = (ushort)((uint)num21 + (uint)num20 >> 1);
                         ushort num25;
-                        if (num26 > bf)
+                        if (num26 > sampleMax)
                         {
-                            num25 = bf;
+                            num25 = sampleMax;
                         }
                         else
                         {
@@ -541,15 +543,16 @@ internal partial class Module1
                     ptr4 = (ushort*)((byte*)ptr4 + 12);
                     ptr3 = (ushort*)((byte*)ptr3 + 12);
                 }
-                while (num16 < ba);
+                while (num16 < rowPixels);
             }
         }
     }
 
     /// <summary>
     /// Applies a 3x3 colour matrix in percent (redFromBlue..blueFromRed) and per-channel gains in
-    /// percent (redGain, greenGain, blueGain), then clamps to 0..1023. It then rewrites the three shorts as a YUV-like triple: blue
-    /// receives the luma value and green and red receive colour differences offset by 512.
+    /// percent (redGain, greenGain, blueGain), then clamps to 0..1023. It then rewrites the three
+    /// shorts as a YUV-like triple: blue receives the luma value and green and red receive colour
+    /// differences offset by 512.
     /// </summary>
     internal unsafe static void xformPix(short* red, short* green, short* blue, int* ILS, int xFactor)
     {
@@ -671,20 +674,20 @@ internal partial class Module1
 
     /// <summary>
     /// Duplicates the second and second-to-last rows into the first and last rows, then the second
-    /// and second-to-last columns into the first and last columns, for an image of az rows by ba
-    /// pixels of 3 ushorts. The row copy runs first, so each corner ends up with the value of its
-    /// diagonal inner neighbour.
+    /// and second-to-last columns into the first and last columns, for an image of rowCount rows by
+    /// rowPixels pixels of 3 ushorts. The row copy runs first, so each corner ends up with the value
+    /// of its diagonal inner neighbour.
     /// </summary>
     internal unsafe static void CopyImageBorders(ushort* image)
     {
         ushort* ptr = image;
-        int num = ba * 6;
+        int num = rowPixels * 6;
         ushort* ptr2 = (ushort*)((byte*)image + num);
-        // az must be at least 2, otherwise these row pointers fall before the image.
-        ushort* ptr3 = (ushort*)((byte*)image + (az - 2) * ba * 6);
-        ushort* ptr4 = (ushort*)((byte*)image + (az - 1) * ba * 6);
+        // rowCount must be at least 2, otherwise these row pointers fall before the image.
+        ushort* ptr3 = (ushort*)((byte*)image + (rowCount - 2) * rowPixels * 6);
+        ushort* ptr4 = (ushort*)((byte*)image + (rowCount - 1) * rowPixels * 6);
         ushort num2 = 0;
-        if (0 < ba)
+        if (0 < rowPixels)
         {
             do
             {
@@ -708,15 +711,15 @@ internal partial class Module1
                 ptr3++;
                 num2 = (ushort)(num2 + 1);
             }
-            while (num2 < ba);
+            while (num2 < rowPixels);
         }
 
         ushort* ptr5 = image;
         // ptr6 points at the column just before the last pixel, and each step copies it forward by
         // one pixel (6 bytes).
-        ushort* ptr6 = (ushort*)((byte*)image + (ba - 2) * 6);
+        ushort* ptr6 = (ushort*)((byte*)image + (rowPixels - 2) * 6);
         ushort num3 = 0;
-        if (0 < az)
+        if (0 < rowCount)
         {
             do
             {
@@ -730,7 +733,7 @@ internal partial class Module1
                 ptr6 = (ushort*)(num + (byte*)ptr6);
                 num3 = (ushort)(num3 + 1);
             }
-            while (num3 < az);
+            while (num3 < rowCount);
         }
     }
 
@@ -1137,19 +1140,19 @@ internal partial class Module1
             fb = (ushort)(fb + 16);
         }
 
-        uint num;
+        uint value;
         if ((fc & 0x80000000u) != 0)
         {
-            num = fc >> 32 - bits;
+            value = fc >> 32 - bits;
         }
         else
         {
-            num = (uint)(-(int)(~fc >> 32 - bits));
+            value = (uint)(-(int)(~fc >> 32 - bits));
         }
 
         fc <<= bits;
         fb = (ushort)((uint)fb - (uint)bits);
-        return (short)num;
+        return (short)value;
     }
 
     /// <summary>
@@ -1268,45 +1271,43 @@ internal partial class Module1
                 // DecodeDiffRow reports the words it used, so the next run starts exactly where
                 // this one ended.
                 ptr = (ushort*)((byte*)ptr + (ushort)DecodeDiffRow(ptr, halfWidth, diffs) * sizeof(short));
-                ushort num8 = 0;
-                short* ptr3 = diffs;
-                short num9 = midScale;
-                ushort* ptr4 = (ushort*)((byte*)bitmap + (nint)(row * width * sizeof(short)));
-                ushort* ptr5 = ptr4;
-                ushort num10 = halfWidth;
-                if (0u < num10)
+                ushort i = 0;
+                short* evenDiff = diffs;
+                short evenPrevious = midScale;
+                ushort* rowStart = (ushort*)((byte*)bitmap + (nint)(row * width * sizeof(short)));
+                ushort* evenSample = rowStart;
+                if (0u < halfWidth)
                 {
                     do
                     {
-                        *(short*)ptr5 = (short)(num9 - *ptr3);
-                        ptr3 = (short*)((byte*)ptr3 + 2);
-                        num9 = (short)(*ptr5);
+                        *(short*)evenSample = (short)(evenPrevious - *evenDiff);
+                        evenDiff = (short*)((byte*)evenDiff + 2);
+                        evenPrevious = (short)(*evenSample);
                         // The output pointer steps by 4 bytes, because this run holds only every
                         // other pixel of the row.
-                        ptr5 = (ushort*)((byte*)ptr5 + 4);
-                        num8 = (ushort)(num8 + 1);
+                        evenSample = (ushort*)((byte*)evenSample + 4);
+                        i = (ushort)(i + 1);
                     }
-                    while (num8 < num10);
+                    while (i < halfWidth);
                 }
 
                 ptr = (ushort*)((byte*)ptr + (ushort)DecodeDiffRow(ptr, halfWidth, diffs) * sizeof(short));
-                ushort num11 = 0;
-                short* ptr6 = diffs;
-                short num12 = midScale;
+                ushort j = 0;
+                short* oddDiff = diffs;
+                short oddPrevious = midScale;
                 // The odd-indexed samples start one pixel (2 bytes) after the even ones.
-                ushort* ptr7 = (ushort*)((byte*)ptr4 + 2);
-                ushort num13 = halfWidth;
-                if (0u < num13)
+                ushort* oddSample = (ushort*)((byte*)rowStart + 2);
+                if (0u < halfWidth)
                 {
                     do
                     {
-                        *(short*)ptr7 = (short)(num12 - *ptr6);
-                        ptr6 = (short*)((byte*)ptr6 + 2);
-                        num12 = (short)(*ptr7);
-                        ptr7 = (ushort*)((byte*)ptr7 + 4);
-                        num11 = (ushort)(num11 + 1);
+                        *(short*)oddSample = (short)(oddPrevious - *oddDiff);
+                        oddDiff = (short*)((byte*)oddDiff + 2);
+                        oddPrevious = (short)(*oddSample);
+                        oddSample = (ushort*)((byte*)oddSample + 4);
+                        j = (ushort)(j + 1);
                     }
-                    while (num11 < num13);
+                    while (j < halfWidth);
                 }
 
                 row = (ushort)(row + 1);

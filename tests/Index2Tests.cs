@@ -437,7 +437,7 @@ namespace Tests
         public void DemosaicInterpolateAndBordersOnAFlatMosaic()
         {
             // 4 x 4 pixels of 3 samples, flat 300, capped at 250 by bf
-            Module1.ba = 4; Module1.az = 4; Module1.bf = 250;
+            Module1.rowPixels = 4; Module1.rowCount = 4; Module1.sampleMax = 250;
             var input = new ushort[6];
             for (int i = 0; i < 6; i++) input[i] = 300;
             var img = new ushort[4 * 4 * 3];
