@@ -1950,11 +1950,11 @@ namespace Index2
 
                             // blend the four neighbors
                             int y1 = (int)(srcY + 1d);
-                            double blend = (uint)plane0[x0, y1] * (fracY * restX);
-                            blend = (int)((uint)((uint)plane0[x0, y0] * (restY * restX)) & 255u) + blend;
+                            double blend = plane0[x0, y1] * (fracY * restX);
+                            blend = (int)((uint)(plane0[x0, y0] * (restY * restX)) & 255u) + blend;
                             int x1 = (int)(srcX + 1d);
-                            blend = (uint)plane0[x1, y0] * (restY * fracX) + blend;
-                            pixel[0] = (byte)((uint)((uint)plane0[x1, y1] * (fracY * fracX) + blend) & 255u);
+                            blend = plane0[x1, y0] * (restY * fracX) + blend;
+                            pixel[0] = (byte)((uint)(plane0[x1, y1] * (fracY * fracX) + blend) & 255u);
                         }
 
                         if (angle1 != 0f)
@@ -1990,11 +1990,11 @@ namespace Index2
 
                             // blend the four neighbors
                             int y1 = (int)(srcY + 1d);
-                            double blend = (uint)plane1[x0, y1] * (fracY * restX);
-                            blend = (int)((uint)((uint)plane1[x0, y0] * (restY * restX)) & 255u) + blend;
+                            double blend = plane1[x0, y1] * (fracY * restX);
+                            blend = (int)((uint)(plane1[x0, y0] * (restY * restX)) & 255u) + blend;
                             int x1 = (int)(srcX + 1d);
-                            blend = (uint)plane1[x1, y0] * (restY * fracX) + blend;
-                            pixel[1] = (byte)((uint)((uint)plane1[x1, y1] * (fracY * fracX) + blend) & 255u);
+                            blend = plane1[x1, y0] * (restY * fracX) + blend;
+                            pixel[1] = (byte)((uint)(plane1[x1, y1] * (fracY * fracX) + blend) & 255u);
                         }
 
                         if (angle2 != 0f)
@@ -2030,11 +2030,11 @@ namespace Index2
 
                             // blend the four neighbors
                             int y1 = (int)(srcY + 1d);
-                            double blend = (uint)plane2[x0, y1] * (fracY * restX);
-                            blend = (int)((uint)((uint)plane2[x0, y0] * (restY * restX)) & 255u) + blend;
+                            double blend = plane2[x0, y1] * (fracY * restX);
+                            blend = (int)((uint)(plane2[x0, y0] * (restY * restX)) & 255u) + blend;
                             int x1 = (int)(srcX + 1d);
-                            blend = (uint)plane2[x1, y0] * (restY * fracX) + blend;
-                            pixel[2] = (byte)((uint)((uint)plane2[x1, y1] * (fracY * fracX) + blend) & 255u);
+                            blend = plane2[x1, y0] * (restY * fracX) + blend;
+                            pixel[2] = (byte)((uint)(plane2[x1, y1] * (fracY * fracX) + blend) & 255u);
                         }
 
                         pixel += bytesPerPixel;
@@ -2131,11 +2131,11 @@ namespace Index2
 
                             // blend the four neighbors
                             int y1 = (int)(srcY + 1d);
-                            double blend = (uint)plane0[x0, y1] * (fracY * restX);
-                            blend = (int)((uint)((uint)plane0[x0, y0] * (restY * restX)) & 255u) + blend;
+                            double blend = plane0[x0, y1] * (fracY * restX);
+                            blend = (int)((uint)(plane0[x0, y0] * (restY * restX)) & 255u) + blend;
                             int x1 = (int)(srcX + 1d);
-                            blend = (uint)plane0[x1, y0] * (restY * fracX) + blend;
-                            pixel[0] = (byte)((uint)((uint)plane0[x1, y1] * (fracY * fracX) + blend) & 255u);
+                            blend = plane0[x1, y0] * (restY * fracX) + blend;
+                            pixel[0] = (byte)((uint)(plane0[x1, y1] * (fracY * fracX) + blend) & 255u);
                         }
 
                         if (scale1 != 1f && scale1 != 0f)
@@ -2170,11 +2170,11 @@ namespace Index2
 
                             // blend the four neighbors
                             int y1 = (int)(srcY + 1d);
-                            double blend = (uint)plane1[x0, y1] * (fracY * restX);
-                            blend = (int)((uint)((uint)plane1[x0, y0] * (restY * restX)) & 255u) + blend;
+                            double blend = plane1[x0, y1] * (fracY * restX);
+                            blend = (int)((uint)(plane1[x0, y0] * (restY * restX)) & 255u) + blend;
                             int x1 = (int)(srcX + 1d);
-                            blend = (uint)plane1[x1, y0] * (restY * fracX) + blend;
-                            pixel[1] = (byte)((uint)((uint)plane1[x1, y1] * (fracY * fracX) + blend) & 255u);
+                            blend = plane1[x1, y0] * (restY * fracX) + blend;
+                            pixel[1] = (byte)((uint)(plane1[x1, y1] * (fracY * fracX) + blend) & 255u);
                         }
 
                         if (scale2 != 1f && scale2 != 0f)
@@ -2209,11 +2209,11 @@ namespace Index2
 
                             // blend the four neighbors
                             int y1 = (int)(srcY + 1d);
-                            double blend = (uint)plane2[x0, y1] * (fracY * restX);
-                            blend = (int)((uint)((uint)plane2[x0, y0] * (restY * restX)) & 255u) + blend;
+                            double blend = plane2[x0, y1] * (fracY * restX);
+                            blend = (int)((uint)(plane2[x0, y0] * (restY * restX)) & 255u) + blend;
                             int x1 = (int)(srcX + 1d);
-                            blend = (uint)plane2[x1, y0] * (restY * fracX) + blend;
-                            pixel[2] = (byte)((uint)((uint)plane2[x1, y1] * (fracY * fracX) + blend) & 255u);
+                            blend = plane2[x1, y0] * (restY * fracX) + blend;
+                            pixel[2] = (byte)((uint)(plane2[x1, y1] * (fracY * fracX) + blend) & 255u);
                         }
 
                         pixel += bytesPerPixel;
