@@ -8,11 +8,11 @@ namespace PixelWrench2
     public partial class HistoForm : Form
     {
         private PictureBox pictureBox1;
-        public a.i lum_ary;
-        public a.i red_ary;
-        public a.i grn_ary;
-        public a.i blu_ary;
-        public a.j tenbit_ary;
+        public Histogram256 lum_ary;
+        public Histogram256 red_ary;
+        public Histogram256 grn_ary;
+        public Histogram256 blu_ary;
+        public Histogram1024 tenbit_ary;
         public int BWx;
         public int BWy;
         private Label lum_lab;
@@ -464,11 +464,11 @@ namespace PixelWrench2
             this.map = amap;
             this.therect = Rectangle.Intersect(zrect, new Rectangle(0, 0, amap.Width, amap.Height));
             this.myreg = areg;
-            this.lum_ary = new a.i();
-            this.red_ary = new a.i();
-            this.grn_ary = new a.i();
-            this.blu_ary = new a.i();
-            this.tenbit_ary = new a.j();
+            this.lum_ary = new Histogram256();
+            this.red_ary = new Histogram256();
+            this.grn_ary = new Histogram256();
+            this.blu_ary = new Histogram256();
+            this.tenbit_ary = new Histogram1024();
             this.samplesize = 0;
             this.totred = this.totgrn = this.totblu = this.totlum = this.tot10bit = 0;
             this.doing_lines = (this.therect.Width == 1) || (this.therect.Height == 1);
@@ -540,14 +540,14 @@ namespace PixelWrench2
             this.pictureBox1.Invalidate();
         }
 
-        private float Mean(a.i ary)
+        private float Mean(Histogram256 ary)
         {
             float n = 0f, t = 0f;
             for (int k = 0; k < 256; k++) { n += ary[k]; t += ary[k] * k; }
             return (n > 0f) ? (t / n) : 0f;
         }
 
-        private float Std(a.i ary, float mean)
+        private float Std(Histogram256 ary, float mean)
         {
             float n = 0f, t = 0f;
             for (int k = 0; k < 256; k++) { n += ary[k]; t += ary[k] * (k - mean) * (k - mean); }
@@ -597,7 +597,7 @@ namespace PixelWrench2
             }
             else
             {
-                a.i[] arys = new a.i[] { this.lum_ary, this.red_ary, this.grn_ary, this.blu_ary };
+                Histogram256[] arys = new Histogram256[] { this.lum_ary, this.red_ary, this.grn_ary, this.blu_ary };
                 // Scaled to the largest count of the checked traces.
                 int max = 1;
                 for (int c = 0; c < 4; c++)
@@ -680,12 +680,12 @@ namespace PixelWrench2
     }
 }
 
-namespace a
+namespace PixelWrench2
 {
     /// <summary>
     /// A 256-bin histogram.
     /// </summary>
-    public class i
+    public class Histogram256
     {
         private int[] bins = new int[256];
 
@@ -699,7 +699,7 @@ namespace a
     /// <summary>
     /// A 1024-bin histogram, for 10-bit values.
     /// </summary>
-    public class j
+    public class Histogram1024
     {
         private int[] bins = new int[1024];
 
