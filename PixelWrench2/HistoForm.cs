@@ -409,48 +409,48 @@ namespace PixelWrench2
 
         private void HistoForm_Load(object sender, EventArgs e)
         {
-            Microsoft.Win32.RegistryKey key = null;
-            Microsoft.Win32.RegistryKey key2 = null;
-            Microsoft.Win32.RegistryKey key3 = null;
+            Microsoft.Win32.RegistryKey softwareKey = null;
+            Microsoft.Win32.RegistryKey vendorKey = null;
+            Microsoft.Win32.RegistryKey subKey = null;
             Screen primaryScreen = null;
-            string str = null;
-            key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software");
-            key2 = key.CreateSubKey("Lanrolia");
-            key3 = key2.CreateSubKey("PixelWrench2");
+            string spatialRes = null;
+            softwareKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software");
+            vendorKey = softwareKey.CreateSubKey("Lanrolia");
+            subKey = vendorKey.CreateSubKey("PixelWrench2");
             // Missing values come back null, which Convert turns into false for the check boxes
             // and 0 for the position, so a first run opens at the top-left.
-            string str2 = (string) key3.GetValue("HistoLeft");
-            string str3 = (string) key3.GetValue("HistoTop");
-            string str4 = (string) key3.GetValue("Histo_ISC");
-            string str5 = (string) key3.GetValue("Histo_PB");
-            this.zeroBox.Checked = Convert.ToBoolean(str4);
-            this.bayerBox.Checked = Convert.ToBoolean(str5);
+            string left = (string) subKey.GetValue("HistoLeft");
+            string top = (string) subKey.GetValue("HistoTop");
+            string ignoreSoil = (string) subKey.GetValue("Histo_ISC");
+            string plotBayer = (string) subKey.GetValue("Histo_PB");
+            this.zeroBox.Checked = Convert.ToBoolean(ignoreSoil);
+            this.bayerBox.Checked = Convert.ToBoolean(plotBayer);
             primaryScreen = Screen.PrimaryScreen;
             Rectangle workingArea = primaryScreen.WorkingArea;
             // Convert.ToInt16 throws on text that is not a whole number between -32768 and 32767.
-            this.Left = Convert.ToInt16(str2);
+            this.Left = Convert.ToInt16(left);
             // Only the upper bound is clamped, leaving 300 pixels of room; a 1920-wide work area
             // caps Left at 1620.
             if (this.Left > (workingArea.Width - 300))
             {
                 this.Left = workingArea.Width - 300;
             }
-            this.Top = Convert.ToInt16(str3);
+            this.Top = Convert.ToInt16(top);
             if (this.Top > (workingArea.Height - 300))
             {
                 this.Top = workingArea.Height - 300;
             }
             // 375 equals the minimum width and leaves panel1, which starts at x 388, outside the
             // window.
-            this.Width = 0x177;
-            key3.Close();
-            key3 = key2.CreateSubKey("FOV");
+            this.Width = 375;
+            subKey.Close();
+            subKey = vendorKey.CreateSubKey("FOV");
             // A missing SpatialRes reads as null and converts to 0.
-            str = (string) key3.GetValue("SpatialRes");
-            TalkBack.Spatial_res = Convert.ToDouble(str);
-            key3.Close();
-            key2.Close();
-            key.Close();
+            spatialRes = (string) subKey.GetValue("SpatialRes");
+            TalkBack.Spatial_res = Convert.ToDouble(spatialRes);
+            subKey.Close();
+            vendorKey.Close();
+            softwareKey.Close();
         }
 
         /// <summary>
