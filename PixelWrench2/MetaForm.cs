@@ -82,16 +82,16 @@ namespace PixelWrench2
 		#endregion
 
 		/// <summary>
-		/// Lists the first z entries of astring and skips nulls, so z must not exceed the array's
-		/// length. BeginUpdate and EndUpdate avoid a redraw for each line.
+		/// Lists the first count entries of lines and skips nulls, so count must not exceed the
+		/// array's length. BeginUpdate and EndUpdate avoid a redraw for each line.
 		/// </summary>
-		public void listItems(string[] astring, int z, string title )
+		public void listItems(string[] lines, int count, string title )
 		{
 			this.Text = "Image Metadata:  " + title;
 			listBox1.BeginUpdate();
 			listBox1.Items.Clear();
-			for (int i = 0; i < z; i++)
-				if (astring[i] != null) listBox1.Items.Add((string)astring[i]);
+			for (int i = 0; i < count; i++)
+				if (lines[i] != null) listBox1.Items.Add(lines[i]);
 			listBox1.EndUpdate();
 		}
 
