@@ -14,7 +14,7 @@ public class LateBind
     /// <summary>
     /// Stops the runtime from running a finalizer for this instance.
     /// </summary>
-    public void wq()
+    public void SuppressFinalize()
     {
         GC.SuppressFinalize(this);
     }

@@ -74,39 +74,39 @@ public class TalkBack
         edit_text = "";
     }
 
-    public static void SetStat(StatusBarPanel b, int e)
+    public static void SetStat(StatusBarPanel panel, int number)
     {
-        switch (e)
+        switch (number)
         {
             case 1:
-                statbar1 = b;
+                statbar1 = panel;
                 break;
             case 2:
-                statbar2 = b;
+                statbar2 = panel;
                 break;
             case 3:
-                statbar3 = b;
+                statbar3 = panel;
                 break;
         }
 
     }
 
-    public static void StatBarText(string b, int e)
+    public static void StatBarText(string text, int number)
     {
-        if (b == null)
+        if (text == null)
         {
             return;
         }
-        switch (e)
+        switch (number)
         {
             case 1:
-                statbar1.Text = b;
+                statbar1.Text = text;
                 break;
             case 2:
-                statbar2.Text = b;
+                statbar2.Text = text;
                 break;
             case 3:
-                statbar3.Text = b;
+                statbar3.Text = text;
                 break;
         }
     }
@@ -149,7 +149,7 @@ public class TalkBack
         }
     }
 
-    public void wp()
+    public void SuppressFinalize()
     {
         GC.SuppressFinalize(this);
     }
