@@ -267,8 +267,7 @@ namespace PixelWrench2
 			run_index();
 			index_accept = false;
 			TalkBack.activeForm = 2;
-			Form f1 = this.Owner;
-			f1.Invalidate();
+			this.Owner.Invalidate();
 		}
 
 		private void ok_btn_Click(object sender, System.EventArgs e)
@@ -276,8 +275,7 @@ namespace PixelWrench2
 			if (tempmap == null) run_index();
 			index_accept = true;
 			TalkBack.activeForm = 2;
-			Form f2 = this.Owner;
-			f2.Invalidate();
+			this.Owner.Invalidate();
 		}
 
 		private void not_ok_btn_Click(object sender, System.EventArgs e)
@@ -285,8 +283,7 @@ namespace PixelWrench2
 			tempmap = null;
 			index_accept = false;
 			TalkBack.activeForm = 2;
-			Form f3 = this.Owner;
-			f3.Invalidate();
+			this.Owner.Invalidate();
 		}
 	}
 }

@@ -362,18 +362,16 @@ namespace PixelWrench2
 		{
 			TalkBack.do_transparent = this.trans_color_checkbox.Checked;		
 			Update_Registry();
-			System.Windows.Forms.Form parent = this.Owner;
 			// The form must be shown with an Owner, because each option change hands activation
 			// back to it.
-			parent.Activate();
+			this.Owner.Activate();
 		}
 
 		private void clone_al_box_Click(object sender, System.EventArgs e)
 		{
 			TalkBack.cloneAligned = this.clone_al_box.Checked;
 			Update_Registry();
-			System.Windows.Forms.Form parent = this.Owner;
-			parent.Activate();
+			this.Owner.Activate();
 		}
 
 		private void clone_width_control_ValueChanged(object sender, System.EventArgs e)
@@ -415,15 +413,13 @@ namespace PixelWrench2
 		private void spec_toolbox_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			TalkBack.special_tool = this.spec_toolbox.SelectedIndex + 1;
-			Form parent = this.Owner;
-			parent.Activate();
+			this.Owner.Activate();
 		}
 
 		private void renderBox_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			TalkBack.renderquality = this.renderBox.SelectedIndex;
-			Form parent = this.Owner;
-			parent.Activate();
+			this.Owner.Activate();
 		}
 
 		private void jpeg_box_SelectedIndexChanged(object sender, System.EventArgs e)
@@ -432,8 +428,7 @@ namespace PixelWrench2
 			// = 75. With no selection the index is -1 and the result is 0.
 			TalkBack.jpegquality = (this.jpeg_box.SelectedIndex + 1) * 25;
 			Update_Registry();
-			Form parent = this.Owner;
-			parent.Activate();
+			this.Owner.Activate();
 		}
 
 		private void UserPrefs_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -458,17 +453,16 @@ namespace PixelWrench2
 
 		private void UserPrefs_MouseLeave(object sender, System.EventArgs e)
 		{
-			Form parent = this.Owner;
-			parent.Activate();
+			this.Owner.Activate();
 		}
 
 		private void gamma_control_ValueChanged(object sender, System.EventArgs e)
 		{
-			decimal g = this.gamma_control.Value;
+			decimal gamma = this.gamma_control.Value;
 			// Stores the reciprocal of the shown gamma, so 2.00 is kept as 0.5. The control's
 			// range of 0.50 to 5.00 keeps the stored value between 0.2 and 2.0 and never divides
 			// by zero.
-			TalkBack.monitor_gamma = (float)(1 / (float)g);
+			TalkBack.monitor_gamma = 1 / (float)gamma;
 			Update_Registry ();
 		}
 
@@ -488,8 +482,7 @@ namespace PixelWrench2
 			    if (LZWbox.Checked == check) TalkBack.tif_compression = 2;  // LZW
 			    else TalkBack.tif_compression = 6;
 				Update_Registry();
-				System.Windows.Forms.Form parent = Owner;
-				parent.Activate();
+				Owner.Activate();
 			}
 		}
 
@@ -503,8 +496,7 @@ namespace PixelWrench2
 				if (blackpointBox.Checked == check) TalkBack.set_blackpoint = true;
 				else TalkBack.set_blackpoint = false;
 				Update_Registry();
-				System.Windows.Forms.Form parent = Owner;
-				parent.Activate();
+				Owner.Activate();
 			}
 		}
 
@@ -518,8 +510,7 @@ namespace PixelWrench2
 				if (groundBox.Checked == check) TalkBack.use_groundlog = true;
 				else TalkBack.use_groundlog = false;
 				Update_Registry();
-				System.Windows.Forms.Form parent = Owner;
-				parent.Activate();
+				Owner.Activate();
 			}
 		}
 
