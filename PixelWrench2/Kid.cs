@@ -35,13 +35,13 @@ namespace PixelWrench2
 		private bool dragging;
 		private Bitmap undomap;
 
-		public Kid(Form1 parent, Bitmap image, int number, string name, string dir, PropertyItem[] props, bool flag)
+		public Kid(Form1 parent, Bitmap image, int number, string name, string dir, PropertyItem[] props, bool raw)
 		{
 			this.parent = parent;
 			this.map = image;
 			this.file_name = name;
 			this.props = props;
-			this.raw = flag;
+			this.raw = raw;
 			this.zoom = 1;
 			this.rect = new Rectangle(0, 0, image.Width, image.Height);
 			this.region = null;
