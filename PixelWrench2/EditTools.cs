@@ -1986,7 +1986,7 @@ namespace PixelWrench2
 		{
 			int i;
 
-			bool t = false ;
+			bool dilate = false ;
 
 			Cursor.Current = Cursors.WaitCursor;
 
@@ -2033,14 +2033,14 @@ namespace PixelWrench2
 			{
 				if (sender == dilate_btn)
 				{
-					t = true ;
+					dilate = true ;
 				} 
 
 				if (sender == erode_btn)
 				{
-					t = false ;
+					dilate = false ;
 				}
-				LateBind.CallDLL("Graf3.dll","dilate_erode",tempmap, therect,myreg, 0, 0, rbox.Checked, gbox.Checked, bbox.Checked, t) ;
+				LateBind.CallDLL("Graf3.dll","dilate_erode",tempmap, therect,myreg, 0, 0, rbox.Checked, gbox.Checked, bbox.Checked, dilate) ;
 			}
 
 			if (sender == mean_btn)
@@ -2092,19 +2092,19 @@ namespace PixelWrench2
 			}			
 
 			ImageAttributes ia = new ImageAttributes() ;
-			int test, t2;
+			int high, low;
 
-			t2 = trackBar1.Value ;
-			test = trackBar2.Value ;
-			Color c2, c3 ;
+			low = trackBar1.Value ;
+			high = trackBar2.Value ;
+			Color low_key, high_key ;
 
-			c3 = Color.FromArgb(test,test,test) ;
-			c2 = Color.FromArgb(t2,t2,t2);
+			high_key = Color.FromArgb(high,high,high) ;
+			low_key = Color.FromArgb(low,low,low);
 			// Pixels whose red, green and blue all fall between the two grey keys draw as
 			// transparent. The bitmap is drawn onto itself with default SourceOver compositing, so
 			// those pixels stay as they were and only pixels outside the range are tinted. The key
 			// is made per pixel, since libgdiplus' SetColorKey draws keyed pixels white.
-			Bitmap keyed = ColorKey(tempmap, c2, c3) ;
+			Bitmap keyed = ColorKey(tempmap, low_key, high_key) ;
 
 			ColorMatrix mat = new ColorMatrix();
 
@@ -2322,7 +2322,7 @@ namespace PixelWrench2
 		/// </summary>
 		private void hsvBar_Scroll(object sender, System.EventArgs e)
 		{
-			float color, sat, value ;
+			float hue, sat, value ;
 			int hi ;
 			float v,m,n,f ;
 			int r, g, b ;
@@ -2352,14 +2352,14 @@ namespace PixelWrench2
 				value_val_label.Text = t3.ToString() ;
 			}
 
-			color = (float) hueBar.Value ;
+			hue = hueBar.Value ;
 			sat = (float) satBar.Value/100 ;
 			value = (float) valueBar.Value/100 ;
 
 			// hueBar stops at 359, so the sector hi is 0 to 5 and f is the fraction within that
 			// sector.
-			hi = (int) Math.Floor(color/60) ;
-			f = (float) (((color/60) - hi)) ;
+			hi = (int) Math.Floor(hue/60) ;
+			f = (float) (((hue/60) - hi)) ;
 
 			// m, n and v are the HSV-to-RGB sector terms V(1-S), V(1-Sf) and V(1-S(1-f)).
 			m = (float) (value * (1 - sat)) ;
@@ -2503,10 +2503,10 @@ namespace PixelWrench2
 
 			Cursor.Current = Cursors.WaitCursor;
 
-			float color, sat, value ;
+			float hue, sat, value ;
 			int i;
 
-			color = (float) hueBar.Value ;
+			hue = hueBar.Value ;
 			sat = (float) satBar.Value/100 ;
 			value = (float) valueBar.Value/100 ;
 
@@ -2550,7 +2550,7 @@ namespace PixelWrench2
 
 			Graphics g ;
 
-			LateBind.CallDLL3("Graf3.dll","hue_sat_val",tempmap,therect,myreg,color,sat,value,rbox.Checked,gbox.Checked,bbox.Checked,ctrl_key) ;
+			LateBind.CallDLL3("Graf3.dll","hue_sat_val",tempmap,therect,myreg,hue,sat,value,rbox.Checked,gbox.Checked,bbox.Checked,ctrl_key) ;
 			
 
 			g = Graphics.FromImage(tempmap);
