@@ -274,31 +274,27 @@ namespace PixelWrench2
             this.vig_up_dn.BorderStyle = System.Windows.Forms.BorderStyle.None;
             this.vig_up_dn.DecimalPlaces = 1;
             resources.ApplyResources(this.vig_up_dn, "vig_up_dn");
-            int[] num1 = new int[] {
+            this.vig_up_dn.Increment = new decimal(new int[] {
             1,
             0,
             0,
-            65536};
-            this.vig_up_dn.Increment = new decimal(num1);
-            int[] num2 = new int[] {
+            65536});
+            this.vig_up_dn.Maximum = new decimal(new int[] {
             5,
             0,
             0,
-            0};
-            this.vig_up_dn.Maximum = new decimal(num2);
-            int[] num3 = new int[] {
+            0});
+            this.vig_up_dn.Minimum = new decimal(new int[] {
             2,
             0,
             0,
-            65536};
-            this.vig_up_dn.Minimum = new decimal(num3);
+            65536});
             this.vig_up_dn.Name = "vig_up_dn";
-            int[] num4 = new int[] {
+            this.vig_up_dn.Value = new decimal(new int[] {
             20,
             0,
             0,
-            65536};
-            this.vig_up_dn.Value = new decimal(num4);
+            65536});
             // 
             // vig_btn
             // 
