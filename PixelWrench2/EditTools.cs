@@ -829,8 +829,7 @@ namespace PixelWrench2
 			if (prebox.Checked==true)
 			{
 				TalkBack.activeForm = 1 ;
-				Form f1 = this.Owner ;
-				f1.Invalidate() ;
+				this.Owner.Invalidate() ;
 			}
 
 			{
@@ -869,10 +868,7 @@ namespace PixelWrench2
 
                 Rectangle srcrect1 = new Rectangle(oldx - w, oldy - h, w * 2, h * 2);
 
-				Rectangle r1 = srcrect1 ;
-				Color f2 = Color.Black ;
-				Color f3 = Color.White ;
-				ControlPaint.DrawFocusRectangle(g, r1, f3,f2) ;
+				ControlPaint.DrawFocusRectangle(g, srcrect1, Color.White, Color.Black) ;
 			} 
 
 			if (!ctrl_key)
@@ -987,8 +983,7 @@ namespace PixelWrench2
 
 			TalkBack.activeForm = 1 ;
 
-			Form f2 = this.Owner ;
-			f2.Invalidate() ;
+			this.Owner.Invalidate() ;
 		}
 
 		private void flip_btn_Click(object sender, System.EventArgs e)
@@ -1151,12 +1146,9 @@ namespace PixelWrench2
  
 			// Maps slider 1..199 to -99..99, with 0 at the default of 100.
 			parmlist[0] = ((float) trackBar1.Value - 100.0f) ;
-			decimal vp1 = new Decimal(100) ;
-			decimal vp2 ;
 			// The up-down runs from 0.2 to 5.0 in steps of 0.1, so slot 1 gets 20 to 500; the
 			// default of 2.0 sends 200.
-			vp2 = vig_up_dn.Value * vp1 ;
-			parmlist[1] = Convert.ToSingle(vp2) ;
+			parmlist[1] = Convert.ToSingle(vig_up_dn.Value * 100) ;
 			// The effect centre as an offset from the image middle. Integer division halves the
 			// size, so a 401-wide image with centx 300 gives 100.
 			parmlist[2] = (float) centx - (tempmap.Width/2) ;
@@ -1536,10 +1528,7 @@ namespace PixelWrench2
 				neww = (int)(editmap.Width * real_w) ;
 				newh = (int)(editmap.Height * real_h) ;
  
- 				int tmph, tmpw ;
-				tmph = newh ;
-				tmpw = neww ;
-				label1.Text = tmpw.ToString() + " x " + tmph.ToString();
+				label1.Text = neww.ToString() + " x " + newh.ToString();
 			}
 
 			// For colour keying, the low key (trackBar1) is kept no higher than the high key
@@ -2108,7 +2097,7 @@ namespace PixelWrench2
 			{
 				// A checked channel is scaled by TalkBack.color; an unchecked one passes through
 				// at 1.
-				mat.Matrix00 = (float) TalkBack.color.R / 255f;
+				mat.Matrix00 = TalkBack.color.R / 255f;
 			}
 			else
 			{
@@ -2117,7 +2106,7 @@ namespace PixelWrench2
 
 			if (gbox.CheckState!=CheckState.Unchecked)
 			{
-				mat.Matrix11 = (float) TalkBack.color.G / 255f;
+				mat.Matrix11 = TalkBack.color.G / 255f;
 			} 
 			else
 			{
@@ -2125,7 +2114,7 @@ namespace PixelWrench2
 			}
 			if (bbox.CheckState!=CheckState.Unchecked)
 			{
-				mat.Matrix22 = (float) TalkBack.color.B / 255f;
+				mat.Matrix22 = TalkBack.color.B / 255f;
 			}
 			else
 			{
@@ -2323,29 +2312,21 @@ namespace PixelWrench2
 			float v,m,n,f ;
 			int r, g, b ;
 			int ri, gi, bi ;
-			Color c1 ;
-
-			int t1 ;
-			int t2 ;
-			int t3 ;
 
 			if (sender==hueBar)
 			{
 				// hue is 360 degrees
-				t1 = hueBar.Value ;
-				hue_val_label.Text = t1.ToString() ;
+				hue_val_label.Text = hueBar.Value.ToString() ;
 			}
 
 			if (sender==satBar)
 			{
-				t2 = satBar.Value ;
-				sat_val_label.Text = t2.ToString() ;
+				sat_val_label.Text = satBar.Value.ToString() ;
 			}
 
 			if (sender==valueBar)
 			{
-				t3 = valueBar.Value ;
-				value_val_label.Text = t3.ToString() ;
+				value_val_label.Text = valueBar.Value.ToString() ;
 			}
 
 			hue = hueBar.Value ;
@@ -2463,9 +2444,7 @@ namespace PixelWrench2
 				bi = (int) Math.Max(Math.Min(255,b),0) ;
 			}
 
-			c1 = Color.FromArgb(ri,gi,bi) ;
-
-			panel2.BackColor = c1 ;
+			panel2.BackColor = Color.FromArgb(ri,gi,bi) ;
 		}
 
 		/// <summary>
@@ -2474,27 +2453,20 @@ namespace PixelWrench2
 		/// </summary>
 		private void hsvBar_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
-			int t1;
-			int t2;
-			int t3;
-
 			if (sender==hueBar)
 			{
 				// hue is 360 degrees
-				t1 = hueBar.Value ;
-				hue_val_label.Text = t1.ToString() ;
+				hue_val_label.Text = hueBar.Value.ToString() ;
 			}
 
 			if (sender==satBar)
 			{
-				t2 = satBar.Value ;
-				sat_val_label.Text = t2.ToString() ;
+				sat_val_label.Text = satBar.Value.ToString() ;
 			}
 
 			if (sender==valueBar)
 			{
-				t3 = valueBar.Value ;
-				value_val_label.Text = t3.ToString() ;
+				value_val_label.Text = valueBar.Value.ToString() ;
 			}
 
 			Cursor.Current = Cursors.WaitCursor;
@@ -2572,16 +2544,11 @@ namespace PixelWrench2
           
 				// to answer the question of the text box being white (and invisible if text is white)
 
-				Color bcolor, wcolor ;
+				this.textBox.BackColor = Color.White ;
 
-				bcolor = Color.White ;
-				this.textBox.BackColor = bcolor ;
-
-				wcolor = Color.White ;
-				if (TalkBack.font_color == wcolor)
+				if (TalkBack.font_color == Color.White)
 				{
-					bcolor = Color.Black ;
-					this.textBox.BackColor = bcolor ;
+					this.textBox.BackColor = Color.Black ;
 				}
 				this.textBox.Refresh() ;
 			}
