@@ -52,7 +52,7 @@ namespace PixelWrench2
 		}
 
 		// The camera files open as grey images: .RAW and .DCM stretched from their smallest to
-		// their largest value, the multi-plane TIF through 005's readers. Anything else is left to
+		// their largest value, the multi-plane TIF through Index2's TIF readers. Anything else is left to
 		// GDI+.
 		partial void ReadCameraFile(string path, ref Bitmap b)
 		{
@@ -201,7 +201,7 @@ namespace PixelWrench2
 		/// <summary>
 		/// The multi-plane TIF: the 1122-byte master (TIFF header and IFD0 with a grey colour map),
 		/// the first plane's pixels, then for each further plane a 524-byte slave IFD and its
-		/// pixels; the colour map follows the last plane. Each IFD's values sit where 005's structs
+		/// pixels; the colour map follows the last plane. Each IFD's values sit where Index2's structs
 		/// read them. Every plane is preceded by bits_per_pixel pad bytes, as WriteTiffPlane counts.
 		/// The IFDs are written here, the pixels by WriteTiffPlane.
 		/// </summary>

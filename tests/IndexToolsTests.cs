@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Index tools, the camera's .RAW and .DCM files and the multi-plane TIF (006 Form1.Index.cs).
+    // Index tools, the camera's .RAW and .DCM files and the multi-plane TIF (PixelWrench2/Form1.Index.cs).
     public class IndexToolsTests
     {
         const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
@@ -176,7 +176,7 @@ namespace Tests
             inv.Save(b);
             Call(f, "BuildTif", new[] { a, b, c }, tif);
 
-            // 005's readers: header, the second slave, a plane's pixels
+            // Index2's TIF readers: header, the second slave, a plane's pixels
             byte[] name = System.Text.Encoding.UTF8.GetBytes(tif + "\0"), mode = { (byte)'r', (byte)'b', 0 };
             fixed (byte* n = name, m = mode)
             {
