@@ -274,31 +274,27 @@ namespace PixelWrench2
             this.vig_up_dn.BorderStyle = System.Windows.Forms.BorderStyle.None;
             this.vig_up_dn.DecimalPlaces = 1;
             resources.ApplyResources(this.vig_up_dn, "vig_up_dn");
-            int[] num1 = new int[] {
+            this.vig_up_dn.Increment = new decimal(new int[] {
             1,
             0,
             0,
-            65536};
-            this.vig_up_dn.Increment = new decimal(num1);
-            int[] num2 = new int[] {
+            65536});
+            this.vig_up_dn.Maximum = new decimal(new int[] {
             5,
             0,
             0,
-            0};
-            this.vig_up_dn.Maximum = new decimal(num2);
-            int[] num3 = new int[] {
+            0});
+            this.vig_up_dn.Minimum = new decimal(new int[] {
             2,
             0,
             0,
-            65536};
-            this.vig_up_dn.Minimum = new decimal(num3);
+            65536});
             this.vig_up_dn.Name = "vig_up_dn";
-            int[] num4 = new int[] {
+            this.vig_up_dn.Value = new decimal(new int[] {
             20,
             0,
             0,
-            65536};
-            this.vig_up_dn.Value = new decimal(num4);
+            65536});
             // 
             // vig_btn
             // 
@@ -833,8 +829,7 @@ namespace PixelWrench2
 			if (prebox.Checked==true)
 			{
 				TalkBack.activeForm = 1 ;
-				Form f1 = this.Owner ;
-				f1.Invalidate() ;
+				this.Owner.Invalidate() ;
 			}
 
 			{
@@ -873,10 +868,7 @@ namespace PixelWrench2
 
                 Rectangle srcrect1 = new Rectangle(oldx - w, oldy - h, w * 2, h * 2);
 
-				Rectangle r1 = srcrect1 ;
-				Color f2 = Color.Black ;
-				Color f3 = Color.White ;
-				ControlPaint.DrawFocusRectangle(g, r1, f3,f2) ;
+				ControlPaint.DrawFocusRectangle(g, srcrect1, Color.White, Color.Black) ;
 			} 
 
 			if (!ctrl_key)
@@ -991,8 +983,7 @@ namespace PixelWrench2
 
 			TalkBack.activeForm = 1 ;
 
-			Form f2 = this.Owner ;
-			f2.Invalidate() ;
+			this.Owner.Invalidate() ;
 		}
 
 		private void flip_btn_Click(object sender, System.EventArgs e)
@@ -1155,12 +1146,9 @@ namespace PixelWrench2
  
 			// Maps slider 1..199 to -99..99, with 0 at the default of 100.
 			parmlist[0] = ((float) trackBar1.Value - 100.0f) ;
-			decimal vp1 = new Decimal(100) ;
-			decimal vp2 ;
 			// The up-down runs from 0.2 to 5.0 in steps of 0.1, so slot 1 gets 20 to 500; the
 			// default of 2.0 sends 200.
-			vp2 = vig_up_dn.Value * vp1 ;
-			parmlist[1] = Convert.ToSingle(vp2) ;
+			parmlist[1] = Convert.ToSingle(vig_up_dn.Value * 100) ;
 			// The effect centre as an offset from the image middle. Integer division halves the
 			// size, so a 401-wide image with centx 300 gives 100.
 			parmlist[2] = (float) centx - (tempmap.Width/2) ;
@@ -1540,10 +1528,7 @@ namespace PixelWrench2
 				neww = (int)(editmap.Width * real_w) ;
 				newh = (int)(editmap.Height * real_h) ;
  
- 				int tmph, tmpw ;
-				tmph = newh ;
-				tmpw = neww ;
-				label1.Text = tmpw.ToString() + " x " + tmph.ToString();
+				label1.Text = neww.ToString() + " x " + newh.ToString();
 			}
 
 			// For colour keying, the low key (trackBar1) is kept no higher than the high key
@@ -1986,7 +1971,7 @@ namespace PixelWrench2
 		{
 			int i;
 
-			bool t = false ;
+			bool dilate = false ;
 
 			Cursor.Current = Cursors.WaitCursor;
 
@@ -2033,14 +2018,14 @@ namespace PixelWrench2
 			{
 				if (sender == dilate_btn)
 				{
-					t = true ;
+					dilate = true ;
 				} 
 
 				if (sender == erode_btn)
 				{
-					t = false ;
+					dilate = false ;
 				}
-				LateBind.CallDLL("Graf3.dll","dilate_erode",tempmap, therect,myreg, 0, 0, rbox.Checked, gbox.Checked, bbox.Checked, t) ;
+				LateBind.CallDLL("Graf3.dll","dilate_erode",tempmap, therect,myreg, 0, 0, rbox.Checked, gbox.Checked, bbox.Checked, dilate) ;
 			}
 
 			if (sender == mean_btn)
@@ -2092,19 +2077,19 @@ namespace PixelWrench2
 			}			
 
 			ImageAttributes ia = new ImageAttributes() ;
-			int test, t2;
+			int high, low;
 
-			t2 = trackBar1.Value ;
-			test = trackBar2.Value ;
-			Color c2, c3 ;
+			low = trackBar1.Value ;
+			high = trackBar2.Value ;
+			Color low_key, high_key ;
 
-			c3 = Color.FromArgb(test,test,test) ;
-			c2 = Color.FromArgb(t2,t2,t2);
+			high_key = Color.FromArgb(high,high,high) ;
+			low_key = Color.FromArgb(low,low,low);
 			// Pixels whose red, green and blue all fall between the two grey keys draw as
 			// transparent. The bitmap is drawn onto itself with default SourceOver compositing, so
 			// those pixels stay as they were and only pixels outside the range are tinted. The key
 			// is made per pixel, since libgdiplus' SetColorKey draws keyed pixels white.
-			Bitmap keyed = ColorKey(tempmap, c2, c3) ;
+			Bitmap keyed = ColorKey(tempmap, low_key, high_key) ;
 
 			ColorMatrix mat = new ColorMatrix();
 
@@ -2112,7 +2097,7 @@ namespace PixelWrench2
 			{
 				// A checked channel is scaled by TalkBack.color; an unchecked one passes through
 				// at 1.
-				mat.Matrix00 = (float) TalkBack.color.R / 255f;
+				mat.Matrix00 = TalkBack.color.R / 255f;
 			}
 			else
 			{
@@ -2121,7 +2106,7 @@ namespace PixelWrench2
 
 			if (gbox.CheckState!=CheckState.Unchecked)
 			{
-				mat.Matrix11 = (float) TalkBack.color.G / 255f;
+				mat.Matrix11 = TalkBack.color.G / 255f;
 			} 
 			else
 			{
@@ -2129,7 +2114,7 @@ namespace PixelWrench2
 			}
 			if (bbox.CheckState!=CheckState.Unchecked)
 			{
-				mat.Matrix22 = (float) TalkBack.color.B / 255f;
+				mat.Matrix22 = TalkBack.color.B / 255f;
 			}
 			else
 			{
@@ -2322,44 +2307,36 @@ namespace PixelWrench2
 		/// </summary>
 		private void hsvBar_Scroll(object sender, System.EventArgs e)
 		{
-			float color, sat, value ;
+			float hue, sat, value ;
 			int hi ;
 			float v,m,n,f ;
 			int r, g, b ;
 			int ri, gi, bi ;
-			Color c1 ;
-
-			int t1 ;
-			int t2 ;
-			int t3 ;
 
 			if (sender==hueBar)
 			{
 				// hue is 360 degrees
-				t1 = hueBar.Value ;
-				hue_val_label.Text = t1.ToString() ;
+				hue_val_label.Text = hueBar.Value.ToString() ;
 			}
 
 			if (sender==satBar)
 			{
-				t2 = satBar.Value ;
-				sat_val_label.Text = t2.ToString() ;
+				sat_val_label.Text = satBar.Value.ToString() ;
 			}
 
 			if (sender==valueBar)
 			{
-				t3 = valueBar.Value ;
-				value_val_label.Text = t3.ToString() ;
+				value_val_label.Text = valueBar.Value.ToString() ;
 			}
 
-			color = (float) hueBar.Value ;
+			hue = hueBar.Value ;
 			sat = (float) satBar.Value/100 ;
 			value = (float) valueBar.Value/100 ;
 
 			// hueBar stops at 359, so the sector hi is 0 to 5 and f is the fraction within that
 			// sector.
-			hi = (int) Math.Floor(color/60) ;
-			f = (float) (((color/60) - hi)) ;
+			hi = (int) Math.Floor(hue/60) ;
+			f = (float) (((hue/60) - hi)) ;
 
 			// m, n and v are the HSV-to-RGB sector terms V(1-S), V(1-Sf) and V(1-S(1-f)).
 			m = (float) (value * (1 - sat)) ;
@@ -2467,9 +2444,7 @@ namespace PixelWrench2
 				bi = (int) Math.Max(Math.Min(255,b),0) ;
 			}
 
-			c1 = Color.FromArgb(ri,gi,bi) ;
-
-			panel2.BackColor = c1 ;
+			panel2.BackColor = Color.FromArgb(ri,gi,bi) ;
 		}
 
 		/// <summary>
@@ -2478,35 +2453,28 @@ namespace PixelWrench2
 		/// </summary>
 		private void hsvBar_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
-			int t1;
-			int t2;
-			int t3;
-
 			if (sender==hueBar)
 			{
 				// hue is 360 degrees
-				t1 = hueBar.Value ;
-				hue_val_label.Text = t1.ToString() ;
+				hue_val_label.Text = hueBar.Value.ToString() ;
 			}
 
 			if (sender==satBar)
 			{
-				t2 = satBar.Value ;
-				sat_val_label.Text = t2.ToString() ;
+				sat_val_label.Text = satBar.Value.ToString() ;
 			}
 
 			if (sender==valueBar)
 			{
-				t3 = valueBar.Value ;
-				value_val_label.Text = t3.ToString() ;
+				value_val_label.Text = valueBar.Value.ToString() ;
 			}
 
 			Cursor.Current = Cursors.WaitCursor;
 
-			float color, sat, value ;
+			float hue, sat, value ;
 			int i;
 
-			color = (float) hueBar.Value ;
+			hue = hueBar.Value ;
 			sat = (float) satBar.Value/100 ;
 			value = (float) valueBar.Value/100 ;
 
@@ -2550,7 +2518,7 @@ namespace PixelWrench2
 
 			Graphics g ;
 
-			LateBind.CallDLL3("Graf3.dll","hue_sat_val",tempmap,therect,myreg,color,sat,value,rbox.Checked,gbox.Checked,bbox.Checked,ctrl_key) ;
+			LateBind.CallDLL3("Graf3.dll","hue_sat_val",tempmap,therect,myreg,hue,sat,value,rbox.Checked,gbox.Checked,bbox.Checked,ctrl_key) ;
 			
 
 			g = Graphics.FromImage(tempmap);
@@ -2576,16 +2544,11 @@ namespace PixelWrench2
           
 				// to answer the question of the text box being white (and invisible if text is white)
 
-				Color bcolor, wcolor ;
+				this.textBox.BackColor = Color.White ;
 
-				bcolor = Color.White ;
-				this.textBox.BackColor = bcolor ;
-
-				wcolor = Color.White ;
-				if (TalkBack.font_color == wcolor)
+				if (TalkBack.font_color == Color.White)
 				{
-					bcolor = Color.Black ;
-					this.textBox.BackColor = bcolor ;
+					this.textBox.BackColor = Color.Black ;
 				}
 				this.textBox.Refresh() ;
 			}

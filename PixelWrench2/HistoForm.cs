@@ -8,11 +8,11 @@ namespace PixelWrench2
     public partial class HistoForm : Form
     {
         private PictureBox pictureBox1;
-        public a.i lum_ary;
-        public a.i red_ary;
-        public a.i grn_ary;
-        public a.i blu_ary;
-        public a.j tenbit_ary;
+        public Histogram256 lum_ary;
+        public Histogram256 red_ary;
+        public Histogram256 grn_ary;
+        public Histogram256 blu_ary;
+        public Histogram1024 tenbit_ary;
         public int BWx;
         public int BWy;
         private Label lum_lab;
@@ -125,69 +125,69 @@ namespace PixelWrench2
             this.pictureBox1.TabStop = false;
             this.pictureBox1.MouseMove += new MouseEventHandler(this.pictureBox1_MouseMove);
             this.pictureBox1.Paint += new PaintEventHandler(this.pictureBox1_Paint);
-            this.lum_lab.Location = new Point(0x128, 0x18);
+            this.lum_lab.Location = new Point(296, 24);
             this.lum_lab.Name = "lum_lab";
-            this.lum_lab.Size = new Size(0x56, 20);
+            this.lum_lab.Size = new Size(86, 20);
             this.lum_lab.TabIndex = 1;
             this.lum_lab.Text = "Lum:";
             this.lum_lab.TextAlign = ContentAlignment.MiddleLeft;
-            this.red_lab.Location = new Point(0x128, 0x30);
+            this.red_lab.Location = new Point(296, 48);
             this.red_lab.Name = "red_lab";
-            this.red_lab.Size = new Size(0x56, 20);
+            this.red_lab.Size = new Size(86, 20);
             this.red_lab.TabIndex = 2;
             this.red_lab.Text = "Red:";
             this.red_lab.TextAlign = ContentAlignment.MiddleLeft;
-            this.grn_lab.Location = new Point(0x128, 0x48);
+            this.grn_lab.Location = new Point(296, 72);
             this.grn_lab.Name = "grn_lab";
-            this.grn_lab.Size = new Size(0x56, 20);
+            this.grn_lab.Size = new Size(86, 20);
             this.grn_lab.TabIndex = 3;
             this.grn_lab.Text = "Grn:";
             this.grn_lab.TextAlign = ContentAlignment.MiddleLeft;
-            this.blu_lab.Location = new Point(0x128, 0x60);
+            this.blu_lab.Location = new Point(296, 96);
             this.blu_lab.Name = "blu_lab";
-            this.blu_lab.Size = new Size(0x56, 0x16);
+            this.blu_lab.Size = new Size(86, 22);
             this.blu_lab.TabIndex = 4;
             this.blu_lab.Text = "Blue:";
             this.blu_lab.TextAlign = ContentAlignment.MiddleLeft;
             this.l_box.BackColor = Color.Silver;
             this.l_box.Checked = true;
             this.l_box.CheckState = CheckState.Checked;
-            this.l_box.Location = new Point(0x110, 0x16);
+            this.l_box.Location = new Point(272, 22);
             this.l_box.Name = "l_box";
-            this.l_box.Size = new Size(0x18, 0x18);
+            this.l_box.Size = new Size(24, 24);
             this.l_box.TabIndex = 5;
             this.l_box.UseVisualStyleBackColor = false;
             this.l_box.Click += new EventHandler(this.l_box_Click);
             this.r_box.BackColor = Color.Red;
             this.r_box.Checked = true;
             this.r_box.CheckState = CheckState.Checked;
-            this.r_box.Location = new Point(0x110, 0x2e);
+            this.r_box.Location = new Point(272, 46);
             this.r_box.Name = "r_box";
-            this.r_box.Size = new Size(0x18, 0x18);
+            this.r_box.Size = new Size(24, 24);
             this.r_box.TabIndex = 6;
             this.r_box.UseVisualStyleBackColor = false;
             this.r_box.Click += new EventHandler(this.l_box_Click);
             this.g_box.BackColor = Color.Green;
             this.g_box.Checked = true;
             this.g_box.CheckState = CheckState.Checked;
-            this.g_box.Location = new Point(0x110, 70);
+            this.g_box.Location = new Point(272, 70);
             this.g_box.Name = "g_box";
-            this.g_box.Size = new Size(0x18, 0x18);
+            this.g_box.Size = new Size(24, 24);
             this.g_box.TabIndex = 7;
             this.g_box.UseVisualStyleBackColor = false;
             this.g_box.Click += new EventHandler(this.l_box_Click);
             this.b_box.BackColor = Color.Blue;
             this.b_box.Checked = true;
             this.b_box.CheckState = CheckState.Checked;
-            this.b_box.Location = new Point(0x110, 0x5e);
+            this.b_box.Location = new Point(272, 94);
             this.b_box.Name = "b_box";
-            this.b_box.Size = new Size(0x18, 0x18);
+            this.b_box.Size = new Size(24, 24);
             this.b_box.TabIndex = 8;
             this.b_box.UseVisualStyleBackColor = false;
             this.b_box.Click += new EventHandler(this.l_box_Click);
-            this.val_lab.Location = new Point(0x10c, 0xe2);
+            this.val_lab.Location = new Point(268, 226);
             this.val_lab.Name = "val_lab";
-            this.val_lab.Size = new Size(0x32, 0x20);
+            this.val_lab.Size = new Size(50, 32);
             this.val_lab.TabIndex = 9;
             this.val_lab.TextAlign = ContentAlignment.MiddleLeft;
             this.panel1.BackColor = Color.White;
@@ -206,137 +206,137 @@ namespace PixelWrench2
             this.panel1.Controls.Add(this.label3);
             this.panel1.Controls.Add(this.samp_size);
             this.panel1.Controls.Add(this.label1);
-            this.panel1.Location = new Point(0x184, 6);
+            this.panel1.Location = new Point(388, 6);
             this.panel1.Name = "panel1";
-            this.panel1.Size = new Size(0x88, 0x100);
+            this.panel1.Size = new Size(136, 256);
             this.panel1.TabIndex = 11;
             this.snrLabel.AutoSize = true;
-            this.snrLabel.Location = new Point(0x2a, 0x5f);
+            this.snrLabel.Location = new Point(42, 95);
             this.snrLabel.Name = "snrLabel";
-            this.snrLabel.Size = new Size(0x15, 13);
+            this.snrLabel.Size = new Size(21, 13);
             this.snrLabel.TabIndex = 20;
             this.snrLabel.Text = "snr";
             this.snrLabel.TextAlign = ContentAlignment.MiddleLeft;
             this.label8.AutoSize = true;
-            this.label8.Location = new Point(8, 0x5f);
+            this.label8.Location = new Point(8, 95);
             this.label8.Name = "label8";
-            this.label8.Size = new Size(0x21, 13);
-            this.label8.TabIndex = 0x13;
+            this.label8.Size = new Size(33, 13);
+            this.label8.TabIndex = 19;
             this.label8.Text = "SNR:";
             this.label8.TextAlign = ContentAlignment.MiddleLeft;
             this.label7.AutoSize = true;
             this.label7.Location = new Point(8, 220);
             this.label7.Name = "label7";
-            this.label7.Size = new Size(0x2e, 13);
-            this.label7.TabIndex = 0x12;
+            this.label7.Size = new Size(46, 13);
+            this.label7.TabIndex = 18;
             this.label7.Text = "mca dist";
-            this.zeroBox.Location = new Point(8, 0x98);
+            this.zeroBox.Location = new Point(8, 152);
             this.zeroBox.Name = "zeroBox";
-            this.zeroBox.Size = new Size(0x70, 0x11);
-            this.zeroBox.TabIndex = 0x11;
+            this.zeroBox.Size = new Size(112, 17);
+            this.zeroBox.TabIndex = 17;
             this.zeroBox.Text = "Ignore Soil Color";
             this.zeroBox.UseVisualStyleBackColor = true;
             this.bayerBox.FlatStyle = FlatStyle.System;
             this.bayerBox.Location = new Point(8, 170);
             this.bayerBox.Name = "bayerBox";
-            this.bayerBox.Size = new Size(0x74, 0x10);
-            this.bayerBox.TabIndex = 0x10;
+            this.bayerBox.Size = new Size(116, 16);
+            this.bayerBox.TabIndex = 16;
             this.bayerBox.Text = "Plot Bayer Samples";
             this.bayerBox.UseVisualStyleBackColor = true;
             this.label6.AutoSize = true;
-            this.label6.Location = new Point(8, 0xbd);
+            this.label6.Location = new Point(8, 189);
             this.label6.Name = "label6";
-            this.label6.Size = new Size(0x37, 13);
+            this.label6.Size = new Size(55, 13);
             this.label6.TabIndex = 15;
             this.label6.Text = "line length";
             this.save_trace_btn.Enabled = false;
             this.save_trace_btn.FlatStyle = FlatStyle.System;
-            this.save_trace_btn.Location = new Point(12, 0xec);
+            this.save_trace_btn.Location = new Point(12, 236);
             this.save_trace_btn.Name = "save_trace_btn";
-            this.save_trace_btn.Size = new Size(0x74, 0x13);
+            this.save_trace_btn.Size = new Size(116, 19);
             this.save_trace_btn.TabIndex = 7;
             this.save_trace_btn.Text = "Save Line to File";
             this.save_trace_btn.UseVisualStyleBackColor = true;
             this.save_trace_btn.Click += new EventHandler(this.save_trace_btn_Click);
             this.label5.AutoSize = true;
-            this.label5.Location = new Point(8, 0xcd);
+            this.label5.Location = new Point(8, 205);
             this.label5.Name = "label5";
-            this.label5.Size = new Size(0x34, 13);
+            this.label5.Size = new Size(52, 13);
             this.label5.TabIndex = 14;
             this.label5.Text = "line angle";
             this.std_blu.ForeColor = Color.Blue;
-            this.std_blu.Location = new Point(8, 0x4a);
+            this.std_blu.Location = new Point(8, 74);
             this.std_blu.Name = "std_blu";
-            this.std_blu.Size = new Size(0x44, 20);
+            this.std_blu.Size = new Size(68, 20);
             this.std_blu.TabIndex = 6;
             this.std_blu.Text = "blu";
             this.std_blu.TextAlign = ContentAlignment.MiddleLeft;
             this.std_grn.ForeColor = Color.Green;
-            this.std_grn.Location = new Point(8, 0x37);
+            this.std_grn.Location = new Point(8, 55);
             this.std_grn.Name = "std_grn";
-            this.std_grn.Size = new Size(0x48, 0x10);
+            this.std_grn.Size = new Size(72, 16);
             this.std_grn.TabIndex = 5;
             this.std_grn.Text = "grn";
             this.std_grn.TextAlign = ContentAlignment.MiddleLeft;
             this.std_red.ForeColor = Color.Red;
-            this.std_red.Location = new Point(8, 0x24);
+            this.std_red.Location = new Point(8, 36);
             this.std_red.Name = "std_red";
-            this.std_red.Size = new Size(0x4c, 0x12);
+            this.std_red.Size = new Size(76, 18);
             this.std_red.TabIndex = 4;
             this.std_red.Text = "red";
             this.std_red.TextAlign = ContentAlignment.MiddleLeft;
             this.std_lum.ForeColor = Color.DarkGray;
             this.std_lum.Location = new Point(8, 20);
             this.std_lum.Name = "std_lum";
-            this.std_lum.Size = new Size(0x48, 14);
+            this.std_lum.Size = new Size(72, 14);
             this.std_lum.TabIndex = 3;
             this.std_lum.Text = "lum";
             this.std_lum.TextAlign = ContentAlignment.MiddleLeft;
             this.label3.Font = new Font("Microsoft Sans Serif", 7f, FontStyle.Regular, GraphicsUnit.Point, 0);
             this.label3.Location = new Point(4, 4);
             this.label3.Name = "label3";
-            this.label3.Size = new Size(0x58, 0x10);
+            this.label3.Size = new Size(88, 16);
             this.label3.TabIndex = 2;
             this.label3.Text = "Standard Deviation:";
             this.label3.TextAlign = ContentAlignment.TopCenter;
             this.samp_size.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
-            this.samp_size.Location = new Point(0x1b, 0x83);
+            this.samp_size.Location = new Point(27, 131);
             this.samp_size.Name = "samp_size";
-            this.samp_size.Size = new Size(100, 0x10);
+            this.samp_size.Size = new Size(100, 16);
             this.samp_size.TabIndex = 1;
             this.samp_size.Text = "sample";
             this.samp_size.TextAlign = ContentAlignment.MiddleLeft;
             this.label1.Font = new Font("Microsoft Sans Serif", 7f, FontStyle.Regular, GraphicsUnit.Point, 0);
             this.label1.Location = new Point(8, 110);
             this.label1.Name = "label1";
-            this.label1.Size = new Size(0x47, 0x10);
+            this.label1.Size = new Size(71, 16);
             this.label1.TabIndex = 0;
             this.label1.Text = "Sample Size: ";
             this.label1.TextAlign = ContentAlignment.BottomLeft;
             this.label2.AutoSize = true;
-            this.label2.Location = new Point(0x110, 140);
+            this.label2.Location = new Point(272, 140);
             this.label2.Name = "label2";
-            this.label2.Size = new Size(0x21, 13);
+            this.label2.Size = new Size(33, 13);
             this.label2.TabIndex = 12;
             this.label2.Text = "NDVI";
             this.label2.TextAlign = ContentAlignment.MiddleCenter;
             this.label4.BackColor = Color.White;
-            this.label4.Location = new Point(0x134, 140);
+            this.label4.Location = new Point(308, 140);
             this.label4.Name = "label4";
-            this.label4.Size = new Size(0x3a, 0x13);
+            this.label4.Size = new Size(58, 19);
             this.label4.TabIndex = 13;
             this.label4.Text = "0";
             this.label4.TextAlign = ContentAlignment.MiddleLeft;
             this.label9.AutoSize = true;
-            this.label9.Location = new Point(0x119, 0xb0);
+            this.label9.Location = new Point(281, 176);
             this.label9.Name = "label9";
-            this.label9.Size = new Size(0x23, 13);
+            this.label9.Size = new Size(35, 13);
             this.label9.TabIndex = 14;
             this.label9.Text = "label9";
             this.label10.AutoSize = true;
-            this.label10.Location = new Point(0x119, 0xc3);
+            this.label10.Location = new Point(281, 195);
             this.label10.Name = "label10";
-            this.label10.Size = new Size(0x29, 13);
+            this.label10.Size = new Size(41, 13);
             this.label10.TabIndex = 15;
             this.label10.Text = "label10";
             this.AccessibleName = "";
@@ -344,7 +344,7 @@ namespace PixelWrench2
             base.AutoScaleMode = AutoScaleMode.Dpi;
             this.AutoSize = true;
             base.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-            base.ClientSize = new Size(0x20f, 0x10a);
+            base.ClientSize = new Size(527, 266);
             base.Controls.Add(this.label10);
             base.Controls.Add(this.label9);
             base.Controls.Add(this.label4);
@@ -363,9 +363,9 @@ namespace PixelWrench2
             base.FormBorderStyle = FormBorderStyle.FixedToolWindow;
             base.Location = new Point(600, 50);
             base.MaximizeBox = false;
-            base.MaximumSize = new Size(0x217, 0x127);
+            base.MaximumSize = new Size(535, 295);
             base.MinimizeBox = false;
-            base.MinimumSize = new Size(0x177, 0x127);
+            base.MinimumSize = new Size(375, 295);
             base.Name = "HistoForm";
             base.ShowInTaskbar = false;
             base.StartPosition = FormStartPosition.Manual;
@@ -409,48 +409,48 @@ namespace PixelWrench2
 
         private void HistoForm_Load(object sender, EventArgs e)
         {
-            Microsoft.Win32.RegistryKey key = null;
-            Microsoft.Win32.RegistryKey key2 = null;
-            Microsoft.Win32.RegistryKey key3 = null;
+            Microsoft.Win32.RegistryKey softwareKey = null;
+            Microsoft.Win32.RegistryKey vendorKey = null;
+            Microsoft.Win32.RegistryKey subKey = null;
             Screen primaryScreen = null;
-            string str = null;
-            key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software");
-            key2 = key.CreateSubKey("Lanrolia");
-            key3 = key2.CreateSubKey("PixelWrench2");
+            string spatialRes = null;
+            softwareKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software");
+            vendorKey = softwareKey.CreateSubKey("Lanrolia");
+            subKey = vendorKey.CreateSubKey("PixelWrench2");
             // Missing values come back null, which Convert turns into false for the check boxes
             // and 0 for the position, so a first run opens at the top-left.
-            string str2 = (string) key3.GetValue("HistoLeft");
-            string str3 = (string) key3.GetValue("HistoTop");
-            string str4 = (string) key3.GetValue("Histo_ISC");
-            string str5 = (string) key3.GetValue("Histo_PB");
-            this.zeroBox.Checked = Convert.ToBoolean(str4);
-            this.bayerBox.Checked = Convert.ToBoolean(str5);
+            string left = (string) subKey.GetValue("HistoLeft");
+            string top = (string) subKey.GetValue("HistoTop");
+            string ignoreSoil = (string) subKey.GetValue("Histo_ISC");
+            string plotBayer = (string) subKey.GetValue("Histo_PB");
+            this.zeroBox.Checked = Convert.ToBoolean(ignoreSoil);
+            this.bayerBox.Checked = Convert.ToBoolean(plotBayer);
             primaryScreen = Screen.PrimaryScreen;
             Rectangle workingArea = primaryScreen.WorkingArea;
             // Convert.ToInt16 throws on text that is not a whole number between -32768 and 32767.
-            this.Left = Convert.ToInt16(str2);
+            this.Left = Convert.ToInt16(left);
             // Only the upper bound is clamped, leaving 300 pixels of room; a 1920-wide work area
             // caps Left at 1620.
             if (this.Left > (workingArea.Width - 300))
             {
                 this.Left = workingArea.Width - 300;
             }
-            this.Top = Convert.ToInt16(str3);
+            this.Top = Convert.ToInt16(top);
             if (this.Top > (workingArea.Height - 300))
             {
                 this.Top = workingArea.Height - 300;
             }
             // 375 equals the minimum width and leaves panel1, which starts at x 388, outside the
             // window.
-            this.Width = 0x177;
-            key3.Close();
-            key3 = key2.CreateSubKey("FOV");
+            this.Width = 375;
+            subKey.Close();
+            subKey = vendorKey.CreateSubKey("FOV");
             // A missing SpatialRes reads as null and converts to 0.
-            str = (string) key3.GetValue("SpatialRes");
-            TalkBack.Spatial_res = Convert.ToDouble(str);
-            key3.Close();
-            key2.Close();
-            key.Close();
+            spatialRes = (string) subKey.GetValue("SpatialRes");
+            TalkBack.Spatial_res = Convert.ToDouble(spatialRes);
+            subKey.Close();
+            vendorKey.Close();
+            softwareKey.Close();
         }
 
         /// <summary>
@@ -464,11 +464,11 @@ namespace PixelWrench2
             this.map = amap;
             this.therect = Rectangle.Intersect(zrect, new Rectangle(0, 0, amap.Width, amap.Height));
             this.myreg = areg;
-            this.lum_ary = new a.i();
-            this.red_ary = new a.i();
-            this.grn_ary = new a.i();
-            this.blu_ary = new a.i();
-            this.tenbit_ary = new a.j();
+            this.lum_ary = new Histogram256();
+            this.red_ary = new Histogram256();
+            this.grn_ary = new Histogram256();
+            this.blu_ary = new Histogram256();
+            this.tenbit_ary = new Histogram1024();
             this.samplesize = 0;
             this.totred = this.totgrn = this.totblu = this.totlum = this.tot10bit = 0;
             this.doing_lines = (this.therect.Width == 1) || (this.therect.Height == 1);
@@ -540,14 +540,14 @@ namespace PixelWrench2
             this.pictureBox1.Invalidate();
         }
 
-        private float Mean(a.i ary)
+        private float Mean(Histogram256 ary)
         {
             float n = 0f, t = 0f;
             for (int k = 0; k < 256; k++) { n += ary[k]; t += ary[k] * k; }
             return (n > 0f) ? (t / n) : 0f;
         }
 
-        private float Std(a.i ary, float mean)
+        private float Std(Histogram256 ary, float mean)
         {
             float n = 0f, t = 0f;
             for (int k = 0; k < 256; k++) { n += ary[k]; t += ary[k] * (k - mean) * (k - mean); }
@@ -597,7 +597,7 @@ namespace PixelWrench2
             }
             else
             {
-                a.i[] arys = new a.i[] { this.lum_ary, this.red_ary, this.grn_ary, this.blu_ary };
+                Histogram256[] arys = new Histogram256[] { this.lum_ary, this.red_ary, this.grn_ary, this.blu_ary };
                 // Scaled to the largest count of the checked traces.
                 int max = 1;
                 for (int c = 0; c < 4; c++)
@@ -680,12 +680,12 @@ namespace PixelWrench2
     }
 }
 
-namespace a
+namespace PixelWrench2
 {
     /// <summary>
     /// A 256-bin histogram.
     /// </summary>
-    public class i
+    public class Histogram256
     {
         private int[] bins = new int[256];
 
@@ -699,7 +699,7 @@ namespace a
     /// <summary>
     /// A 1024-bin histogram, for 10-bit values.
     /// </summary>
-    public class j
+    public class Histogram1024
     {
         private int[] bins = new int[1024];
 
