@@ -21,22 +21,22 @@ public unsafe void lite_dark(Bitmap b,Rectangle rr,
 			byte* ptr;
 			float tm;
 			BitmapData bData=null;
-			int pixelformat=(b.PixelFormat==PixelFormat.Format24bppRgb) ? 137224 : 2498570;
+			PixelFormat pixelformat=(b.PixelFormat==PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb;
 			Rectangle r = new Rectangle(0, 0, b.Width, b.Height);
 			
 			// The whole bitmap is locked, as 24bpp if it is one and as 32bppArgb otherwise, so bytes
 			// 0-2 of every pixel are blue, green and red (libgdiplus refuses an indexed bitmap here).
-			bData =b.LockBits(r,ImageLockMode.ReadWrite,(PixelFormat)pixelformat);
+			bData =b.LockBits(r,ImageLockMode.ReadWrite,pixelformat);
 			
 			
-			if (pixelformat==198659) {   
+			if (pixelformat==PixelFormat.Format8bppIndexed) {   
 				k = 1;
 				
 			}  //8bpp
-			if (pixelformat==137224) {   
+			if (pixelformat==PixelFormat.Format24bppRgb) {   
 				k = 3;
 			}  //24bpp
-			if (pixelformat==2498570) {   
+			if (pixelformat==PixelFormat.Format32bppArgb) {   
 				k = 4;
 			}//32bpp
 			// Starts at the top-left pixel of rr; k is the byte count per pixel for the locked
@@ -198,18 +198,18 @@ public unsafe void contrast(Bitmap b,Rectangle rr,
 			byte* ptr;
 			float tm,c,d,k2;
 			BitmapData bData=null;
-			int pixelformat=(b.PixelFormat==PixelFormat.Format24bppRgb) ? 137224 : 2498570;
+			PixelFormat pixelformat=(b.PixelFormat==PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb;
 			Rectangle r = new Rectangle(0, 0, b.Width, b.Height);
 			
-			bData =b.LockBits(r,ImageLockMode.ReadWrite,(PixelFormat)pixelformat);
-			if (pixelformat==198659) {   
+			bData =b.LockBits(r,ImageLockMode.ReadWrite,pixelformat);
+			if (pixelformat==PixelFormat.Format8bppIndexed) {   
 				k = 1;
 				
 			}  //8bpp
-			if (pixelformat==137224) {   
+			if (pixelformat==PixelFormat.Format24bppRgb) {   
 				k = 3;
 			}  //24bpp
-			if (pixelformat==2498570) {   
+			if (pixelformat==PixelFormat.Format32bppArgb) {   
 				k = 4;
 			}//32bpp
 			ptr = (byte*)bData.Scan0+ bData.Stride * rr.Y + rr.X * k;
@@ -383,19 +383,19 @@ public unsafe void saturation(Bitmap b,Rectangle rr,
 			float tm,k2;
 			byte* ptr;
 			BitmapData bData=null;
-			int pixelformat=(b.PixelFormat==PixelFormat.Format24bppRgb) ? 137224 : 2498570;
+			PixelFormat pixelformat=(b.PixelFormat==PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb;
 			int d;
 			Rectangle r = new Rectangle(0, 0, b.Width, b.Height);
 			
-			bData =b.LockBits(r,ImageLockMode.ReadWrite,(PixelFormat)pixelformat);
-			if (pixelformat==198659) {   
+			bData =b.LockBits(r,ImageLockMode.ReadWrite,pixelformat);
+			if (pixelformat==PixelFormat.Format8bppIndexed) {   
 				k = 1;
 				
 			}  //8bpp
-			if (pixelformat==137224) {   
+			if (pixelformat==PixelFormat.Format24bppRgb) {   
 				k = 3;
 			}  //24bpp
-			if (pixelformat==2498570) {   
+			if (pixelformat==PixelFormat.Format32bppArgb) {   
 				k = 4;
 			}//32bpp
 			ptr = (byte*)bData.Scan0+ bData.Stride * rr.Y + rr.X * k;

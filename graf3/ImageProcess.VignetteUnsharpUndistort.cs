@@ -23,19 +23,19 @@ namespace graf3
             float temp;
 
             BitmapData temputility = null;
-            // The raw PixelFormat value picks the byte step per pixel. A 24bpp bitmap is locked as
+            // The locked PixelFormat picks the byte step per pixel. A 24bpp bitmap is locked as
             // it is and any other as 32bppArgb, so bytes 0-2 of every pixel are blue, green and red
             // (libgdiplus refuses an indexed bitmap in the lock).
-            int z = (t.PixelFormat == PixelFormat.Format24bppRgb) ? 137224 : 2498570;
+            PixelFormat format = (t.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb;
             Rectangle rect = new Rectangle(0, 0, t.Width, t.Height);
 
             // The whole image is locked, so uti must be offset to the top-left of ret before the
             // loops.
-            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, (PixelFormat)z);
+            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, format);
 
-            if (z == 198659) pixelSize = 1;
-            if (z == 137224) pixelSize = 3;
-            if (z == 2498570) pixelSize = 4;
+            if (format == PixelFormat.Format8bppIndexed) pixelSize = 1;
+            if (format == PixelFormat.Format24bppRgb) pixelSize = 3;
+            if (format == PixelFormat.Format32bppArgb) pixelSize = 4;
 
             uint cy, cx;
             byte* uti = (byte*)(void*)temputility.Scan0 + temputility.Stride * ret.Y + ret.X * pixelSize;
@@ -153,15 +153,15 @@ namespace graf3
             byte[,] sharpen1 = null;
             byte[,] sharpen2 = null;
 
-            int z = (t.PixelFormat == PixelFormat.Format24bppRgb) ? 137224 : 2498570;
+            PixelFormat format = (t.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb;
 
             Rectangle rect = new Rectangle(0, 0, t.Width, t.Height);
 
-            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, (PixelFormat)z);
+            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, format);
 
-            if (z == 198659) pixelSize = 1;
-            if (z == 137224) pixelSize = 3;
-            if (z == 2498570) pixelSize = 4;
+            if (format == PixelFormat.Format8bppIndexed) pixelSize = 1;
+            if (format == PixelFormat.Format24bppRgb) pixelSize = 3;
+            if (format == PixelFormat.Format32bppArgb) pixelSize = 4;
 
             // Original channel values are copied first, so neighbour sums read unsharpened values
             // rather than pixels already rewritten in this pass. Indices are relative to ret, and
@@ -326,15 +326,15 @@ namespace graf3
             byte[,] sharpen2 = null;
 
             int pixelSize = 0;
-            int z = (t.PixelFormat == PixelFormat.Format24bppRgb) ? 137224 : 2498570;
+            PixelFormat format = (t.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb;
 
             Rectangle rect = new Rectangle(0, 0, t.Width, t.Height);
 
-            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, (PixelFormat)z);
+            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, format);
 
-            if (z == 198659) pixelSize = 1;
-            if (z == 137224) pixelSize = 3;
-            if (z == 2498570) pixelSize = 4;
+            if (format == PixelFormat.Format8bppIndexed) pixelSize = 1;
+            if (format == PixelFormat.Format24bppRgb) pixelSize = 3;
+            if (format == PixelFormat.Format32bppArgb) pixelSize = 4;
 
             // The whole image is copied, because source points may fall outside ret and must read
             // unmodified values.
