@@ -320,8 +320,8 @@ namespace graf3
                 + (m.X+1) * psize;
 
           
-            double ll1=0;
-            byte num, num2;
+            double extreme=0;
+            byte max, min;
 
             for( y=1;y<m.Height-1;y++)
             {
@@ -342,86 +342,86 @@ namespace graf3
                     {
                         // The minimum starts at 255 and the maximum at 0, so any of the 9 samples
                         // replaces them. A flat area of 80 gives 80 for both.
-                        num2 = 255;
+                        min = 255;
 
                         //get min
-                        if (tmpg[(int)x - 1, (int)y - 1] < num2)
+                        if (tmpg[x - 1, y - 1] < min)
                         {
-                            num2 = tmpg[x - 1, y - 1];
+                            min = tmpg[x - 1, y - 1];
                         }
-                        if (tmpg[(int)x, (int)y - 1] < num2)
+                        if (tmpg[x, y - 1] < min)
                         {
-                            num2 = tmpg[x, y - 1];
+                            min = tmpg[x, y - 1];
                         }
-                        if (tmpg[(int)x + 1, (int)y - 1] < num2)
+                        if (tmpg[x + 1, y - 1] < min)
                         {
-                            num2 = tmpg[x + 1, y - 1];
+                            min = tmpg[x + 1, y - 1];
                         }
-                        if (tmpg[(int)x - 1, (int)y] < num2)
+                        if (tmpg[x - 1, y] < min)
                         {
-                            num2 = tmpg[x - 1, y];
+                            min = tmpg[x - 1, y];
                         }
-                        if (tmpg[(int)x, (int)y] < num2)
+                        if (tmpg[x, y] < min)
                         {
-                            num2 = tmpg[x, y];
+                            min = tmpg[x, y];
                         }
-                        if (tmpg[(int)x + 1, (int)y] < num2)
+                        if (tmpg[x + 1, y] < min)
                         {
-                            num2 = tmpg[x + 1, y];
+                            min = tmpg[x + 1, y];
                         }
-                        if (tmpg[(int)x - 1, (int)y + 1] < num2)
+                        if (tmpg[x - 1, y + 1] < min)
                         {
-                            num2 = tmpg[x - 1, y + 1];
+                            min = tmpg[x - 1, y + 1];
                         }
-                        if (tmpg[(int)x, (int)y + 1] < num2)
+                        if (tmpg[x, y + 1] < min)
                         {
-                            num2 = tmpg[x, y + 1];
+                            min = tmpg[x, y + 1];
                         }
-                        if (tmpg[(int)x + 1, (int)y + 1] < num2)
+                        if (tmpg[x + 1, y + 1] < min)
                         {
-                            num2 = tmpg[x + 1, y + 1];
+                            min = tmpg[x + 1, y + 1];
                         }
 
 
                         //get max
-                        num = 0;
+                        max = 0;
 
 
-                        if (tmpg[(int)x - 1, (int)y - 1] > num)
+                        if (tmpg[x - 1, y - 1] > max)
                         {
-                            num = tmpg[x - 1, y - 1];
+                            max = tmpg[x - 1, y - 1];
                         }
-                        if (tmpg[(int)x, (int)y - 1] > num)
+                        if (tmpg[x, y - 1] > max)
                         {
-                            num = tmpg[x, y - 1];
+                            max = tmpg[x, y - 1];
                         }
-                        if (tmpg[(int)x + 1, (int)y - 1] > num)
+                        if (tmpg[x + 1, y - 1] > max)
                         {
-                            num = tmpg[x + 1, y - 1];
+                            max = tmpg[x + 1, y - 1];
                         }
-                        if (tmpg[(int)x - 1, (int)y] > num)
+                        if (tmpg[x - 1, y] > max)
                         {
-                            num = tmpg[x - 1, y];
+                            max = tmpg[x - 1, y];
                         }
-                        if (tmpg[(int)x, (int)y] > num)
+                        if (tmpg[x, y] > max)
                         {
-                            num = tmpg[x, y];
+                            max = tmpg[x, y];
                         }
-                        if (tmpg[(int)x + 1, (int)y] > num)
+                        if (tmpg[x + 1, y] > max)
                         {
-                            num = tmpg[x + 1, y];
+                            max = tmpg[x + 1, y];
                         }
-                        if (tmpg[(int)x - 1, (int)y + 1] > num)
+                        if (tmpg[x - 1, y + 1] > max)
                         {
-                            num = tmpg[x - 1, y + 1];
+                            max = tmpg[x - 1, y + 1];
                         }
-                        if (tmpg[(int)x, (int)y + 1] > num)
+                        if (tmpg[x, y + 1] > max)
                         {
-                            num = tmpg[x, y + 1];
+                            max = tmpg[x, y + 1];
                         }
-                        if (tmpg[(int)x + 1, (int)y + 1] > num)
+                        if (tmpg[x + 1, y + 1] > max)
                         {
-                            num = tmpg[x + 1, y + 1];
+                            max = tmpg[x + 1, y + 1];
                         }
 
 
@@ -429,215 +429,215 @@ namespace graf3
                         // channel whatever t2 is.
                         if (!t2)
                         {
-                            ll1 = num2;
+                            extreme = min;
                         }
 
                         if (t2)
                         {
-                            ll1 = num;
+                            extreme = max;
                         }
 
 
-                        g1 = (byte)(ll1);
+                        g1 = (byte)extreme;
                     }
 
                     if (r)
                     {
-                        num2 = 255;
+                        min = 255;
 
                         //get min
-                        if (tmpr[(int)x - 1, (int)y - 1] < num2)
+                        if (tmpr[x - 1, y - 1] < min)
                         {
-                            num2 = tmpr[x - 1, y - 1];
+                            min = tmpr[x - 1, y - 1];
                         }
-                        if (tmpr[(int)x, (int)y - 1] < num2)
+                        if (tmpr[x, y - 1] < min)
                         {
-                            num2 = tmpr[x, y - 1];
+                            min = tmpr[x, y - 1];
                         }
-                        if (tmpr[(int)x + 1, (int)y - 1] < num2)
+                        if (tmpr[x + 1, y - 1] < min)
                         {
-                            num2 = tmpr[x + 1, y - 1];
+                            min = tmpr[x + 1, y - 1];
                         }
-                        if (tmpr[(int)x - 1, (int)y] < num2)
+                        if (tmpr[x - 1, y] < min)
                         {
-                            num2 = tmpr[x - 1, y];
+                            min = tmpr[x - 1, y];
                         }
-                        if (tmpr[(int)x, (int)y] < num2)
+                        if (tmpr[x, y] < min)
                         {
-                            num2 = tmpr[x, y];
+                            min = tmpr[x, y];
                         }
-                        if (tmpr[(int)x + 1, (int)y] < num2)
+                        if (tmpr[x + 1, y] < min)
                         {
-                            num2 = tmpr[x + 1, y];
+                            min = tmpr[x + 1, y];
                         }
-                        if (tmpr[(int)x - 1, (int)y + 1] < num2)
+                        if (tmpr[x - 1, y + 1] < min)
                         {
-                            num2 = tmpr[x - 1, y + 1];
+                            min = tmpr[x - 1, y + 1];
                         }
-                        if (tmpr[(int)x, (int)y + 1] < num2)
+                        if (tmpr[x, y + 1] < min)
                         {
-                            num2 = tmpr[x, y + 1];
+                            min = tmpr[x, y + 1];
                         }
-                        if (tmpr[(int)x + 1, (int)y + 1] < num2)
+                        if (tmpr[x + 1, y + 1] < min)
                         {
-                            num2 = tmpr[x + 1, y + 1];
+                            min = tmpr[x + 1, y + 1];
                         }
 
 
                         //get max
-                        num = 0;
+                        max = 0;
 
 
-                        if (tmpr[(int)x - 1, (int)y - 1] > num)
+                        if (tmpr[x - 1, y - 1] > max)
                         {
-                            num = tmpr[x - 1, y - 1];
+                            max = tmpr[x - 1, y - 1];
                         }
-                        if (tmpr[(int)x, (int)y - 1] > num)
+                        if (tmpr[x, y - 1] > max)
                         {
-                            num = tmpr[x, y - 1];
+                            max = tmpr[x, y - 1];
                         }
-                        if (tmpr[(int)x + 1, (int)y - 1] > num)
+                        if (tmpr[x + 1, y - 1] > max)
                         {
-                            num = tmpr[x + 1, y - 1];
+                            max = tmpr[x + 1, y - 1];
                         }
-                        if (tmpr[(int)x - 1, (int)y] > num)
+                        if (tmpr[x - 1, y] > max)
                         {
-                            num = tmpr[x - 1, y];
+                            max = tmpr[x - 1, y];
                         }
-                        if (tmpr[(int)x, (int)y] > num)
+                        if (tmpr[x, y] > max)
                         {
-                            num = tmpr[x, y];
+                            max = tmpr[x, y];
                         }
-                        if (tmpr[(int)x + 1, (int)y] > num)
+                        if (tmpr[x + 1, y] > max)
                         {
-                            num = tmpr[x + 1, y];
+                            max = tmpr[x + 1, y];
                         }
-                        if (tmpr[(int)x - 1, (int)y + 1] > num)
+                        if (tmpr[x - 1, y + 1] > max)
                         {
-                            num = tmpr[x - 1, y + 1];
+                            max = tmpr[x - 1, y + 1];
                         }
-                        if (tmpr[(int)x, (int)y + 1] > num)
+                        if (tmpr[x, y + 1] > max)
                         {
-                            num = tmpr[x, y + 1];
+                            max = tmpr[x, y + 1];
                         }
-                        if (tmpr[(int)x + 1, (int)y + 1] > num)
+                        if (tmpr[x + 1, y + 1] > max)
                         {
-                            num = tmpr[x + 1, y + 1];
+                            max = tmpr[x + 1, y + 1];
                         }
 
 
                         if (!t2)
                         {
-                            ll1 = num2;
+                            extreme = min;
                         }
 
                         if (t2)
                         {
-                            ll1 = num;
+                            extreme = max;
                         }
 
 
-                        r1 = (byte)(ll1);
+                        r1 = (byte)extreme;
 
                     }
 
                     if (b)
                     {
-                        num2 = 255;
+                        min = 255;
 
                         //get min
-                        if (tmpb[(int)x - 1, (int)y - 1] < num2)
+                        if (tmpb[x - 1, y - 1] < min)
                         {
-                            num2 = tmpb[x - 1, y - 1];
+                            min = tmpb[x - 1, y - 1];
                         }
-                        if (tmpb[(int)x, (int)y - 1] < num2)
+                        if (tmpb[x, y - 1] < min)
                         {
-                            num2 = tmpb[x, y - 1];
+                            min = tmpb[x, y - 1];
                         }
-                        if (tmpb[(int)x + 1, (int)y - 1] < num2)
+                        if (tmpb[x + 1, y - 1] < min)
                         {
-                            num2 = tmpb[x + 1, y - 1];
+                            min = tmpb[x + 1, y - 1];
                         }
-                        if (tmpb[(int)x - 1, (int)y] < num2)
+                        if (tmpb[x - 1, y] < min)
                         {
-                            num2 = tmpb[x - 1, y];
+                            min = tmpb[x - 1, y];
                         }
-                        if (tmpb[(int)x, (int)y] < num2)
+                        if (tmpb[x, y] < min)
                         {
-                            num2 = tmpb[x, y];
+                            min = tmpb[x, y];
                         }
-                        if (tmpb[(int)x + 1, (int)y] < num2)
+                        if (tmpb[x + 1, y] < min)
                         {
-                            num2 = tmpb[x + 1, y];
+                            min = tmpb[x + 1, y];
                         }
-                        if (tmpb[(int)x - 1, (int)y + 1] < num2)
+                        if (tmpb[x - 1, y + 1] < min)
                         {
-                            num2 = tmpb[x - 1, y + 1];
+                            min = tmpb[x - 1, y + 1];
                         }
-                        if (tmpb[(int)x, (int)y + 1] < num2)
+                        if (tmpb[x, y + 1] < min)
                         {
-                            num2 = tmpb[x, y + 1];
+                            min = tmpb[x, y + 1];
                         }
-                        if (tmpb[(int)x + 1, (int)y + 1] < num2)
+                        if (tmpb[x + 1, y + 1] < min)
                         {
-                            num2 = tmpb[x + 1, y + 1];
+                            min = tmpb[x + 1, y + 1];
                         }
 
 
                         //get max
-                        num = 0;
+                        max = 0;
 
 
-                        if (tmpb[(int)x - 1, (int)y - 1] > num)
+                        if (tmpb[x - 1, y - 1] > max)
                         {
-                            num = tmpb[x - 1, y - 1];
+                            max = tmpb[x - 1, y - 1];
                         }
-                        if (tmpb[(int)x, (int)y - 1] > num)
+                        if (tmpb[x, y - 1] > max)
                         {
-                            num = tmpb[x, y - 1];
+                            max = tmpb[x, y - 1];
                         }
-                        if (tmpb[(int)x + 1, (int)y - 1] > num)
+                        if (tmpb[x + 1, y - 1] > max)
                         {
-                            num = tmpb[x + 1, y - 1];
+                            max = tmpb[x + 1, y - 1];
                         }
-                        if (tmpb[(int)x - 1, (int)y] > num)
+                        if (tmpb[x - 1, y] > max)
                         {
-                            num = tmpb[x - 1, y];
+                            max = tmpb[x - 1, y];
                         }
-                        if (tmpb[(int)x, (int)y] > num)
+                        if (tmpb[x, y] > max)
                         {
-                            num = tmpb[x, y];
+                            max = tmpb[x, y];
                         }
-                        if (tmpb[(int)x + 1, (int)y] > num)
+                        if (tmpb[x + 1, y] > max)
                         {
-                            num = tmpb[x + 1, y];
+                            max = tmpb[x + 1, y];
                         }
-                        if (tmpb[(int)x - 1, (int)y + 1] > num)
+                        if (tmpb[x - 1, y + 1] > max)
                         {
-                            num = tmpb[x - 1, y + 1];
+                            max = tmpb[x - 1, y + 1];
                         }
-                        if (tmpb[(int)x, (int)y + 1] > num)
+                        if (tmpb[x, y + 1] > max)
                         {
-                            num = tmpb[x, y + 1];
+                            max = tmpb[x, y + 1];
                         }
-                        if (tmpb[(int)x + 1, (int)y + 1] > num)
+                        if (tmpb[x + 1, y + 1] > max)
                         {
-                            num = tmpb[x + 1, y + 1];
+                            max = tmpb[x + 1, y + 1];
                         }
 
 
                         if (!t2)
                         {
-                            ll1 = num2;
+                            extreme = min;
                         }
 
                         if (t2)
                         {
-                            ll1 = num;
+                            extreme = max;
                         }
 
 
-                        b1 = (byte)(ll1);
+                        b1 = (byte)extreme;
                     }
 
                     //the regional area
