@@ -20,12 +20,11 @@ namespace graf3
             int bytesPerPixel =0;
             int colorChannel;
             BitmapData dstData = null;
-            BitmapData up = null;
+            BitmapData threeData = null;
             byte* ptr ;
             byte* ptr2 ;
-            uint color;
+            uint row;
 
-            up = null;
 
             PixelFormat format = (t.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb;
 
@@ -36,7 +35,7 @@ namespace graf3
             
             
             Rectangle three_area = new Rectangle(0, 0, three.Width, three.Height);
-            up = three.LockBits(three_area, ImageLockMode.ReadWrite, format);
+            threeData = three.LockBits(three_area, ImageLockMode.ReadWrite, format);
             
 
             // format is 24bpp for a 24bpp t and 32bppArgb for any other, so bytes 0-2 of every pixel
@@ -49,16 +48,16 @@ namespace graf3
                 //
                 // Gets a pointer to the first pixel of the area.
                 //
-                ptr = (byte*)(void*)dstData.Scan0 + dstData.Stride * area.Y + area.X * bytesPerPixel;
+                ptr = (byte*)dstData.Scan0 + dstData.Stride * area.Y + area.X * bytesPerPixel;
                 // Each bitmap keeps its own pointer and its own stride, so the two may differ in
                 // row padding.
-                ptr2 = (byte*)(void*)up.Scan0 + up.Stride * area.Y + area.X * bytesPerPixel; 
+                ptr2 = (byte*)threeData.Scan0 + threeData.Stride * area.Y + area.X * bytesPerPixel; 
                 
 
                 //
                 // Loops rows.
                 //
-                for (color = 0; color < area.Height; color++)
+                for (row = 0; row < area.Height; row++)
                 {
                   // Loops column.
                     
@@ -66,7 +65,7 @@ namespace graf3
                     {
                         // The region test uses image coordinates, which is why the area offset is
                         // added to the loop counters.
-                        if (touch != null && touch.IsVisible(column + area.Left, color + area.Top))
+                        if (touch != null && touch.IsVisible(column + area.Left, row + area.Top))
                         {
 
                             // In 24 and 32 bit formats the bytes are stored blue, green, red, so
@@ -153,12 +152,12 @@ namespace graf3
                     // a stride of 400, an area 50 pixels wide and 4 bytes per pixel, it skips 200
                     // bytes.
                     ptr = ptr + (dstData.Stride - area.Width * bytesPerPixel);
-                    ptr2 = ptr2 + (up.Stride - area.Width * bytesPerPixel);
+                    ptr2 = ptr2 + (threeData.Stride - area.Width * bytesPerPixel);
                     
                 }
 
                 t.UnlockBits(dstData);
-                three.UnlockBits(up);
+                three.UnlockBits(threeData);
                 return;
             
         }
@@ -186,7 +185,7 @@ namespace graf3
             if (format == PixelFormat.Format24bppRgb) bytesPerPixel = 3;
             if (format == PixelFormat.Format32bppArgb) bytesPerPixel = 4;
 
-            byte* ptr = (byte*)(void*)dstData.Scan0 + dstData.Stride * area.Y + area.X * bytesPerPixel;
+            byte* ptr = (byte*)dstData.Scan0 + dstData.Stride * area.Y + area.X * bytesPerPixel;
             
             float colorch;
             float f = 0;
@@ -198,7 +197,7 @@ namespace graf3
             // gives hi 1.5, i 1 and f 0.5. Hue 360 or more gives i of 6 or more, and a negative
             // hue gives a negative i; neither matches a case below, so those channels only pass
             // through the blend unchanged.
-            float hi = (float)hue / 60;
+            float hi = hue / 60;
             int i = (int)System.Math.Floor(hi);
 
             f = hi - i;
@@ -207,7 +206,7 @@ namespace graf3
             gcolorch = value * (1 - saturation);
             bcolorch = value * (1 - saturation * f);
             rcolorch = value * (1 - saturation * (1 - f));
-            double correction= 1; ;
+            double correction= 1;
             for (uint row = 0; row < area.Height; row++)
             {
                 //
@@ -505,7 +504,7 @@ namespace graf3
             blues = new byte[t.Width + 5, t.Height+5];
 
             // Copying starts at row 0 and column 0, so at k 100 every pixel reads its own value.
-            byte* ptr = (byte*)(void*)dstData.Scan0;
+            byte* ptr = (byte*)dstData.Scan0;
                 
             for (uint row = 0; row < t.Height; row++)
             {
@@ -513,7 +512,7 @@ namespace graf3
 
                 for (uint column = 0; column < t.Width; column++)
                 {
-                    blues[column, row] = (byte)*ptr; greens[column, row] = (byte)*(ptr + 1);reds[column, row] = (byte)*(ptr + 2);
+                    blues[column, row] = *ptr; greens[column, row] = *(ptr + 1);reds[column, row] = *(ptr + 2);
                     ptr = ptr + bytesPerPixel;
                 }
 
@@ -524,7 +523,6 @@ namespace graf3
             double r_max = Math.Sqrt(Math.Pow(t.Width / 2.0, 2) + Math.Pow(t.Height / 2.0, 2));
             double xcenter = m;
             double ycenter = n;
-            double p = k;
 
             // makefast divides the strength over fewer iterations, which makes step larger for the
             // same k.
@@ -534,9 +532,9 @@ namespace graf3
 
             // For example, k 130 with 30 iterations gives a step of 1, and k 100 gives a step of
             // 0, so dr is 0 and every pixel maps to itself.
-            double step = (p - 100) / iterations;
+            double step = (k - 100.0) / iterations;
 
-            ptr = (byte*)(void*)dstData.Scan0;
+            ptr = (byte*)dstData.Scan0;
 
             for (uint row = 0; row < t.Height; row++)
             {
