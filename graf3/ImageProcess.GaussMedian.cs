@@ -32,7 +32,7 @@ namespace graf3
 			// Copies the rectangle into the arrays with (0,0) at rs's top-left corner, so later
 			// indices are relative to rs. The arrays hold the unmodified source, so pixels already
 			// written during filtering never feed into their neighbours' results.
-			ptr=(byte*)(void*)imgData.Scan0+imgData.Stride*rs.Y+rs.X*pixelSize;
+			ptr=(byte*)imgData.Scan0+imgData.Stride*rs.Y+rs.X*pixelSize;
 			for(y=0;y<rs.Height;y++)
 			{
 				for(x=0;x<rs.Width;x++)
@@ -56,7 +56,7 @@ namespace graf3
 
 			n=0;
 			G=0;
-			ptr=(byte*)(void*)imgData.Scan0+imgData.Stride*(rs.Y+2)+(rs.X+2)*pixelSize;
+			ptr=(byte*)imgData.Scan0+imgData.Stride*(rs.Y+2)+(rs.X+2)*pixelSize;
 			// The 13-pixel kernel reaches 2 pixels out, so a 2-pixel border of rs is left
 			// unchanged.
 			for(y=2;y<rs.Height-2;y++)
@@ -156,7 +156,7 @@ namespace graf3
 
 			byte *ptr;uint y,x;
 
-			ptr=(byte*)(void*)imgData.Scan0+imgData.Stride*rs.Y+rs.X*pixelSize;
+			ptr=(byte*)imgData.Scan0+imgData.Stride*rs.Y+rs.X*pixelSize;
 			for(y=0;y<rs.Height;y++)
 			{
 				for(x=0;x<rs.Width;x++)
@@ -170,12 +170,12 @@ namespace graf3
 			}
 
 			byte [] N = new byte[49];
-			int R;
+			int brightness;
 			int i,j;
 			byte cc;
 			byte JR,JB;
 
-			ptr=(byte*)(void*)imgData.Scan0+imgData.Stride*(rs.Y+3)+(rs.X+3)*pixelSize;
+			ptr=(byte*)imgData.Scan0+imgData.Stride*(rs.Y+3)+(rs.X+3)*pixelSize;
 			// The 7×7 window needs 3 pixels of margin, so a 3-pixel border of rs is never changed.
 			for(y=3;y<rs.Height-3;y++)
 			{
@@ -190,8 +190,8 @@ namespace graf3
 					// Brightness from the current pixel with weights 12, 64 and 32 over their
 					// total of 108; only pixels at or below minusN are filtered. ptr reads the
 					// live bitmap, but pixels ahead of ptr are still original.
-					R=(ptr[0]*12+ptr[1]*64+ptr[2]*32)/108;
-					if(R<=minusN)
+					brightness=(ptr[0]*12+ptr[1]*64+ptr[2]*32)/108;
+					if(brightness<=minusN)
 					{
 						if(IsG)
 						{
