@@ -380,8 +380,8 @@ namespace graf3
 
         /// <summary>
         /// Expands or compresses contrast around mid grey, scaling each channel's shift by how that
-        /// channel compares to the pixel's brightness; level is a percentage, below 100 expands,
-        /// 100 or more compresses.
+        /// channel compares to the pixel's brightness; level is a percentage, above 100 expands,
+        /// below 100 compresses.
         /// </summary>
         public unsafe void expand_contract(Bitmap t, Rectangle r, Region region, int level, 
                 int level_contrast, bool blue, bool green, bool red, bool filtr)
