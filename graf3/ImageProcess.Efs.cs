@@ -8,28 +8,24 @@ namespace graf3
 	{
 		public unsafe void efs(Bitmap t, Rectangle @as, Region by, int dh, int di, [MarshalAs(UnmanagedType.U1)] bool dj, [MarshalAs(UnmanagedType.U1)] bool dk, [MarshalAs(UnmanagedType.U1)] bool dl, [MarshalAs(UnmanagedType.U1)] bool dm)
 		{
-			int bytesPerPixel = default(int);
-			byte[,] green = default(byte[,]);
-			byte[,] blue = default(byte[,]);
-			byte[,] red = default(byte[,]);
-			byte* pixel = default(byte*);
+			int bytesPerPixel = 0;
+			byte[,] green;
+			byte[,] blue;
+			byte[,] red;
+			byte* pixel;
 			int upper;
 			int lower;
-			int outliers = default(int);
+			int outliers;
 			BitmapData bitmapData = null;
-			red = null;
-			green = null;
-			blue = null;
-			int centerWeight = default(int);
-			int divisor = default(int);
+			int centerWeight;
+			int divisor;
 			uint col;
 			uint row;
 			// A 24bpp bitmap is locked as it is and any other as 32bppArgb, so bytes 0-2 of every pixel
 			// are blue, green and red (libgdiplus refuses an indexed bitmap here).
 			PixelFormat pixelFormat = (t.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb;
-			float tolerance = default(float);
-			Rectangle bounds = default(Rectangle);
-			bounds = new Rectangle(0, 0, t.Width, t.Height);
+			float tolerance;
+			Rectangle bounds = new Rectangle(0, 0, t.Width, t.Height);
 			bitmapData = t.LockBits(bounds, ImageLockMode.ReadWrite, pixelFormat);
 			if (pixelFormat == PixelFormat.Format8bppIndexed)
 			{
