@@ -100,7 +100,7 @@ public unsafe void lite_dark(Bitmap b,Rectangle rr,
 					   // byte 2.
 					   if (ch3==true)
 					   { 
-						*((byte*)ptr) = (byte)((int)(tm) & 0xFF);
+						*ptr = (byte)((int)(tm) & 0xFF);
 					                                            }	
 						
 					   tm=*(ptr+1);
@@ -115,7 +115,7 @@ public unsafe void lite_dark(Bitmap b,Rectangle rr,
 						}	
 					    if (ch2==true)
 					    { 
-						  *((byte*)(ptr+1)) = (byte)((int)(tm) & 0xFF);
+						  *(ptr+1) = (byte)((int)(tm) & 0xFF);
 					        }
 					   tm=*(ptr+2);
 					   tm=(float)(tm+val1*val2);
@@ -129,7 +129,7 @@ public unsafe void lite_dark(Bitmap b,Rectangle rr,
 						}	
 					   if (ch1==true)
 					   { 
-						*((byte*)(ptr+2)) = (byte)((int)(tm) & 0xFF);
+						*(ptr+2) = (byte)((int)(tm) & 0xFF);
 					                                            }	
 					}
 					}
@@ -147,7 +147,7 @@ public unsafe void lite_dark(Bitmap b,Rectangle rr,
 						}	
 					   if (ch3==true)
 					   { 
-						*((byte*)ptr) = (byte)((int)(tm) & 0xFF);
+						*ptr = (byte)((int)(tm) & 0xFF);
 					                                            }	
 						
 					   tm=*(ptr+1);
@@ -162,7 +162,7 @@ public unsafe void lite_dark(Bitmap b,Rectangle rr,
 						}	
 					    if (ch2==true)
 					    { 
-						  *((byte*)(ptr+1)) = (byte)((int)(tm) & 0xFF);
+						  *(ptr+1) = (byte)((int)(tm) & 0xFF);
 					        }
 					   tm=*(ptr+2);
 					   tm=(float)(tm+val1*val2);
@@ -176,7 +176,7 @@ public unsafe void lite_dark(Bitmap b,Rectangle rr,
 						}	
 					   if (ch1==true)
 					   { 
-						*((byte*)(ptr+2)) = (byte)((int)(tm) & 0xFF);
+						*(ptr+2) = (byte)((int)(tm) & 0xFF);
 					                                            }	
 					}
 					
@@ -270,7 +270,7 @@ public unsafe void contrast(Bitmap b,Rectangle rr,
 						}	
 					   if (ch3==true)
 					   { 
-						*((byte*)ptr) = (byte)((int)((*ptr)*(1-mix)+(double)tm*(double)mix) & 0xFF);
+						*ptr = (byte)((int)((*ptr)*(1-mix)+(double)tm*(double)mix) & 0xFF);
 					                                            }	
 						
 					   tm=*(ptr+1);
@@ -287,7 +287,7 @@ public unsafe void contrast(Bitmap b,Rectangle rr,
 						}	
 					    if (ch2==true)
 					    { 
-						*((byte*)(ptr+1)) = (byte)((int)((*(ptr+1))*(1-mix)+(double)tm*(double)mix) & 0xFF);
+						*(ptr+1) = (byte)((int)((*(ptr+1))*(1-mix)+(double)tm*(double)mix) & 0xFF);
 					        }
 					   tm=*(ptr+2);
 					   if (((tm-c)*d)<=255)
@@ -304,7 +304,7 @@ public unsafe void contrast(Bitmap b,Rectangle rr,
 						}	
 					   if (ch1==true)
 					   { 
-						*((byte*)(ptr+2)) = (byte)((int)((*(ptr+2))*(1-mix)+(double)tm*(double)mix) & 0xFF);
+						*(ptr+2) = (byte)((int)((*(ptr+2))*(1-mix)+(double)tm*(double)mix) & 0xFF);
 					                                            }	
 					}
 					}
@@ -326,7 +326,7 @@ public unsafe void contrast(Bitmap b,Rectangle rr,
 							}	
 						   if (ch3==true)
 						   { 
-							*((byte*)ptr) = (byte)((int)((*ptr)*(1-mix)+(double)tm*(double)mix) & 0xFF);
+							*ptr = (byte)((int)((*ptr)*(1-mix)+(double)tm*(double)mix) & 0xFF);
 						                                            }	
 							
 						   tm=*(ptr+1);
@@ -343,7 +343,7 @@ public unsafe void contrast(Bitmap b,Rectangle rr,
 							}	
 						    if (ch2==true)
 						    { 
-							*((byte*)(ptr+1)) = (byte)((int)((*(ptr+1))*(1-mix)+(double)tm*(double)mix) & 0xFF);
+							*(ptr+1) = (byte)((int)((*(ptr+1))*(1-mix)+(double)tm*(double)mix) & 0xFF);
 						        }
 						   tm=*(ptr+2);
 						   if (((tm-c)*d)<=255)
@@ -360,7 +360,7 @@ public unsafe void contrast(Bitmap b,Rectangle rr,
 							}	
 						   if (ch1==true)
 						   { 
-							*((byte*)(ptr+2)) = (byte)((int)((*(ptr+2))*(1-mix)+(double)tm*(double)mix) & 0xFF);
+							*(ptr+2) = (byte)((int)((*(ptr+2))*(1-mix)+(double)tm*(double)mix) & 0xFF);
 						                                            }	
 						}
 						ptr+= k ;}
@@ -453,7 +453,7 @@ public unsafe void saturation(Bitmap b,Rectangle rr,
 						}	
 					   if (ch3==true)
 					   { 
-						*((byte*)ptr) = (byte)((int)((*ptr)*(1-mix)+(double)tm*(double)mix) & 0xFF);
+						*ptr = (byte)((int)((*ptr)*(1-mix)+(double)tm*(double)mix) & 0xFF);
 					                                            }	
 						
 					   tm=(float)((float)(*(ptr+1))*(1-k2)+k2*(float)d);
@@ -468,7 +468,7 @@ public unsafe void saturation(Bitmap b,Rectangle rr,
 						}	
 					    if (ch2==true)
 					    { 
-						*((byte*)(ptr+1)) = (byte)((int)((*(ptr+1))*(1-mix)+(double)tm*(double)mix) & 0xFF);
+						*(ptr+1) = (byte)((int)((*(ptr+1))*(1-mix)+(double)tm*(double)mix) & 0xFF);
 					        }
 					   tm=(float)((float)(*(ptr+2))*(1-k2)+k2*(float)d);
 					 
@@ -482,7 +482,7 @@ public unsafe void saturation(Bitmap b,Rectangle rr,
 						}	
 					   if (ch1==true)
 					   { 
-						*((byte*)(ptr+2)) = (byte)((int)((*(ptr+2))*(1-mix)+(double)tm*(double)mix) & 0xFF);
+						*(ptr+2) = (byte)((int)((*(ptr+2))*(1-mix)+(double)tm*(double)mix) & 0xFF);
 					                                            }	
 					}
 					}
@@ -500,7 +500,7 @@ public unsafe void saturation(Bitmap b,Rectangle rr,
 							}	
 						   if (ch3==true)
 						   { 
-							*((byte*)ptr) = (byte)((int)((*ptr)*(1-mix)+(double)tm*(double)mix) & 0xFF);
+							*ptr = (byte)((int)((*ptr)*(1-mix)+(double)tm*(double)mix) & 0xFF);
 						                                            }	
 							
 						   tm=(float)((float)(*(ptr+1))*(1-k2)+k2*(float)d);
@@ -515,7 +515,7 @@ public unsafe void saturation(Bitmap b,Rectangle rr,
 							}	
 						    if (ch2==true)
 						    { 
-							*((byte*)(ptr+1)) = (byte)((int)((*(ptr+1))*(1-mix)+(double)tm*(double)mix) & 0xFF);
+							*(ptr+1) = (byte)((int)((*(ptr+1))*(1-mix)+(double)tm*(double)mix) & 0xFF);
 						        }
 						   tm=(float)((float)(*(ptr+2))*(1-k2)+k2*(float)d);
 						 
@@ -529,7 +529,7 @@ public unsafe void saturation(Bitmap b,Rectangle rr,
 							}	
 						   if (ch1==true)
 						   { 
-							*((byte*)(ptr+2)) = (byte)((int)((*(ptr+2))*(1-mix)+(double)tm*(double)mix) & 0xFF);
+							*(ptr+2) = (byte)((int)((*(ptr+2))*(1-mix)+(double)tm*(double)mix) & 0xFF);
 						                                            }	
 						}
 						ptr+= k ;}
