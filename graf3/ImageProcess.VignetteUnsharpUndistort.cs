@@ -22,7 +22,7 @@ namespace graf3
             int pixelSize = 0;
             float temp;
 
-            BitmapData temputility = null;
+            BitmapData bitmapData = null;
             // The locked PixelFormat picks the byte step per pixel. A 24bpp bitmap is locked as
             // it is and any other as 32bppArgb, so bytes 0-2 of every pixel are blue, green and red
             // (libgdiplus refuses an indexed bitmap in the lock).
@@ -31,14 +31,14 @@ namespace graf3
 
             // The whole image is locked, so uti must be offset to the top-left of ret before the
             // loops.
-            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, format);
+            bitmapData = t.LockBits(rect, ImageLockMode.ReadWrite, format);
 
             if (format == PixelFormat.Format8bppIndexed) pixelSize = 1;
             if (format == PixelFormat.Format24bppRgb) pixelSize = 3;
             if (format == PixelFormat.Format32bppArgb) pixelSize = 4;
 
             uint cy, cx;
-            byte* uti = (byte*)(void*)temputility.Scan0 + temputility.Stride * ret.Y + ret.X * pixelSize;
+            byte* uti = (byte*)bitmapData.Scan0 + bitmapData.Stride * ret.Y + ret.X * pixelSize;
             // A negative percentage darkens and a positive one brightens. For example, quv[0] =
             // -50 gives b = -0.5, so a pixel at normalised distance 1 is multiplied by 0.5.
             float b = (float)(quv[0] / 100.0);
@@ -130,10 +130,10 @@ namespace graf3
                 }
                 // This skips the stride bytes outside ret to reach the same column on the next
                 // row.
-                uti += (temputility.Stride - ret.Width * pixelSize);
+                uti += (bitmapData.Stride - ret.Width * pixelSize);
             }
 
-            t.UnlockBits(temputility);
+            t.UnlockBits(bitmapData);
 
         }
 
@@ -144,7 +144,7 @@ namespace graf3
         /// </summary>
         public unsafe void unsharp_mask(Bitmap t, Rectangle ret, Region ir, int sharpnesss, int umask, [MarshalAs(UnmanagedType.U1)] bool R, [MarshalAs(UnmanagedType.U1)] bool G, [MarshalAs(UnmanagedType.U1)] bool B, [MarshalAs(UnmanagedType.U1)] bool global)
         {
-            BitmapData temputility = null;
+            BitmapData bitmapData = null;
 
             int pixelSize = 0;
             bool test = true;
@@ -157,7 +157,7 @@ namespace graf3
 
             Rectangle rect = new Rectangle(0, 0, t.Width, t.Height);
 
-            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, format);
+            bitmapData = t.LockBits(rect, ImageLockMode.ReadWrite, format);
 
             if (format == PixelFormat.Format8bppIndexed) pixelSize = 1;
             if (format == PixelFormat.Format24bppRgb) pixelSize = 3;
@@ -172,7 +172,7 @@ namespace graf3
 
             uint cx, cy;
 
-            byte* ptww = (byte*)(void*)temputility.Scan0 + temputility.Stride * ret.Y + ret.X * pixelSize;
+            byte* ptww = (byte*)bitmapData.Scan0 + bitmapData.Stride * ret.Y + ret.X * pixelSize;
 
             for (cy = 0; cy < ret.Height; cy++)
             {
@@ -183,16 +183,16 @@ namespace graf3
                     sharpen2[cx, cy] = *(ptww + 2);
                     ptww += pixelSize;
                 }
-                ptww += (temputility.Stride - ret.Width * pixelSize);
+                ptww += (bitmapData.Stride - ret.Width * pixelSize);
             }
 
             float sharpRate = (float)((float)sharpnesss / 100.0);
             // Every sharpened value is scaled by 0.98, which slightly lowers its level.
-            float contrastration = (float)(0.98f);
+            float contrastration = 0.98f;
 
             // Only the interior of ret is written, starting one row and one column in, so all
             // eight neighbours exist in the copy.
-            ptww = (byte*)(void*)temputility.Scan0 + temputility.Stride * (ret.Y + 1) + (ret.X + 1) * pixelSize;
+            ptww = (byte*)bitmapData.Scan0 + bitmapData.Stride * (ret.Y + 1) + (ret.X + 1) * pixelSize;
 
             int values = 0;
             int line = 0;
@@ -302,10 +302,10 @@ namespace graf3
                 }
                 // The inner loop advanced (ret.Width - 2) pixels, so this moves to the second
                 // column of the next row.
-                ptww += (temputility.Stride + pixelSize * 2 - ret.Width * pixelSize);
+                ptww += (bitmapData.Stride + pixelSize * 2 - ret.Width * pixelSize);
             }
 
-            t.UnlockBits(temputility);
+            t.UnlockBits(bitmapData);
 
             sharpen0 = null;
             sharpen1 = null;
@@ -320,7 +320,7 @@ namespace graf3
         public unsafe void un_distort(Bitmap t, Rectangle ret, Region ir, float[] sf, [MarshalAs(UnmanagedType.U1)] bool R, [MarshalAs(UnmanagedType.U1)] bool G, [MarshalAs(UnmanagedType.U1)] bool B, [MarshalAs(UnmanagedType.U1)] bool invert)
         {
 
-            BitmapData temputility = null;
+            BitmapData bitmapData = null;
             byte[,] sharpen0 = null;
             byte[,] sharpen1 = null;
             byte[,] sharpen2 = null;
@@ -330,7 +330,7 @@ namespace graf3
 
             Rectangle rect = new Rectangle(0, 0, t.Width, t.Height);
 
-            temputility = t.LockBits(rect, ImageLockMode.ReadWrite, format);
+            bitmapData = t.LockBits(rect, ImageLockMode.ReadWrite, format);
 
             if (format == PixelFormat.Format8bppIndexed) pixelSize = 1;
             if (format == PixelFormat.Format24bppRgb) pixelSize = 3;
@@ -341,7 +341,7 @@ namespace graf3
             sharpen0 = new byte[t.Width + 5, t.Height + 5];
             sharpen1 = new byte[t.Width + 5, t.Height + 5];
             sharpen2 = new byte[t.Width + 5, t.Height + 5];
-            byte* ptww = (byte*)(void*)temputility.Scan0;
+            byte* ptww = (byte*)bitmapData.Scan0;
 
             uint cx, cy;
 
@@ -354,7 +354,7 @@ namespace graf3
                     sharpen2[cx, cy] = *(ptww + 2);
                     ptww += pixelSize;
                 }
-                ptww += (temputility.Stride - t.Width * pixelSize);
+                ptww += (bitmapData.Stride - t.Width * pixelSize);
             }
 
             float K3 = sf[0];
@@ -376,7 +376,7 @@ namespace graf3
             double x = 0;
             double y = 0;
 
-            byte* pt_ = (byte*)(void*)temputility.Scan0;
+            byte* pt_ = (byte*)bitmapData.Scan0;
 
             for (cy = 0; cy < t.Height; cy++)
             {
@@ -437,10 +437,10 @@ namespace graf3
                     pt_ += pixelSize;
                 }
                 // This moves past the row padding to the start of the next row.
-                pt_ += (temputility.Stride - t.Width * pixelSize);
+                pt_ += (bitmapData.Stride - t.Width * pixelSize);
             }
 
-            t.UnlockBits(temputility);
+            t.UnlockBits(bitmapData);
             sharpen0 = null;
             sharpen1 = null;
             sharpen2 = null;
