@@ -770,8 +770,8 @@ namespace graf3
             //whole image
             m.X = 0;
             m.Y = 0;
-            m.Width = t.Width-0;
-            m.Height = t.Height-0;  
+            m.Width = t.Width;
+            m.Height = t.Height;
 
             scan0 = (byte*)bmpDat.Scan0 + bmpDat.Stride * m.Y + m.X * psize; //calculate result        
            
@@ -816,7 +816,7 @@ namespace graf3
 		/// </summary>
 		public unsafe void buildplanes(Bitmap from, Bitmap to, Rectangle m, Region s,  bool r, bool g, bool b)
 		{
-            int psize_from,pszize_to;
+            int psize_from,psize_to;
 
             byte* scan01;
             byte* scan02;
@@ -826,7 +826,7 @@ namespace graf3
             uint x, y;
 
             psize_from = 0;
-            pszize_to = 0;
+            psize_to = 0;
 
             Rectangle tr1 = new Rectangle(0,0,from.Width,from.Height);
 
@@ -849,16 +849,16 @@ namespace graf3
             if (bmpDat1.PixelFormat == PixelFormat.Format32bppArgb) psize_from = 4; //32rgba
 
 
-            if (bmpDat2.PixelFormat == PixelFormat.Format8bppIndexed) pszize_to = 1; //8bpp
+            if (bmpDat2.PixelFormat == PixelFormat.Format8bppIndexed) psize_to = 1; //8bpp
 
-            if (bmpDat2.PixelFormat == PixelFormat.Format24bppRgb) pszize_to = 3; //24rgb
+            if (bmpDat2.PixelFormat == PixelFormat.Format24bppRgb) psize_to = 3; //24rgb
 
-            if (bmpDat2.PixelFormat == PixelFormat.Format32bppArgb) pszize_to = 4; //32rgba
+            if (bmpDat2.PixelFormat == PixelFormat.Format32bppArgb) psize_to = 4; //32rgba
 
 
 
             scan01 = (byte*)bmpDat1.Scan0 + bmpDat1.Stride * m.Y + m.X * psize_from;
-            scan02 = (byte*)bmpDat2.Scan0 + bmpDat2.Stride * m.Y + m.X * pszize_to; 
+            scan02 = (byte*)bmpDat2.Scan0 + bmpDat2.Stride * m.Y + m.X * psize_to; 
 
 
             for (y = 0; y < m.Height; y++)
@@ -886,13 +886,13 @@ namespace graf3
                     }
 
                     scan01 += psize_from;
-                    scan02 += pszize_to;
+                    scan02 += psize_to;
                 }
 
                 // Each pointer skips its own bitmap's row padding, so the two images stay
                 // row-aligned even with different strides.
                 scan01 += (bmpDat1.Stride - m.Width * psize_from);
-                scan02 += (bmpDat2.Stride - m.Width * pszize_to);
+                scan02 += (bmpDat2.Stride - m.Width * psize_to);
             }
 
             from.UnlockBits(bmpDat1);
