@@ -57,7 +57,7 @@ namespace graf3
 
 			// Filtering starts two pixels inside the rect on every side, so the 5x5 window never
 			// reads outside the copied area. The two-pixel frame is left untouched.
-			p = (byte*)imgData.Scan0 + imgData.Stride*(rect.Y+2) + (rect.X+2)*bpp;;
+			p = (byte*)imgData.Scan0 + imgData.Stride*(rect.Y+2) + (rect.X+2)*bpp;
 
 			for(gy=2; gy<rect.Height-2; gy++)
 			{
@@ -211,7 +211,7 @@ namespace graf3
 			BitmapData imgData = null;
 			byte[,] blurR, blurG, blurB;
 
-			int gx, gy, rα;
+			int gx, gy, baseRow;
 			double rm;
 			float kf;
 			Rectangle imgrect = new Rectangle(0, 0, im.Width, im.Height);
@@ -247,7 +247,7 @@ namespace graf3
 			// would pass the 255 spare rows, so rm is at least 1.
 			rm = sm/10.0;  if(rm==10.0) rm=1000.0;  if(rm<1.0) rm=1.0;
 
-			// kf squeezes the rows so that rα runs from 128 to about Height-127. For example, with
+			// kf squeezes the rows so that baseRow runs from 128 to about Height-127. For example, with
 			// Height=1000, kf=0.745 and the last row maps to 872+128=1000. Adding the largest
 			// shift of +127 (value 0, rm=1) gives 1127, which still fits in the 1255 rows. An image
 			// under 255 rows has no rows to spread, so all of them land on row 128.
@@ -257,24 +257,24 @@ namespace graf3
 			{
 				for(gx=0; gx<rect.Width; gx++)
 				{
-					rα = (int)((double)gy*kf)+128;
+					baseRow = (int)((double)gy*kf)+128;
 
 					if(ram == sm1)
 					{
 						// A darker value is shifted further down: value 0 moves +127/rm rows and
 						// value 255 moves -128/rm rows. Where two pixels land on the same cell,
 						// the later one wins.
-						blurR[gx, rα + (int)((127 - *p)/rm)] = *p;
-						blurG[gx, rα + (int)((127 - *(p+1))/rm)] = *(p+1);
-						blurB[gx, rα + (int)((127 - *(p+2))/rm)] = *(p+2);
+						blurR[gx, baseRow + (int)((127 - *p)/rm)] = *p;
+						blurG[gx, baseRow + (int)((127 - *(p+1))/rm)] = *(p+1);
+						blurB[gx, baseRow + (int)((127 - *(p+2))/rm)] = *(p+2);
 					}
 					else
 					{
 						// Without ram, all three channels are shifted by the second byte's value,
 						// so the channels stay aligned.
-						blurR[gx, rα + (int)((127 - *(p+1))/rm)] = *p;
-						blurG[gx, rα + (int)((127 - *(p+1))/rm)] = *(p+1);
-						blurB[gx, rα + (int)((127 - *(p+1))/rm)] = *(p+2);
+						blurR[gx, baseRow + (int)((127 - *(p+1))/rm)] = *p;
+						blurG[gx, baseRow + (int)((127 - *(p+1))/rm)] = *(p+1);
+						blurB[gx, baseRow + (int)((127 - *(p+1))/rm)] = *(p+2);
 					}
 
 					p+=bpp;
