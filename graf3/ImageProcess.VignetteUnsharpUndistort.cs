@@ -74,7 +74,7 @@ namespace graf3
                     {
 
                         temp = *uti;
-                        temp *= (float)value;
+                        temp *= value;
                         // The product is clamped to 0..255 before narrowing, because factors above
                         // 1 would otherwise wrap.
                         if (temp > 255) temp = 255;
@@ -85,14 +85,14 @@ namespace graf3
                         if (pixelSize > 1)
                         {
                             temp = *(uti + 1);
-                            temp *= (float)value;
+                            temp *= value;
                             if (temp > 255) temp = 255;
                             if (temp < 0) temp = 0;
                             if (G)
                                 * (sbyte*)(uti + 1) = (sbyte)((uint)(temp) & 0xff);
 
                             temp = *(uti + 2);
-                            temp *= (float)value;
+                            temp *= value;
                             if (temp > 255) temp = 255;
                             if (temp < 0) temp = 0;
                             if (R)
@@ -103,7 +103,7 @@ namespace graf3
                     if (ir == null)
                     {
                         temp = *uti;
-                        temp *= (float)value;
+                        temp *= value;
                         if (temp > 255) temp = 255;
                         if (temp < 0) temp = 0;
                         if (B)
@@ -111,14 +111,14 @@ namespace graf3
                         if (pixelSize > 1)
                         {
                             temp = *(uti + 1);
-                            temp *= (float)value;
+                            temp *= value;
                             if (temp > 255) temp = 255;
                             if (temp < 0) temp = 0;
                             if (G)
                                 * (sbyte*)(uti + 1) = (sbyte)((uint)(temp) & 0xff);
 
                             temp = *(uti + 2);
-                            temp *= (float)value;
+                            temp *= value;
                             if (temp > 255) temp = 255;
                             if (temp < 0) temp = 0;
                             if (R)
