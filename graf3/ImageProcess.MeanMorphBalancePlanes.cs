@@ -320,8 +320,8 @@ namespace graf3
                 + (m.X+1) * psize;
 
           
-            double ll1=0;
-            byte num, num2;
+            double extreme=0;
+            byte max, min;
 
             for( y=1;y<m.Height-1;y++)
             {
@@ -342,86 +342,86 @@ namespace graf3
                     {
                         // The minimum starts at 255 and the maximum at 0, so any of the 9 samples
                         // replaces them. A flat area of 80 gives 80 for both.
-                        num2 = 255;
+                        min = 255;
 
                         //get min
-                        if (tmpg[(int)x - 1, (int)y - 1] < num2)
+                        if (tmpg[x - 1, y - 1] < min)
                         {
-                            num2 = tmpg[x - 1, y - 1];
+                            min = tmpg[x - 1, y - 1];
                         }
-                        if (tmpg[(int)x, (int)y - 1] < num2)
+                        if (tmpg[x, y - 1] < min)
                         {
-                            num2 = tmpg[x, y - 1];
+                            min = tmpg[x, y - 1];
                         }
-                        if (tmpg[(int)x + 1, (int)y - 1] < num2)
+                        if (tmpg[x + 1, y - 1] < min)
                         {
-                            num2 = tmpg[x + 1, y - 1];
+                            min = tmpg[x + 1, y - 1];
                         }
-                        if (tmpg[(int)x - 1, (int)y] < num2)
+                        if (tmpg[x - 1, y] < min)
                         {
-                            num2 = tmpg[x - 1, y];
+                            min = tmpg[x - 1, y];
                         }
-                        if (tmpg[(int)x, (int)y] < num2)
+                        if (tmpg[x, y] < min)
                         {
-                            num2 = tmpg[x, y];
+                            min = tmpg[x, y];
                         }
-                        if (tmpg[(int)x + 1, (int)y] < num2)
+                        if (tmpg[x + 1, y] < min)
                         {
-                            num2 = tmpg[x + 1, y];
+                            min = tmpg[x + 1, y];
                         }
-                        if (tmpg[(int)x - 1, (int)y + 1] < num2)
+                        if (tmpg[x - 1, y + 1] < min)
                         {
-                            num2 = tmpg[x - 1, y + 1];
+                            min = tmpg[x - 1, y + 1];
                         }
-                        if (tmpg[(int)x, (int)y + 1] < num2)
+                        if (tmpg[x, y + 1] < min)
                         {
-                            num2 = tmpg[x, y + 1];
+                            min = tmpg[x, y + 1];
                         }
-                        if (tmpg[(int)x + 1, (int)y + 1] < num2)
+                        if (tmpg[x + 1, y + 1] < min)
                         {
-                            num2 = tmpg[x + 1, y + 1];
+                            min = tmpg[x + 1, y + 1];
                         }
 
 
                         //get max
-                        num = 0;
+                        max = 0;
 
 
-                        if (tmpg[(int)x - 1, (int)y - 1] > num)
+                        if (tmpg[x - 1, y - 1] > max)
                         {
-                            num = tmpg[x - 1, y - 1];
+                            max = tmpg[x - 1, y - 1];
                         }
-                        if (tmpg[(int)x, (int)y - 1] > num)
+                        if (tmpg[x, y - 1] > max)
                         {
-                            num = tmpg[x, y - 1];
+                            max = tmpg[x, y - 1];
                         }
-                        if (tmpg[(int)x + 1, (int)y - 1] > num)
+                        if (tmpg[x + 1, y - 1] > max)
                         {
-                            num = tmpg[x + 1, y - 1];
+                            max = tmpg[x + 1, y - 1];
                         }
-                        if (tmpg[(int)x - 1, (int)y] > num)
+                        if (tmpg[x - 1, y] > max)
                         {
-                            num = tmpg[x - 1, y];
+                            max = tmpg[x - 1, y];
                         }
-                        if (tmpg[(int)x, (int)y] > num)
+                        if (tmpg[x, y] > max)
                         {
-                            num = tmpg[x, y];
+                            max = tmpg[x, y];
                         }
-                        if (tmpg[(int)x + 1, (int)y] > num)
+                        if (tmpg[x + 1, y] > max)
                         {
-                            num = tmpg[x + 1, y];
+                            max = tmpg[x + 1, y];
                         }
-                        if (tmpg[(int)x - 1, (int)y + 1] > num)
+                        if (tmpg[x - 1, y + 1] > max)
                         {
-                            num = tmpg[x - 1, y + 1];
+                            max = tmpg[x - 1, y + 1];
                         }
-                        if (tmpg[(int)x, (int)y + 1] > num)
+                        if (tmpg[x, y + 1] > max)
                         {
-                            num = tmpg[x, y + 1];
+                            max = tmpg[x, y + 1];
                         }
-                        if (tmpg[(int)x + 1, (int)y + 1] > num)
+                        if (tmpg[x + 1, y + 1] > max)
                         {
-                            num = tmpg[x + 1, y + 1];
+                            max = tmpg[x + 1, y + 1];
                         }
 
 
@@ -429,215 +429,215 @@ namespace graf3
                         // channel whatever t2 is.
                         if (!t2)
                         {
-                            ll1 = num2;
+                            extreme = min;
                         }
 
                         if (t2)
                         {
-                            ll1 = num;
+                            extreme = max;
                         }
 
 
-                        g1 = (byte)(ll1);
+                        g1 = (byte)extreme;
                     }
 
                     if (r)
                     {
-                        num2 = 255;
+                        min = 255;
 
                         //get min
-                        if (tmpr[(int)x - 1, (int)y - 1] < num2)
+                        if (tmpr[x - 1, y - 1] < min)
                         {
-                            num2 = tmpr[x - 1, y - 1];
+                            min = tmpr[x - 1, y - 1];
                         }
-                        if (tmpr[(int)x, (int)y - 1] < num2)
+                        if (tmpr[x, y - 1] < min)
                         {
-                            num2 = tmpr[x, y - 1];
+                            min = tmpr[x, y - 1];
                         }
-                        if (tmpr[(int)x + 1, (int)y - 1] < num2)
+                        if (tmpr[x + 1, y - 1] < min)
                         {
-                            num2 = tmpr[x + 1, y - 1];
+                            min = tmpr[x + 1, y - 1];
                         }
-                        if (tmpr[(int)x - 1, (int)y] < num2)
+                        if (tmpr[x - 1, y] < min)
                         {
-                            num2 = tmpr[x - 1, y];
+                            min = tmpr[x - 1, y];
                         }
-                        if (tmpr[(int)x, (int)y] < num2)
+                        if (tmpr[x, y] < min)
                         {
-                            num2 = tmpr[x, y];
+                            min = tmpr[x, y];
                         }
-                        if (tmpr[(int)x + 1, (int)y] < num2)
+                        if (tmpr[x + 1, y] < min)
                         {
-                            num2 = tmpr[x + 1, y];
+                            min = tmpr[x + 1, y];
                         }
-                        if (tmpr[(int)x - 1, (int)y + 1] < num2)
+                        if (tmpr[x - 1, y + 1] < min)
                         {
-                            num2 = tmpr[x - 1, y + 1];
+                            min = tmpr[x - 1, y + 1];
                         }
-                        if (tmpr[(int)x, (int)y + 1] < num2)
+                        if (tmpr[x, y + 1] < min)
                         {
-                            num2 = tmpr[x, y + 1];
+                            min = tmpr[x, y + 1];
                         }
-                        if (tmpr[(int)x + 1, (int)y + 1] < num2)
+                        if (tmpr[x + 1, y + 1] < min)
                         {
-                            num2 = tmpr[x + 1, y + 1];
+                            min = tmpr[x + 1, y + 1];
                         }
 
 
                         //get max
-                        num = 0;
+                        max = 0;
 
 
-                        if (tmpr[(int)x - 1, (int)y - 1] > num)
+                        if (tmpr[x - 1, y - 1] > max)
                         {
-                            num = tmpr[x - 1, y - 1];
+                            max = tmpr[x - 1, y - 1];
                         }
-                        if (tmpr[(int)x, (int)y - 1] > num)
+                        if (tmpr[x, y - 1] > max)
                         {
-                            num = tmpr[x, y - 1];
+                            max = tmpr[x, y - 1];
                         }
-                        if (tmpr[(int)x + 1, (int)y - 1] > num)
+                        if (tmpr[x + 1, y - 1] > max)
                         {
-                            num = tmpr[x + 1, y - 1];
+                            max = tmpr[x + 1, y - 1];
                         }
-                        if (tmpr[(int)x - 1, (int)y] > num)
+                        if (tmpr[x - 1, y] > max)
                         {
-                            num = tmpr[x - 1, y];
+                            max = tmpr[x - 1, y];
                         }
-                        if (tmpr[(int)x, (int)y] > num)
+                        if (tmpr[x, y] > max)
                         {
-                            num = tmpr[x, y];
+                            max = tmpr[x, y];
                         }
-                        if (tmpr[(int)x + 1, (int)y] > num)
+                        if (tmpr[x + 1, y] > max)
                         {
-                            num = tmpr[x + 1, y];
+                            max = tmpr[x + 1, y];
                         }
-                        if (tmpr[(int)x - 1, (int)y + 1] > num)
+                        if (tmpr[x - 1, y + 1] > max)
                         {
-                            num = tmpr[x - 1, y + 1];
+                            max = tmpr[x - 1, y + 1];
                         }
-                        if (tmpr[(int)x, (int)y + 1] > num)
+                        if (tmpr[x, y + 1] > max)
                         {
-                            num = tmpr[x, y + 1];
+                            max = tmpr[x, y + 1];
                         }
-                        if (tmpr[(int)x + 1, (int)y + 1] > num)
+                        if (tmpr[x + 1, y + 1] > max)
                         {
-                            num = tmpr[x + 1, y + 1];
+                            max = tmpr[x + 1, y + 1];
                         }
 
 
                         if (!t2)
                         {
-                            ll1 = num2;
+                            extreme = min;
                         }
 
                         if (t2)
                         {
-                            ll1 = num;
+                            extreme = max;
                         }
 
 
-                        r1 = (byte)(ll1);
+                        r1 = (byte)extreme;
 
                     }
 
                     if (b)
                     {
-                        num2 = 255;
+                        min = 255;
 
                         //get min
-                        if (tmpb[(int)x - 1, (int)y - 1] < num2)
+                        if (tmpb[x - 1, y - 1] < min)
                         {
-                            num2 = tmpb[x - 1, y - 1];
+                            min = tmpb[x - 1, y - 1];
                         }
-                        if (tmpb[(int)x, (int)y - 1] < num2)
+                        if (tmpb[x, y - 1] < min)
                         {
-                            num2 = tmpb[x, y - 1];
+                            min = tmpb[x, y - 1];
                         }
-                        if (tmpb[(int)x + 1, (int)y - 1] < num2)
+                        if (tmpb[x + 1, y - 1] < min)
                         {
-                            num2 = tmpb[x + 1, y - 1];
+                            min = tmpb[x + 1, y - 1];
                         }
-                        if (tmpb[(int)x - 1, (int)y] < num2)
+                        if (tmpb[x - 1, y] < min)
                         {
-                            num2 = tmpb[x - 1, y];
+                            min = tmpb[x - 1, y];
                         }
-                        if (tmpb[(int)x, (int)y] < num2)
+                        if (tmpb[x, y] < min)
                         {
-                            num2 = tmpb[x, y];
+                            min = tmpb[x, y];
                         }
-                        if (tmpb[(int)x + 1, (int)y] < num2)
+                        if (tmpb[x + 1, y] < min)
                         {
-                            num2 = tmpb[x + 1, y];
+                            min = tmpb[x + 1, y];
                         }
-                        if (tmpb[(int)x - 1, (int)y + 1] < num2)
+                        if (tmpb[x - 1, y + 1] < min)
                         {
-                            num2 = tmpb[x - 1, y + 1];
+                            min = tmpb[x - 1, y + 1];
                         }
-                        if (tmpb[(int)x, (int)y + 1] < num2)
+                        if (tmpb[x, y + 1] < min)
                         {
-                            num2 = tmpb[x, y + 1];
+                            min = tmpb[x, y + 1];
                         }
-                        if (tmpb[(int)x + 1, (int)y + 1] < num2)
+                        if (tmpb[x + 1, y + 1] < min)
                         {
-                            num2 = tmpb[x + 1, y + 1];
+                            min = tmpb[x + 1, y + 1];
                         }
 
 
                         //get max
-                        num = 0;
+                        max = 0;
 
 
-                        if (tmpb[(int)x - 1, (int)y - 1] > num)
+                        if (tmpb[x - 1, y - 1] > max)
                         {
-                            num = tmpb[x - 1, y - 1];
+                            max = tmpb[x - 1, y - 1];
                         }
-                        if (tmpb[(int)x, (int)y - 1] > num)
+                        if (tmpb[x, y - 1] > max)
                         {
-                            num = tmpb[x, y - 1];
+                            max = tmpb[x, y - 1];
                         }
-                        if (tmpb[(int)x + 1, (int)y - 1] > num)
+                        if (tmpb[x + 1, y - 1] > max)
                         {
-                            num = tmpb[x + 1, y - 1];
+                            max = tmpb[x + 1, y - 1];
                         }
-                        if (tmpb[(int)x - 1, (int)y] > num)
+                        if (tmpb[x - 1, y] > max)
                         {
-                            num = tmpb[x - 1, y];
+                            max = tmpb[x - 1, y];
                         }
-                        if (tmpb[(int)x, (int)y] > num)
+                        if (tmpb[x, y] > max)
                         {
-                            num = tmpb[x, y];
+                            max = tmpb[x, y];
                         }
-                        if (tmpb[(int)x + 1, (int)y] > num)
+                        if (tmpb[x + 1, y] > max)
                         {
-                            num = tmpb[x + 1, y];
+                            max = tmpb[x + 1, y];
                         }
-                        if (tmpb[(int)x - 1, (int)y + 1] > num)
+                        if (tmpb[x - 1, y + 1] > max)
                         {
-                            num = tmpb[x - 1, y + 1];
+                            max = tmpb[x - 1, y + 1];
                         }
-                        if (tmpb[(int)x, (int)y + 1] > num)
+                        if (tmpb[x, y + 1] > max)
                         {
-                            num = tmpb[x, y + 1];
+                            max = tmpb[x, y + 1];
                         }
-                        if (tmpb[(int)x + 1, (int)y + 1] > num)
+                        if (tmpb[x + 1, y + 1] > max)
                         {
-                            num = tmpb[x + 1, y + 1];
+                            max = tmpb[x + 1, y + 1];
                         }
 
 
                         if (!t2)
                         {
-                            ll1 = num2;
+                            extreme = min;
                         }
 
                         if (t2)
                         {
-                            ll1 = num;
+                            extreme = max;
                         }
 
 
-                        b1 = (byte)(ll1);
+                        b1 = (byte)extreme;
                     }
 
                     //the regional area
@@ -770,8 +770,8 @@ namespace graf3
             //whole image
             m.X = 0;
             m.Y = 0;
-            m.Width = t.Width-0;
-            m.Height = t.Height-0;  
+            m.Width = t.Width;
+            m.Height = t.Height;
 
             scan0 = (byte*)bmpDat.Scan0 + bmpDat.Stride * m.Y + m.X * psize; //calculate result        
            
@@ -816,7 +816,7 @@ namespace graf3
 		/// </summary>
 		public unsafe void buildplanes(Bitmap from, Bitmap to, Rectangle m, Region s,  bool r, bool g, bool b)
 		{
-            int psize_from,pszize_to;
+            int psize_from,psize_to;
 
             byte* scan01;
             byte* scan02;
@@ -826,7 +826,7 @@ namespace graf3
             uint x, y;
 
             psize_from = 0;
-            pszize_to = 0;
+            psize_to = 0;
 
             Rectangle tr1 = new Rectangle(0,0,from.Width,from.Height);
 
@@ -849,16 +849,16 @@ namespace graf3
             if (bmpDat1.PixelFormat == PixelFormat.Format32bppArgb) psize_from = 4; //32rgba
 
 
-            if (bmpDat2.PixelFormat == PixelFormat.Format8bppIndexed) pszize_to = 1; //8bpp
+            if (bmpDat2.PixelFormat == PixelFormat.Format8bppIndexed) psize_to = 1; //8bpp
 
-            if (bmpDat2.PixelFormat == PixelFormat.Format24bppRgb) pszize_to = 3; //24rgb
+            if (bmpDat2.PixelFormat == PixelFormat.Format24bppRgb) psize_to = 3; //24rgb
 
-            if (bmpDat2.PixelFormat == PixelFormat.Format32bppArgb) pszize_to = 4; //32rgba
+            if (bmpDat2.PixelFormat == PixelFormat.Format32bppArgb) psize_to = 4; //32rgba
 
 
 
             scan01 = (byte*)bmpDat1.Scan0 + bmpDat1.Stride * m.Y + m.X * psize_from;
-            scan02 = (byte*)bmpDat2.Scan0 + bmpDat2.Stride * m.Y + m.X * pszize_to; 
+            scan02 = (byte*)bmpDat2.Scan0 + bmpDat2.Stride * m.Y + m.X * psize_to; 
 
 
             for (y = 0; y < m.Height; y++)
@@ -886,13 +886,13 @@ namespace graf3
                     }
 
                     scan01 += psize_from;
-                    scan02 += pszize_to;
+                    scan02 += psize_to;
                 }
 
                 // Each pointer skips its own bitmap's row padding, so the two images stay
                 // row-aligned even with different strides.
                 scan01 += (bmpDat1.Stride - m.Width * psize_from);
-                scan02 += (bmpDat2.Stride - m.Width * pszize_to);
+                scan02 += (bmpDat2.Stride - m.Width * psize_to);
             }
 
             from.UnlockBits(bmpDat1);
