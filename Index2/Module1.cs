@@ -894,234 +894,234 @@ internal partial class Module1
 
     /// <summary>
     /// Packs width signed differences into 16-bit words with a variable-length prefix code and
-    /// returns the number of words written. num counts the free bits left in the 32-bit accumulator
-    /// num2, and whenever 16 or fewer bits are free the top 16 bits are flushed. Each value is
+    /// returns the number of words written. freeBits counts the free bits left in the 32-bit
+    /// accumulator, and when 16 or fewer bits are free the top 16 bits are flushed. Each value is
     /// coded as a prefix for its bit-length category, followed by that many bits of the value.
     /// Negatives are stored as value-1 masked to the category width, so -1 in category 1 is stored
     /// as bit 0 and +1 as bit 1.
     /// </summary>
     internal unsafe static int EncodeDiffRow(ushort* cPtr, short* diffArray, ushort width)
     {
-        ushort* ptr = cPtr;
-        short* ptr2 = diffArray;
-        ushort num = 32;
-        uint num2 = 0u;
-        ushort num3 = 0;
+        ushort* start = cPtr;
+        ushort freeBits = 32;
+        uint accumulator = 0u;
+        ushort i = 0;
         if (0u < width)
         {
             do
             {
-                if (num <= 16)
+                if (freeBits <= 16)
                 {
-                    *(short*)cPtr = (short)(num2 >> 16);
+                    *(short*)cPtr = (short)(accumulator >> 16);
                     cPtr = (ushort*)((byte*)cPtr + 2);
-                    num = (ushort)(num + 16);
-                    num2 <<= 16;
+                    freeBits = (ushort)(freeBits + 16);
+                    accumulator <<= 16;
                 }
 
-                int num4 = *ptr2;
-                ptr2 = (short*)((byte*)ptr2 + 2);
+                int value = *diffArray;
+                diffArray = (short*)((byte*)diffArray + 2);
                 // The bit length of |value| chooses the category; for example, 5 has length 3
                 // (101), so it uses the "100" prefix followed by 3 bits.
-                ushort num5 = (ushort)Math.Abs(num4);
-                ushort b = 0;
-                if (num5 != 0)
+                ushort magnitude = (ushort)Math.Abs(value);
+                ushort bitLength = 0;
+                if (magnitude != 0)
                 {
                     do
                     {
-                        num5 = (ushort)((uint)num5 >> 1);
-                        b = (ushort)(b + 1);
+                        magnitude = (ushort)(magnitude >> 1);
+                        bitLength = (ushort)(bitLength + 1);
                     }
-                    while (num5 != 0);
+                    while (magnitude != 0);
                 }
 
-                switch (b)
+                int shift;
+                switch (bitLength)
                 {
                 // A zero difference is just the 2-bit code 00, which needs no OR because the
                 // accumulator bits are already clear.
                 case 0:
-                    num = (ushort)(num - 2);
+                    freeBits = (ushort)(freeBits - 2);
                     break;
                 case 1:
-                    if (num4 < 0)
+                    if (value < 0)
                     {
-                        num4 = num4 - 1 & 1;
+                        value = value - 1 & 1;
                     }
 
-                    int num10 = num - 4;
+                    shift = freeBits - 4;
                     // The OR with 4 places the prefix 010 above the single value bit, giving 4
                     // bits in all.
-                    num2 |= (uint)((num4 | 4) << num10);
-                    num = (ushort)num10;
+                    accumulator |= (uint)((value | 4) << shift);
+                    freeBits = (ushort)shift;
                     break;
                 case 2:
-                    if (num4 < 0)
+                    if (value < 0)
                     {
-                        num4 = num4 - 1 & 3;
+                        value = value - 1 & 3;
                     }
 
-                    int num11 = num - 5;
-                    num2 |= (uint)((num4 | 0xC) << num11);
-                    num = (ushort)num11;
+                    shift = freeBits - 5;
+                    accumulator |= (uint)((value | 0xC) << shift);
+                    freeBits = (ushort)shift;
                     break;
                 case 3:
-                    if (num4 < 0)
+                    if (value < 0)
                     {
-                        num4 = num4 - 1 & 7;
+                        value = value - 1 & 7;
                     }
 
-                    int num12 = num - 6;
-                    num2 |= (uint)((num4 | 0x20) << num12);
-                    num = (ushort)num12;
+                    shift = freeBits - 6;
+                    accumulator |= (uint)((value | 0x20) << shift);
+                    freeBits = (ushort)shift;
                     break;
                 case 4:
-                    if (num4 < 0)
+                    if (value < 0)
                     {
-                        num4 = num4 - 1 & 0xF;
+                        value = value - 1 & 0xF;
                     }
 
-                    int num13 = num - 7;
-                    num2 |= (uint)((num4 | 0x50) << num13);
-                    num = (ushort)num13;
+                    shift = freeBits - 7;
+                    accumulator |= (uint)((value | 0x50) << shift);
+                    freeBits = (ushort)shift;
                     break;
                 case 5:
-                    if (num4 < 0)
+                    if (value < 0)
                     {
-                        num4 = num4 - 1 & 0x1F;
+                        value = value - 1 & 0x1F;
                     }
 
-                    int num14 = num - 8;
-                    num2 |= (uint)((num4 | 0xC0) << num14);
-                    num = (ushort)num14;
+                    shift = freeBits - 8;
+                    accumulator |= (uint)((value | 0xC0) << shift);
+                    freeBits = (ushort)shift;
                     break;
                 case 6:
-                    if (num4 < 0)
+                    if (value < 0)
                     {
-                        num4 = num4 - 1 & 0x3F;
+                        value = value - 1 & 0x3F;
                     }
 
-                    int num15 = num - 10;
-                    num2 |= (uint)((num4 | 0x380) << num15);
-                    num = (ushort)num15;
+                    shift = freeBits - 10;
+                    accumulator |= (uint)((value | 0x380) << shift);
+                    freeBits = (ushort)shift;
                     break;
                 case 7:
-                    if (num4 < 0)
+                    if (value < 0)
                     {
-                        num4 = num4 - 1 & 0x7F;
+                        value = value - 1 & 0x7F;
                     }
 
-                    int num16 = num - 12;
-                    num2 |= (uint)((num4 | 0xF00) << num16);
-                    num = (ushort)num16;
+                    shift = freeBits - 12;
+                    accumulator |= (uint)((value | 0xF00) << shift);
+                    freeBits = (ushort)shift;
                     break;
                 case 8:
-                    if (num4 < 0)
+                    if (value < 0)
                     {
-                        num4 = num4 - 1 & 0xFF;
+                        value = value - 1 & 0xFF;
                     }
 
-                    int num17 = num - 14;
-                    num2 |= (uint)((num4 | 0x3E00) << num17);
-                    num = (ushort)num17;
+                    shift = freeBits - 14;
+                    accumulator |= (uint)((value | 0x3E00) << shift);
+                    freeBits = (ushort)shift;
                     break;
                 case 9:
-                    if (num4 < 0)
+                    if (value < 0)
                     {
-                        num4 = num4 - 1 & 0x1FF;
+                        value = value - 1 & 0x1FF;
                     }
 
-                    int num18 = num - 16;
-                    num2 |= (uint)((num4 | 0xFC00) << num18);
-                    num = (ushort)num18;
+                    shift = freeBits - 16;
+                    accumulator |= (uint)((value | 0xFC00) << shift);
+                    freeBits = (ushort)shift;
                     break;
                 case 10:
-                    if (num4 < 0)
+                    if (value < 0)
                     {
-                        num4 = num4 - 1 & 0x3FF;
+                        value = value - 1 & 0x3FF;
                     }
 
                     // Category 10 is longer than 16 bits, so a 2-bit escape of 11 is written first
                     // and the accumulator may be flushed before the remaining bits go in.
-                    int num19 = num - 2;
-                    num2 |= 3u << num19;
-                    ushort num20 = (ushort)num19;
-                    if (num20 < 16)
+                    shift = freeBits - 2;
+                    accumulator |= 3u << shift;
+                    freeBits = (ushort)shift;
+                    if (freeBits < 16)
                     {
-                        *(short*)cPtr = (short)(num2 >> 16);
+                        *(short*)cPtr = (short)(accumulator >> 16);
                         cPtr = (ushort*)((byte*)cPtr + 2);
-                        num20 = (ushort)(num20 + 16);
-                        num2 <<= 16;
+                        freeBits = (ushort)(freeBits + 16);
+                        accumulator <<= 16;
                     }
 
-                    int num21 = num20 - 16;
-                    num2 |= (uint)((num4 | 0x3F800) << num21);
-                    num = (ushort)num21;
+                    shift = freeBits - 16;
+                    accumulator |= (uint)((value | 0x3F800) << shift);
+                    freeBits = (ushort)shift;
                     break;
                 case 11:
-                    if (num4 < 0)
+                    if (value < 0)
                     {
-                        num4 = num4 - 1 & 0x7FF;
+                        value = value - 1 & 0x7FF;
                     }
 
-                    int num22 = num - 4;
-                    num2 |= 15u << num22;
-                    ushort num23 = (ushort)num22;
-                    if (num23 < 16)
+                    shift = freeBits - 4;
+                    accumulator |= 15u << shift;
+                    freeBits = (ushort)shift;
+                    if (freeBits < 16)
                     {
-                        *(short*)cPtr = (short)(num2 >> 16);
+                        *(short*)cPtr = (short)(accumulator >> 16);
                         cPtr = (ushort*)((byte*)cPtr + 2);
-                        num23 = (ushort)(num23 + 16);
-                        num2 <<= 16;
+                        freeBits = (ushort)(freeBits + 16);
+                        accumulator <<= 16;
                     }
 
-                    int num24 = num23 - 16;
-                    num2 |= (uint)((num4 | 0xFF000) << num24);
-                    num = (ushort)num24;
+                    shift = freeBits - 16;
+                    accumulator |= (uint)((value | 0xFF000) << shift);
+                    freeBits = (ushort)shift;
                     break;
                 case 12:
-                    if (num4 < 0)
+                    if (value < 0)
                     {
-                        num4 = num4 - 1 & 0xFFF;
+                        value = value - 1 & 0xFFF;
                     }
 
-                    int num25 = num - 6;
-                    num2 |= 63u << num25;
-                    ushort num26 = (ushort)num25;
-                    if (num26 < 16)
+                    shift = freeBits - 6;
+                    accumulator |= 63u << shift;
+                    freeBits = (ushort)shift;
+                    if (freeBits < 16)
                     {
-                        *(short*)cPtr = (short)(num2 >> 16);
+                        *(short*)cPtr = (short)(accumulator >> 16);
                         cPtr = (ushort*)((byte*)cPtr + 2);
-                        num26 = (ushort)(num26 + 16);
-                        num2 <<= 16;
+                        freeBits = (ushort)(freeBits + 16);
+                        accumulator <<= 16;
                     }
 
-                    int num27 = num26 - 16;
-                    num2 |= (uint)((num4 | 0x3FF000) << num27);
-                    num = (ushort)num27;
+                    shift = freeBits - 16;
+                    accumulator |= (uint)((value | 0x3FF000) << shift);
+                    freeBits = (ushort)shift;
                     break;
                 }
-                num3 = (ushort)(num3 + 1);
+                i = (ushort)(i + 1);
             }
-            while (num3 < width);
+            while (i < width);
             // After the last value, up to two partial words are flushed, so every bit written
             // reaches the output. The count therefore rounds up to whole words.
-            if (num < 16)
+            if (freeBits < 16)
             {
-                *(short*)cPtr = (short)(num2 >> 16);
+                *(short*)cPtr = (short)(accumulator >> 16);
                 cPtr = (ushort*)((byte*)cPtr + 2);
-                num = (ushort)(num + 16);
-                num2 <<= 16;
+                freeBits = (ushort)(freeBits + 16);
+                accumulator <<= 16;
             }
 
-            if (num < 32)
+            if (freeBits < 32)
             {
-                *(short*)cPtr = (short)(num2 >> 16);
+                *(short*)cPtr = (short)(accumulator >> 16);
                 cPtr = (ushort*)((byte*)cPtr + 2);
             }
         }
 
         // The return value is the number of ushorts written. The byte difference is halved.
-        return (int)((nint)((byte*)cPtr - (byte*)ptr) >> 1);
+        return (int)((nint)((byte*)cPtr - (byte*)start) >> 1);
     }
 
     /// <summary>
