@@ -1327,139 +1327,132 @@ internal partial class Module1
     /// </summary>
     internal unsafe static ushort* DPCMCompressBitmap(ushort* bitmap, ushort bits, ushort width, ushort height)
     {
-        uint num3 = width;
         // The output is sized at 4 words (8 bytes) per pixel, well above the worst code length.
         // The byte count saturates at uint.MaxValue rather than wrapping.
-        uint num2 = height * num3 * 4;
-        uint num5;
-        if (num2 <= int.MaxValue)
+        uint outputWords = height * (uint)width * 4;
+        uint outputBytes;
+        if (outputWords <= int.MaxValue)
         {
-            num5 = num2 * 2;
+            outputBytes = outputWords * 2;
         }
         else
         {
-            num5 = uint.MaxValue;
+            outputBytes = uint.MaxValue;
         }
 
-        ushort* ptr = (ushort*)@new(num5);
-        if (ptr == null)
+        ushort* output = (ushort*)@new(outputBytes);
+        if (output == null)
         {
             return null;
         }
 
         // Each half-row holds width/2 differences; for example, width 640 gives 320 even and 320
         // odd values.
-        uint num4 = num3 >> 1;
-        uint num7 = num4;
-        uint num9;
-        if (num7 <= int.MaxValue)
+        uint halfWidth = (uint)width >> 1;
+        uint evenBytes;
+        if (halfWidth <= int.MaxValue)
         {
-            num9 = num7 * 2;
+            evenBytes = halfWidth * 2;
         }
         else
         {
-            num9 = uint.MaxValue;
+            evenBytes = uint.MaxValue;
         }
 
-        short* ptr2 = (short*)@new(num9);
-        if (ptr2 == null)
+        short* evenDiffs = (short*)@new(evenBytes);
+        if (evenDiffs == null)
         {
-            delete(ptr);
+            delete(output);
             return null;
         }
 
-        uint num6 = num4;
-        uint num8;
-        if (num6 <= int.MaxValue)
+        uint oddBytes;
+        if (halfWidth <= int.MaxValue)
         {
-            num8 = num6 * 2;
+            oddBytes = halfWidth * 2;
         }
         else
         {
-            num8 = uint.MaxValue;
+            oddBytes = uint.MaxValue;
         }
 
-        short* ptr3 = (short*)@new(num8);
-        if (ptr3 == null)
+        short* oddDiffs = (short*)@new(oddBytes);
+        if (oddDiffs == null)
         {
-            delete(ptr2);
-            delete(ptr);
+            delete(evenDiffs);
+            delete(output);
             return null;
         }
 
-        *(short*)ptr = 0;
-        ushort* ptr4 = (ushort*)((byte*)ptr + 2);
-        *(short*)ptr4 = 0;
-        ptr4 = (ushort*)((byte*)ptr4 + 2);
-        *ptr4 = bits;
-        ptr4 = (ushort*)((byte*)ptr4 + 2);
-        *ptr4 = width;
-        ptr4 = (ushort*)((byte*)ptr4 + 2);
-        *ptr4 = height;
-        ptr4 = (ushort*)((byte*)ptr4 + 2);
+        *(short*)output = 0;
+        ushort* dst = (ushort*)((byte*)output + 2);
+        *(short*)dst = 0;
+        dst = (ushort*)((byte*)dst + 2);
+        *dst = bits;
+        dst = (ushort*)((byte*)dst + 2);
+        *dst = width;
+        dst = (ushort*)((byte*)dst + 2);
+        *dst = height;
+        dst = (ushort*)((byte*)dst + 2);
         // The running length starts at 5, which covers the header words, and counts 16-bit words.
-        uint num10 = 5u;
-        short num11 = 0;
-        int num12 = height;
-        if (0 < num12)
+        uint totalWords = 5u;
+        short row = 0;
+        if (0 < height)
         {
-            ushort num13 = (ushort)(1u << bits - 1);
-            ushort num14 = (ushort)((uint)width >> 1);
+            ushort midScale = (ushort)(1u << bits - 1);
             do
             {
-                short num15 = 0;
-                short* ptr5 = ptr2;
-                ushort num16 = num13;
-                ushort* ptr6 = (ushort*)((nint)(num11 * width * sizeof(short)) + (byte*)bitmap);
-                ushort* ptr7 = ptr6;
-                int num17 = (int)num4;
-                if (0 < num17)
+                short i = 0;
+                short* evenDiff = evenDiffs;
+                ushort evenPrevious = midScale;
+                ushort* rowStart = (ushort*)((nint)(row * width * sizeof(short)) + (byte*)bitmap);
+                ushort* evenSample = rowStart;
+                if (0u < halfWidth)
                 {
                     do
                     {
-                        *ptr5 = (short)(num16 - *ptr7);
-                        ptr5 = (short*)((byte*)ptr5 + 2);
-                        num16 = *ptr7;
-                        ptr7 = (ushort*)((byte*)ptr7 + 4);
-                        num15++;
+                        *evenDiff = (short)(evenPrevious - *evenSample);
+                        evenDiff = (short*)((byte*)evenDiff + 2);
+                        evenPrevious = *evenSample;
+                        evenSample = (ushort*)((byte*)evenSample + 4);
+                        i++;
                     }
-                    while (num15 < num17);
+                    while (i < halfWidth);
                 }
 
-                uint num18 = (uint)EncodeDiffRow(ptr4, ptr2, num14);
-                ptr4 = (ushort*)((nint)(num18 * 2) + (byte*)ptr4);
-                num10 += num18;
-                short num19 = 0;
-                short* ptr8 = ptr3;
-                ushort num20 = num13;
-                ushort* ptr9 = (ushort*)((byte*)ptr6 + 2);
-                int num21 = (int)num4;
-                if (0 < num21)
+                uint evenWords = (uint)EncodeDiffRow(dst, evenDiffs, (ushort)halfWidth);
+                dst = (ushort*)((nint)(evenWords * 2) + (byte*)dst);
+                totalWords += evenWords;
+                short j = 0;
+                short* oddDiff = oddDiffs;
+                ushort oddPrevious = midScale;
+                ushort* oddSample = (ushort*)((byte*)rowStart + 2);
+                if (0u < halfWidth)
                 {
                     do
                     {
-                        *ptr8 = (short)(num20 - *ptr9);
-                        ptr8 = (short*)((byte*)ptr8 + 2);
-                        num20 = *ptr9;
-                        ptr9 = (ushort*)((byte*)ptr9 + 4);
-                        num19++;
+                        *oddDiff = (short)(oddPrevious - *oddSample);
+                        oddDiff = (short*)((byte*)oddDiff + 2);
+                        oddPrevious = *oddSample;
+                        oddSample = (ushort*)((byte*)oddSample + 4);
+                        j++;
                     }
-                    while (num19 < num21);
+                    while (j < halfWidth);
                 }
 
-                uint num22 = (uint)EncodeDiffRow(ptr4, ptr3, num14);
-                ptr4 = (ushort*)((nint)(num22 * 2) + (byte*)ptr4);
-                num10 += num22;
-                num11 = (short)(num11 + 1);
+                uint oddWords = (uint)EncodeDiffRow(dst, oddDiffs, (ushort)halfWidth);
+                dst = (ushort*)((nint)(oddWords * 2) + (byte*)dst);
+                totalWords += oddWords;
+                row = (short)(row + 1);
             }
-            while (num11 < num12);
+            while (row < height);
         }
 
-        *(short*)ptr = (short)num10;
-        *(short*)((byte*)ptr + 2) = (short)(num10 >> 16);
-        delete(ptr3);
-        delete(ptr2);
-        return ptr;
+        *(short*)output = (short)totalWords;
+        *(short*)((byte*)output + 2) = (short)(totalWords >> 16);
+        delete(oddDiffs);
+        delete(evenDiffs);
+        return output;
     }
 
     /// <summary>
