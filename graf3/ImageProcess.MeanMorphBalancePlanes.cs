@@ -925,7 +925,7 @@ namespace graf3
 
 
             
-            bmpDat1 = from.LockBits(tr1, System.Drawing.Imaging.ImageLockMode.ReadWrite, (from.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb);
+            bmpDat1 = from.LockBits(tr1, System.Drawing.Imaging.ImageLockMode.ReadWrite, (from.PixelFormat == PixelFormat.Format24bppRgb || from.PixelFormat == PixelFormat.Format8bppIndexed) ? from.PixelFormat : PixelFormat.Format32bppArgb);
             bmpDat2 = to.LockBits(tr2, System.Drawing.Imaging.ImageLockMode.ReadWrite, (to.PixelFormat == PixelFormat.Format24bppRgb) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb);
             
             

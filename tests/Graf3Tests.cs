@@ -298,6 +298,13 @@ namespace Tests
             // (200*32 + 100*64 + 50*12)/108: red weighs 32, blue 12
             ip.color_to_gray(bmp, Flat(8, 8, 200, 100, 50), All(bmp), null, true, true, true);
             Assert.Equal((10, 20, 124), Px(bmp, 4, 4));
+            // an 8bpp indexed bitmap takes the grey as each pixel's index, one byte a pixel
+            var gray = new Bitmap(40, 30, PixelFormat.Format8bppIndexed);
+            ip.color_to_gray(gray, Flat(40, 30, 30, 60, 90), new Rectangle(10, 8, 16, 12), null, true, true, true);
+            var d = gray.LockBits(All(gray), ImageLockMode.ReadOnly, PixelFormat.Format8bppIndexed);
+            Func<int, int, byte> index = (x, y) => System.Runtime.InteropServices.Marshal.ReadByte(d.Scan0, y * d.Stride + x);
+            Assert.Equal((54, 54, 0, 0), (index(10, 8), index(25, 19), index(9, 8), index(26, 19)));
+            gray.UnlockBits(d);
         }
 
         [Fact]
